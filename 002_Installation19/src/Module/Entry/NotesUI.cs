@@ -1,0 +1,250 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace DradaVia.ED.Gov.Global.Entry
+{
+    public partial class NotesUI : UserControl
+    {
+        public NotesUI(bool allowedit)
+        {
+            InitializeComponent();
+            ApplicationObjects.DataDictionary.InitAllFields(this);
+            this.dataGridView1.AutoGenerateColumns = false;
+            this.dataGridView1.AllowUserToAddRows = allowedit;
+            this.dataGridView1.AllowUserToDeleteRows = allowedit;
+            this.dataGridView1.ReadOnly = !allowedit;
+        }
+
+        public bool CheckForChanges()
+        {
+            bool canclose = false;
+
+            if (dataGridView1.IsCurrentCellInEditMode || dataGridView1.IsCurrentRowDirty)
+            {
+                Validate();
+                dataGridView1.EndEdit();
+            }
+
+            var data = dataGridView1.DataSource as DataTable;
+            if (data?.HasChanges() == true)
+            {
+                switch (ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_UPDATES_PENDING", MessageBoxButtons.YesNoCancel))
+                {
+                    case DialogResult.Yes:
+                        canclose = !Save();
+                        break;
+
+                    case DialogResult.No:
+                        break;
+
+                    case DialogResult.Cancel:
+                        canclose = true;
+                        break;
+                }
+            }
+
+            return canclose;
+        }
+
+        public int GetNumNotes()
+        {
+            int numrows = 0;
+            var data = dataGridView1.DataSource as DataTable;
+
+            if (data != null)
+            {
+                numrows = data.DefaultView.Count;
+            }
+
+            return numrows;
+        }
+
+        public bool DeleteAll()
+        {
+            bool success = true;
+            var data = dataGridView1.DataSource as DataTable;
+
+            if (data != null)
+            {
+                data.RejectChanges();
+                foreach (DataRow row in data.Rows)
+                {
+                    row.Delete();
+                }
+
+                success = Save();
+                if (success)
+                {
+                    ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_DELETED");
+                }
+            }
+            return success;
+        }
+
+        public bool Save()
+        {
+            if (dataGridView1.IsCurrentCellInEditMode || dataGridView1.IsCurrentRowDirty)
+            {
+                Validate();
+                dataGridView1.EndEdit();
+            }
+            var data = dataGridView1.DataSource as DataTable;
+            if (data != null && ValidateData(data))
+            {
+                try
+                {
+                    using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
+                    {
+                        conn.Open();
+                        var originalrows = data.DefaultView.Count;
+                        data.DefaultView.RowStateFilter = DataViewRowState.OriginalRows;
+                        int olddatarows = data.DefaultView.Count;
+                        data.DefaultView.RowStateFilter = DataViewRowState.CurrentRows;
+
+                        var notepaddataAdapter = ApplicationObjects.SchoolDatabase.CreateDataAdapter();
+                        data.Columns["SSNORIG"].SetInsertUpdateValue(false, true);
+
+                        data.Columns["ID"].SetInsertUpdateValue(true, true);
+                        data.InitializeDataAdapter(conn, notepaddataAdapter);
+                        ApplicationObjects.SchoolDatabase.RowUpdated += NotesUI_RowUpdated;
+                        ApplicationObjects.SchoolDatabase.DataTableUpdate(notepaddataAdapter, data, false);
+                        GlobalModule.Instance.ParentApplication.SetStatusMessage(ApplicationObjects.DataDictionary.GetText("*.M.RECORD_SAVED(2)"), 5);
+                        if ((olddatarows == 0 && originalrows > 0) || (olddatarows > 0 && originalrows == 0))
+                        {
+                            using (IDbCommand uptcmd = conn.CreateCommand())
+                            {
+                                uptcmd.CommandText = "UPDATE Tbl_A_Demographic Set HAS_NOTE = ? where SSNORIG = ?";
+                                uptcmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("1", (data.DefaultView.Count > 0), DbType.Boolean));
+                                uptcmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("2", data.Columns["SSNORIG"].DefaultValue, DbType.String));
+                                uptcmd.ExecuteNonQuery();
+                            }
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    ApplicationObjects.Logger.LogException(e, true, ExceptionLoggingEnum.ExceptionType.Silent, ExceptionLoggingEnum.LoggingVerbosity.Basic);
+                }
+            }
+
+            return data == null || !data.HasChanges();
+        }
+
+        public int LoadStudent(IStudent student)
+        {
+            return this.LoadStudent(student.OriginalSSN);
+        }
+
+        //private methods
+        private int LoadStudent(string ssn)
+        {
+            int numrows = 0;
+            try
+            {
+                using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
+                {
+                    conn.Open();
+                    using (IDbCommand cmd = conn.CreateCommand())
+                    {
+                        cmd.CommandText = "SELECT UPDID, UPDDATETIME, USERTEXT, ID, SSNORIG from TBL_A_NOTEPAD WHERE SSNORIG = ?";
+                        cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("1", ssn));
+                        DataTable data = new DataTable("TBL_A_NOTEPAD");
+                        data.Load(cmd.ExecuteReader());
+                        data.PrimaryKey = new DataColumn[] { data.Columns["ID"] };
+                        data.DefaultView.Sort = "UPDDATETIME";
+                        data.Columns["ID"].AutoIncrement = true;
+                        data.Columns["ID"].AutoIncrementSeed = -1;
+                        data.Columns["ID"].AutoIncrementStep = -1;
+                        numrows = data.DefaultView.Count;
+
+                        //save the ssn for foreign key use
+                        data.Columns["SSNORIG"].DefaultValue = ssn;
+                        dataGridView1.DataSource = data;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                ApplicationObjects.Logger.LogException(e, true, ExceptionLoggingEnum.ExceptionType.Silent, ExceptionLoggingEnum.LoggingVerbosity.Basic);
+            }
+
+            return numrows;
+        }
+
+        private bool ValidateData(DataTable data)
+        {
+            bool valid = true;
+
+            for (int rowcnt = 0; rowcnt < data.DefaultView.Count;)
+            {
+                if (DBNull.Value.Equals(data.DefaultView[rowcnt]["UserText"]) || string.IsNullOrWhiteSpace((string)data.DefaultView[rowcnt]["UserText"]))
+                {
+                    data.DefaultView[rowcnt].Delete();
+                }
+                else
+                {
+                    ++rowcnt;
+                }
+            }
+            return valid;
+        }
+
+        private void NotesUI_RowUpdated(object sender, RowUpdatedEventArgs e)
+        {
+            if (e.StatementType == StatementType.Insert)
+            {
+                using (IDbCommand cmd = e.Command.Connection.CreateCommand())
+                {
+                    cmd.CommandText = "Select @@IDENTITY";
+                    cmd.Transaction = e.Command.Transaction;
+                    e.Row["ID"] = (int)cmd.ExecuteScalar();
+                }
+            }
+        }
+
+        private void DataGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            e.Control.KeyPress -= new KeyPressEventHandler(Control_KeyPress);
+            e.Control.KeyPress += new KeyPressEventHandler(Control_KeyPress);
+        }
+
+        private void Control_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            string notepadallow = " ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789`!@#$%^&*()-=+~:;'<>?,./[]{}\"\\";
+            if (e.KeyChar != 8 && notepadallow.IndexOf(e.KeyChar) == -1)
+            {
+                e.Handled = true;
+            }
+        }
+
+        private void DataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex > -1 && e.ColumnIndex == 0)
+            {
+                dataGridView1.Rows[e.RowIndex].Cells[1].Value = ((SecurityAccess)System.Threading.Thread.CurrentPrincipal).UserId;
+                dataGridView1.Rows[e.RowIndex].Cells[2].Value = DateTime.Now.ToString("g");
+            }
+        }
+
+        private void DataGridView_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
+        {
+            DataGridView grid = sender as DataGridView;
+            string rowidx = (e.RowIndex + 1).ToString();
+            StringFormat centerFormat = new StringFormat()
+            {
+                Alignment = StringAlignment.Center,
+                LineAlignment = StringAlignment.Near
+            };
+            var headerBounds = new Rectangle(e.RowBounds.Left, e.RowBounds.Top, grid.RowHeadersWidth, e.RowBounds.Height);
+            e.Graphics.DrawString(rowidx, this.Font, SystemBrushes.ControlText, headerBounds, centerFormat);
+        }
+
+        private void NotesUI_HelpRequested(object sender, HelpEventArgs hlpevent)
+        {
+            Genlib.ShowHelp(this, "B", 4208);
+        }
+    }
+}
