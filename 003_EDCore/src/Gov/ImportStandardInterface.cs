@@ -1,5 +1,3 @@
-using DradaVia.ED.Core;
-using DradaVia.ED.Gov.ViewerAndPrinter;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -124,7 +124,7 @@ namespace DradaVia.ED.Gov
             return Items.Count;
         }
 
-        protected void OnItemComplete(ImportRecordLayoutBase item, bool success, int routeto)
+        protected void OnItemComplete(ImportRecordLayoutBase item, bool success, int routeto = -1)
         {
             ProcessWorkerItemEventArgs<ImportRecordLayoutBase> args = new ProcessWorkerItemEventArgs<ImportRecordLayoutBase>();
             args.Item = item;

@@ -1,4 +1,3 @@
-using DradaVia.ED.Core.Common;
 using System.Data;
 
 namespace DradaVia.ED.Gov

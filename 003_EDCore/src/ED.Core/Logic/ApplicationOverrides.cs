@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using DradaVia.ED.Core.Common;
 
 namespace DradaVia.ED.Gov
 {

@@ -82,7 +82,7 @@ namespace DradaVia.ED.Gov
                 }
                 catch (DataException ex)
                 {
-                    ApplicationObjects.Logger.LogException(ex, false, Core.Common.ExceptionLoggingEnum.ExceptionType.Error, Core.Common.ExceptionLoggingEnum.LoggingVerbosity.Default);
+                    ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Error, ExceptionLoggingEnum.LoggingVerbosity.Default);
                     retval = false;
                 }
             }

@@ -12,8 +12,6 @@ using System.Text;
 using FileHelpers;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
-using Microsoft.Win32;
-using FileHelpers.RunTime;
 
 namespace DradaVia.ED.Gov
 {
