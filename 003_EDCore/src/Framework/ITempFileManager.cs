@@ -9,7 +9,7 @@ namespace DradaVia.ED.Gov
         /// Registers a temporary file
         /// </summary>
         /// <param name="filename">Path of the file</param>
-        /// <param name="deleteonexit">True to delete the file when the application ends</param>
-        void AddFile(string filename, bool deleteonexit);
+        /// <param name="deletenow">True to try deleting the file now; a file that can't be deleted yet is deleted when the application ends</param>
+        void AddFile(string filename, bool deletenow);
     }
 }

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace DradaVia.ED.Gov
 {
     public class GComboBox : ComboBox { }
-    public class GEditBoxButton : UserControl { }
+    public class GEditBoxButton : UserControl { public enum ButtonTypes { Ellipsis, Calculator, Calendar } }
     public class GDBControl : UserControl { }
     public class DBCtrlMovingEventArgs : CancelEventArgs { }
     public class DradaViaMask { }

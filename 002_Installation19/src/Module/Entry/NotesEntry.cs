@@ -45,8 +45,8 @@ namespace DradaVia.ED.Gov.Global.Entry
             bool allowinactive = true;
             switch (state)
             {
-                case VisualComponentEnum.ActivationState.SetActive:
-                    isActive = state == VisualComponentEnum.ActivationState.SetActive;
+                case VisualComponentEnum.ActivationState.Active:
+                    isActive = state == VisualComponentEnum.ActivationState.Active;
                     {
                         if (CurrentStudent != null)
                         {

@@ -322,7 +322,7 @@ namespace DradaVia.ED.Gov
     public bool ActiveStateChanged(VisualComponentEnum.ActivationState state)
     {
         bool stillEditing = false;
-        if (state != VisualComponentEnum.ActivationState.ACTIVE)
+        if (state != VisualComponentEnum.ActivationState.Active)
         {
             stillEditing = CheckForChanges();
             if (stillEditing == false)
