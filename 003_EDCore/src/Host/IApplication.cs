@@ -54,6 +54,14 @@ namespace DradaVia.ED.Gov
         void PrintPreview(string pdffile);
 
         /// <summary>
+        /// Opens, adds, refreshes or closes the student: asks the modules through StudentChanging, then tells them through StudentChanged
+        /// </summary>
+        /// <param name="student">The student, null to close the open one</param>
+        /// <param name="operation">What happens to the student</param>
+        /// <returns>False if a module kept the open student</returns>
+        bool SetStudent(IStudent student, StudentChangingEnum.StudentChangedAction operation);
+
+        /// <summary>
         /// Shows the about box
         /// </summary>
         void About();
