@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.IO;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.IO;
+using MigraDocCore.DocumentObjectModel.Tables;
+using PdfSharpCore.Drawing;
 using static DradaVia.ED.Gov.PrintingEnum;
 
 namespace DradaVia.ED.Gov
 {
+	using MigraDoc = MigraDocCore;
 	#region Public Classes
 	public class MigraDocReportEngine : MigraDocEngineBase, IFixedFormatReportEngine, IReportEngine
 	{
@@ -98,8 +94,8 @@ namespace DradaVia.ED.Gov
 		public IFixedFormatReportTable AddFooterTable(int columns)
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTable table = new MigraDocTable(size, nCharPerLine, columns, MigraDocTable.TableMode.Table);
 			table.Commit += new EventHandler<SingleTypeCancelEventArgs<Table>>(FooterTable_Commit);
@@ -133,15 +129,15 @@ namespace DradaVia.ED.Gov
 				p.AddText(ChangeSpaces(header));
 			}
 			body.Headers.Primary.Add(p);
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			body.PageSetup.TopMargin = (measurer.MeasureString("I", MigraDoc.DocumentObjectModel.UnitType.Point).Height * CalculateNumberOfHeaderLines()) + Unit.FromInch(0.25);
 		}
 
 		public IFixedFormatReportTable AddHeaderTable(int columns)
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTable table = new MigraDocTable(size, nCharPerLine, columns, MigraDocTable.TableMode.Table);
 			table.Commit += new EventHandler<SingleTypeCancelEventArgs<Table>>(HeaderTable_Commit);
@@ -250,7 +246,7 @@ namespace DradaVia.ED.Gov
 		public int GetMaxCharactersPerLine()
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			Unit w;
 			Unit h;
 			PageSetup.GetPageSize(body.PageSetup.PageFormat, out w, out h);
@@ -284,7 +280,7 @@ namespace DradaVia.ED.Gov
 		public int GetMaxLinesPerPage()
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			return Convert.ToInt32(Math.Floor(((body.PageSetup.PageHeight.Point - body.PageSetup.HeaderDistance.Point) - body.PageSetup.FooterDistance.Point) / measurer.MeasureString("W", MigraDoc.DocumentObjectModel.UnitType.Point).Height));
 		}
 
@@ -320,7 +316,7 @@ namespace DradaVia.ED.Gov
 		public void InitStandardHeader(string module, string title, string query, string sort, bool printPrivacyStatement)
 		{
 			ValidateReportStarted();
-			MigraDoc.DocumentObjectModel.TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			MigraDoc.DocumentObjectModel.TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			Table table = null;
 
 			table = body.Headers.Primary.AddTable();
@@ -359,7 +355,7 @@ namespace DradaVia.ED.Gov
 			row.Cells[0].MergeRight = 2;
 			row.Cells[0].Format.Alignment = ParagraphAlignment.Center;
 
-			float sortwidth = 0;
+			double sortwidth = 0;
 
 			if (!string.IsNullOrEmpty(query) || !string.IsNullOrEmpty(sort))
 			{
@@ -632,14 +628,14 @@ namespace DradaVia.ED.Gov
 		public int WriteLineWrap(string data)
 		{
 			int linesWritten = 0;
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			Unit w;
 			Unit h;
 			PageSetup.GetPageSize(body.PageSetup.PageFormat, out w, out h);
 			double newWidth = w.Point;
 			newWidth -= body.PageSetup.LeftMargin.Point;
 			newWidth -= body.PageSetup.RightMargin.Point;
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = Convert.ToInt32(Math.Floor(newWidth / size.Width));
 			bool isFirstLine = true;
 			MatchCollection matches = null;
@@ -680,8 +676,8 @@ namespace DradaVia.ED.Gov
 		public IFixedFormatNewspaper InsertNewspaper(int column1width, int column2width)
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTable table = new MigraDocTable(size, nCharPerLine);
 			table.SetColumnStats(0, column1width, Justification.Left, 0, WrappingMode.Truncate);
@@ -694,8 +690,8 @@ namespace DradaVia.ED.Gov
 		public IFixedFormatReportColumns InsertColumns(int columns)
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTable table = new MigraDocTable(size, nCharPerLine, columns, MigraDocTable.TableMode.Columns);
 			table.Commit += new EventHandler<SingleTypeCancelEventArgs<Table>>(Newspaper_Commit);
@@ -705,8 +701,8 @@ namespace DradaVia.ED.Gov
 		public IFixedFormatReportTable InsertTable(int columns)
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTable table = new MigraDocTable(size, nCharPerLine, columns, MigraDocTable.TableMode.Table);
 			table.Commit += new EventHandler<SingleTypeCancelEventArgs<Table>>(Newspaper_Commit);
@@ -733,8 +729,8 @@ namespace DradaVia.ED.Gov
 
 				body = Report.AddSection();
 
-				TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-				SizeF size = measurer.MeasureString("W", UnitType.Point);
+				TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+				XSize size = measurer.MeasureString("W", UnitType.Point);
 
 				MigraDocTable table = null;
 
@@ -836,8 +832,8 @@ namespace DradaVia.ED.Gov
 		public IFixedFormatReportTextLayout InsertTextLayout()
 		{
 			ValidateReportStarted();
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
-			SizeF size = measurer.MeasureString("W", UnitType.Point);
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			XSize size = measurer.MeasureString("W", UnitType.Point);
 			int nCharPerLine = GetMaxCharactersPerLine();
 			MigraDocTextLayout layout = new MigraDocTextLayout(size, nCharPerLine);
 			layout.Commit += new EventHandler<SingleTypeCancelEventArgs<List<DocumentObject>>>(TextLayout_Commit);
@@ -897,7 +893,7 @@ namespace DradaVia.ED.Gov
 		void HeaderTable_Commit(object sender, SingleTypeCancelEventArgs<Table> e)
 		{
 			body.Headers.Primary.Elements.Add(e.Data);
-			TextMeasurement measurer = new TextMeasurement(new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
+			TextMeasurement measurer = new TextMeasurement(CreateMeasureContext(), new MigraDoc.DocumentObjectModel.Font(DefaultFontName, DefaultFontSize));
 			body.PageSetup.TopMargin = (measurer.MeasureString("I", MigraDoc.DocumentObjectModel.UnitType.Point).Height * CalculateNumberOfHeaderLines()) + Unit.FromInch(0.25);
 		}
 
