@@ -202,7 +202,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 case PrintingEnum.PrinterOutputOptions.Printer:
                     _ = engine.Print();
                     break;
-                case PrintingEnum.PrinterOutputOptions.Preview:
+                case PrintingEnum.PrinterOutputOptions.Screen:
                     string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + @".pdf");
                     engine.Save(fileName, string.Empty);
 
@@ -1107,7 +1107,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
         private void PrintReport()
         {
-            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.VbFixedFormat);
+            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
 
             IFixedFormatReportTable table = null;
             //Main Report

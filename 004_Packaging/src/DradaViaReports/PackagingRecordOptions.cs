@@ -117,7 +117,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// </value>
         public PrintingEnum.PrinterOutputOptions OutputOptions
         {
-            get { return PrintingEnum.PrinterOutputOptions.printer | PrintingEnum.PrinterOutputOptions.file | PrintingEnum.PrinterOutputOptions.preview; }
+            get { return PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.Screen; }
         }
 
         /// <summary>

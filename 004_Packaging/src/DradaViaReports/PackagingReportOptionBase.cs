@@ -107,18 +107,18 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         {
             switch (this.OutputTo)
             {
-                case PrintingEnum.PrinterOutputOptions.printer:
+                case PrintingEnum.PrinterOutputOptions.Printer:
                     engine.Print();
                     break;
 
-                case PrintingEnum.PrinterOutputOptions.preview:
+                case PrintingEnum.PrinterOutputOptions.Screen:
                     string filename = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + (engine.IsSplit ? ".zip" : ".pdf"));
 
                     engine.Save(filename, "");
                     PackagingModule.Instance.ParentApplication.PrintPreview(filename);
                     break;
 
-                case PrintingEnum.PrinterOutputOptions.file:
+                case PrintingEnum.PrinterOutputOptions.File:
                     if (engine.IsSplit)
                     {
                         using (FrmPromptForReportSplit frmPromptForReportSplit = new FrmPromptForReportSplit())

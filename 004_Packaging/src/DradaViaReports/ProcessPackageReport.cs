@@ -72,7 +72,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// </summary>
         protected override bool SetupEngine()
         {
-            IFixedFormatReportEngine e = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.Ascii);
+            IFixedFormatReportEngine e = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
             e.NewReport(1);
 
             e.InitStandardHeader(Application.ProductName, this.title, string.Empty, string.Empty, false);
@@ -82,16 +82,16 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             this.Report = e;
 
             this.table = e.InsertTable(3);
-            this.table.SetColumnStats(0, 11, PrintingEnum.Justification.left, 0, PrintingEnum.WrappingMode.wordwrap);
-            this.table.SetColumnStats(1, 16, PrintingEnum.Justification.left, 21, PrintingEnum.WrappingMode.wordwrap);
-            this.table.SetColumnStats(2, 12, PrintingEnum.Justification.left, 13, PrintingEnum.WrappingMode.wordwrap);
+            this.table.SetColumnStats(0, 11, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            this.table.SetColumnStats(1, 16, PrintingEnum.Justification.Left, 21, PrintingEnum.WrappingMode.WordWrap);
+            this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 13, PrintingEnum.WrappingMode.WordWrap);
 
             this.table.InsertText(0, 0, this.GetText("*.R.SSN"));
             this.table.InsertText(0, 1, this.GetText("*.R.LASTNAME"));
             this.table.InsertText(0, 2, this.GetText("*.R.FIRSTNAME"));
-            this.table.SetCellJustification(0, 0, PrintingEnum.Justification.center);
-            this.table.SetCellJustification(0, 1, PrintingEnum.Justification.center);
-            this.table.SetCellJustification(0, 2, PrintingEnum.Justification.center);
+            this.table.SetCellJustification(0, 0, PrintingEnum.Justification.Center);
+            this.table.SetCellJustification(0, 1, PrintingEnum.Justification.Center);
+            this.table.SetCellJustification(0, 2, PrintingEnum.Justification.Center);
 
             return true;
         }

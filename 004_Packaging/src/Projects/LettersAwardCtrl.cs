@@ -658,7 +658,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			else
 			{
 				table = engine.InsertTable(1);
-				table.SetColumnStats(0, 94, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.Clip);
+				table.SetColumnStats(0, 94, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.Truncate);
 
 				table.InsertText(0, 0, string.Empty);
 
@@ -735,15 +735,15 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			if (!ExcludeNeedsAnalysis)
 			{
 				table = engine.InsertTable(9);
-				table.SetColumnStats(0, 18, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(1, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(2, 8, PrintingEnum.Justification.Left, 6, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(3, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(4, 13, PrintingEnum.Justification.Left, 4, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(5, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(6, 15, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(7, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-				table.SetColumnStats(8, 14, PrintingEnum.Justification.Left, 2, PrintingEnum.WrappingMode.Clip);
+				table.SetColumnStats(0, 18, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(1, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(2, 8, PrintingEnum.Justification.Left, 6, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(3, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(4, 13, PrintingEnum.Justification.Left, 4, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(5, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(6, 15, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(7, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(8, 14, PrintingEnum.Justification.Left, 2, PrintingEnum.WrappingMode.Truncate);
 
 				table.InsertText(rowCount, 0, GetText("P.R.Budget"));
 				table.InsertText(rowCount, 2, GetText("P.R.EFC"));
@@ -773,13 +773,13 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			rowCount = 0;
 			int numCols = 3 + stermdefRows.Length;
 			table = engine.InsertTable(numCols);
-			table.SetColumnStats(0, 25, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
-			table.SetColumnStats(1, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Clip);
+			table.SetColumnStats(0, 25, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+			table.SetColumnStats(1, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
 			for (int i = 0; i < stermdefRows.Length; i++)
 			{
-				table.SetColumnStats(2 + i, 9, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Clip);
+				table.SetColumnStats(2 + i, 9, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
 			}
-			table.SetColumnStats(numCols - 1, 8, PrintingEnum.Justification.Right, 50 - stermdefRows.Length * 10, PrintingEnum.WrappingMode.Clip);
+			table.SetColumnStats(numCols - 1, 8, PrintingEnum.Justification.Right, 50 - stermdefRows.Length * 10, PrintingEnum.WrappingMode.Truncate);
 
 			int termDescRowIndex = rowCount;
 			for (int i = 0; i < stermdefRows.Length; i++)
@@ -984,8 +984,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 			int rowCount = 0;
 			table = ((IFixedFormatReportEngine)Report).InsertTable(2);
-			table.SetColumnStats(0, 60, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Wrap);
-			table.SetColumnStats(1, 99, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Clip);
+			table.SetColumnStats(0, 60, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			table.SetColumnStats(1, 99, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
 
 			table.InsertText(rowCount++, 0, string.Format("{0} {1}", GetText("B.R.Date"), Genlib.Now.ToString("MM/dd/yyyy")));
 			if (printOfferLetter && AcceptanceDate != null)

@@ -58,7 +58,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports {
         }
 
         protected override bool SetupEngine() {
-            IFixedFormatReportEngine reportEngine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedReportEngine);
+            IFixedFormatReportEngine reportEngine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
 
             reportEngine.NewReport(1);
 

@@ -72,7 +72,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
         public PrintingEnum.PrinterOutputOptions OutputOptions
         {
-            get { return PrintingEnum.PrinterOutputOptions.LocalPrinter | PrintingEnum.PrinterOutputOptions.HardDisk | PrintingEnum.PrinterOutputOptions.Preview; }
+            get { return PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.Screen; }
         }
 
         public bool Run()

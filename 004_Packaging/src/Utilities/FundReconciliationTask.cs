@@ -61,15 +61,15 @@ namespace DradaVia.ED.Gov.Packaging
                                     //output our report
                                     switch (frm.OutputTo)
                                     {
-                                        case PrintingEnum.PrinterOutputOptions.PrintOutput:
+                                        case PrintingEnum.PrinterOutputOptions.Printer:
                                             reportTask.Result.Print();
                                             break;
-                                        case PrintingEnum.PrinterOutputOptions.ViewOutput:
+                                        case PrintingEnum.PrinterOutputOptions.Screen:
                                             String path = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString() + ".pdf");
                                             reportTask.Result.Save(path);
                                             PackagingModule.Instance.ParentApplication.PrintPreview(path);
                                             break;
-                                        case PrintingEnum.PrinterOutputOptions.FileOutput:
+                                        case PrintingEnum.PrinterOutputOptions.File:
                                             reportTask.Result.Save(frm.ReportFile);
                                             break;
                                     }//end switch

@@ -342,7 +342,7 @@ namespace DradaVia.ED.Gov.Global.Reports
 
                 this.table = engine.InsertTable(2);
                 this.table.SetColumnStats(0, 60, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
-                this.table.SetColumnStats(1, 99, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WrapAllow);
+                this.table.SetColumnStats(1, 99, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
                 this.table.InsertText(i++, 0, string.Empty);           //  Spacers
                 if (!ExcludeHeading)
                 { 

@@ -100,11 +100,11 @@ namespace DradaVia.ED.Gov.Global.Reports
                 //  Called from the Document Tracking Tab
                 if (this.isFromTab)
                 {
-                    return PrintingEnum.PrinterOutputOptions.PrintReport | PrintingEnum.PrinterOutputOptions.Laser | PrintingEnum.PrinterOutputOptions.Email;
+                    return PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.Email;
                 }
                 else
                 {
-                    return PrintingEnum.PrinterOutputOptions.PrintReport | PrintingEnum.PrinterOutputOptions.Laser |
+                    return PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.Printer |
                         PrintingEnum.PrinterOutputOptions.Screen | PrintingEnum.PrinterOutputOptions.Email;
                 }
             }

@@ -75,7 +75,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
         protected override bool SetupEngine()
         {
-            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.PostscriptEngine);
+            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
             engine.NewReport(1);
             engine.InitStandardHeader(Application.ProductName, ReportName);
             LoadReportText("PkgUserDef");
@@ -101,11 +101,11 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             engine.WriteLine(string.Empty);
 
             table = engine.InsertTable(5);
-            table.SetColumnStats(0, 5, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.TruncateUnderscore);
-            table.SetColumnStats(1, 6, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.TruncateUnderscore);
-            table.SetColumnStats(2, 64, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.TruncateUnderscore);
-            table.SetColumnStats(3, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.TruncateUnderscore);
-            table.SetColumnStats(4, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.TruncateUnderscore);
+            table.SetColumnStats(0, 5, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(1, 6, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(2, 64, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(3, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(4, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
             table.InsertText(0, 0, GetText("*.R.Field"));
             table.InsertText(0, 1, GetText("*.R.Field"));
             table.InsertText(0, 3, GetText("*.R.Start"));

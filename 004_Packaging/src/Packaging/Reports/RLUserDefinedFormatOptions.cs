@@ -34,7 +34,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
         public PrintingEnum.PrinterOutputOptions OutputOptions
         {
-            get { return PrintingEnum.PrinterOutputOptions.Output; }
+            get { return PrintingEnum.PrinterOutputOptions.All; }
         }
 
         public bool BuildSSNFile()

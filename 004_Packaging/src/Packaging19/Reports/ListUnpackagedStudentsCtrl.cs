@@ -103,13 +103,13 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             table = report.InsertTable(7);
 
             // Assign column stats
-            table.SetColumnStats(0, 11, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.None); 
-            table.SetColumnStats(1, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.None); 
-            table.SetColumnStats(2, 5, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.None); 
-            table.SetColumnStats(3, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.None);   
-            table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.None);   
-            table.SetColumnStats(5, 9, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.None);   
-            table.SetColumnStats(6, 6, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.None);
+            table.SetColumnStats(0, 11, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate); 
+            table.SetColumnStats(1, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate); 
+            table.SetColumnStats(2, 5, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate); 
+            table.SetColumnStats(3, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);   
+            table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);   
+            table.SetColumnStats(5, 9, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);   
+            table.SetColumnStats(6, 6, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
 
             // initialize current row number
             int curRow = 1;

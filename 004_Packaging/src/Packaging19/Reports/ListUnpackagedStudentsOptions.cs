@@ -69,7 +69,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// <value>The output options.</value>
         public PrintingEnum.PrinterOutputOptions OutputOptions
 		{
-			get { return PrintingEnum.PrinterOutputOptions.Screen | PrintingEnum.PrinterOutputOptions.Export | PrintingEnum.PrinterOutputOptions.Print; }
+			get { return PrintingEnum.PrinterOutputOptions.Screen | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.Printer; }
 		}
 
 		#endregion

@@ -69,10 +69,10 @@ namespace DradaVia.ED.Gov.Global.Reports
             LoadReportText("GblListQueryManagement");
             this.Report = xmlReportEngine;
             table = xmlReportEngine.InsertTable(4);
-            table.SetColumnStats(0, 4, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Wrapping);
-            table.SetColumnStats(1, 70, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Wrapping);
-            table.SetColumnStats(2, 10, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.Wrapping);
-            table.SetColumnStats(3, 12, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.Wrapping);
+            table.SetColumnStats(0, 4, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(1, 70, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(2, 10, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(3, 12, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
 
             table.InsertText(0, 0, GetText("G.R.QueryTitle", ""));
             table.MergeCells(0, 0, 1);

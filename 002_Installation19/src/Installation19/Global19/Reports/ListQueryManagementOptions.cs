@@ -46,7 +46,7 @@ namespace DradaVia.ED.Gov.Global.Reports
         {
             get
             {
-                return PrintingEnum.PrinterOutputOptions.Default | PrintingEnum.PrinterOutputOptions.ASCII | PrintingEnum.PrinterOutputOptions.UC;
+                return PrintingEnum.PrinterOutputOptions.Printer | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.Screen;
             }
         }
 

@@ -126,7 +126,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 		protected override bool SetupEngine()
 		{
-			IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.EncodingText);
+			IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
 
 			// Load report text information
 			LoadReportText("PackagingListStudent");
@@ -147,14 +147,14 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 				table = engine.InsertTable(8);
 
 				// Set the column spec
-				table.SetColumnStats(0, 12, PrintingEnum.Justification.Right,  0, PrintingEnum.WrappingMode.Word); // SSN
-				table.SetColumnStats(1, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Word); // Name ID
-				table.SetColumnStats(2, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Word); // Trans #
-				table.SetColumnStats(3, 16, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.Word); // Last Name
-				table.SetColumnStats(4, 12, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.Word); // First Name
-				table.SetColumnStats(5, 08, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.Word); // Fund Code
-				table.SetColumnStats(6, 07, PrintingEnum.Justification.Right,  1, PrintingEnum.WrappingMode.Word); // Amount Awarded
-				table.SetColumnStats(7, 08, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Word); // Decision Code
+				table.SetColumnStats(0, 12, PrintingEnum.Justification.Right,  0, PrintingEnum.WrappingMode.WordWrap); // SSN
+				table.SetColumnStats(1, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.WordWrap); // Name ID
+				table.SetColumnStats(2, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.WordWrap); // Trans #
+				table.SetColumnStats(3, 16, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.WordWrap); // Last Name
+				table.SetColumnStats(4, 12, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.WordWrap); // First Name
+				table.SetColumnStats(5, 08, PrintingEnum.Justification.Left,   1, PrintingEnum.WrappingMode.WordWrap); // Fund Code
+				table.SetColumnStats(6, 07, PrintingEnum.Justification.Right,  1, PrintingEnum.WrappingMode.WordWrap); // Amount Awarded
+				table.SetColumnStats(7, 08, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.WordWrap); // Decision Code
 			}
 			else
 			{
@@ -162,11 +162,11 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 				table = engine.InsertTable(5);
 
 				// Set the column spec
-				table.SetColumnStats(0, 12, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Word); // SSN
-				table.SetColumnStats(1, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Word); // Name ID
-				table.SetColumnStats(2, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Word); // Trans #
-				table.SetColumnStats(3, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Word); // Last Name
-				table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Word); // First Name
+				table.SetColumnStats(0, 12, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap); // SSN
+				table.SetColumnStats(1, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.WordWrap); // Name ID
+				table.SetColumnStats(2, 04, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.WordWrap); // Trans #
+				table.SetColumnStats(3, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap); // Last Name
+				table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap); // First Name
 			}
 
 			// NOTE: The Trans column contains a Transaction number if the student has multiple packages (record) for that

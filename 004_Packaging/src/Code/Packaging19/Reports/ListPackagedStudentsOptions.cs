@@ -25,7 +25,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			set { }
 		}
 
-		public PrintingEnum.PrinterOutputOptions OutputOptions => PrintingEnum.PrinterOutputOptions.Grid; 
+		public PrintingEnum.PrinterOutputOptions OutputOptions => PrintingEnum.PrinterOutputOptions.Screen; 
 
 		public DataTable Filter { get; protected set; }
 

@@ -16,8 +16,8 @@ namespace DradaVia.ED.Gov.Packaging.Imports {
 			Report.WriteLine(string.Empty);
 			Report.WriteLine(string.Empty);
 			IFixedFormatReportColumns summary = Report.InsertColumns(2);
-			summary.SetColumnStats(0, 30, PrintingEnum.Justification.JustLeft, 0, PrintingEnum.WrappingMode.CharWrap);
-			summary.SetColumnStats(1, 7, PrintingEnum.Justification.JustRight, 0, PrintingEnum.WrappingMode.CharWrap);
+			summary.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			summary.SetColumnStats(1, 7, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 			summary.MarkGroup(0, true);
 			summary.SetText(0, 0, "Total Records Accepted:");
 			summary.SetText(1, 0, "Total Records In Error:");

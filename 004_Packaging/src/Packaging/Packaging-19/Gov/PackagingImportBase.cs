@@ -227,7 +227,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 						else
 							control.BeginInvoke(new Action(() => { engine.Print(); }));
 						break;
-					case PrintingEnum.PrinterOutputOptions.Pdf:
+					case PrintingEnum.PrinterOutputOptions.Screen:
 						string filename = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString() + ".pdf");
 						engine.Save(filename, "");
 						PackagingModule.Instance.ParentApplication.PrintPreview(filename);

@@ -226,7 +226,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 		/// <returns>True if the report is ready to print, if False the report will not print.</returns>
 		override protected bool SetupEngine()
 		{
-            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormatReport);
+            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
             engine.MaximumSplitBacklog = MaximumNumberOfSplits;
             engine.NewReport(1);
 			LoadReportText("PackagingRecord");
@@ -278,20 +278,20 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
             table = ((IFixedFormatReportEngine)Report).InsertTable(2);
 
-            table.SetColumnStats(0, 51, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-            table.SetColumnStats(1, 44, PrintingEnum.Justification.LEFT, 1, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(0, 51, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(1, 44, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
 
 			currentRow = 0;
 
 			IFixedFormatReportTable t = (IFixedFormatReportTable)table.InsertTable(currentRow, 0, 6);
 			i = 0;
 
-			t.SetColumnStats(0, 2, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 8, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 4, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(3, 8, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(4, 6, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(5, 15, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 2, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 8, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 4, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(3, 8, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(4, 6, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(5, 15, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
 
             t.MergeCells(i, 0, 5);
             t.InsertText(i++, 0, GetText("P.R.PAddress"));
@@ -343,12 +343,12 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			i = 0;
 
 			t = (IFixedFormatReportTable)table.InsertTable(currentRow++, 1, 6);
-			t.SetColumnStats(0, 2, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 17, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 4, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(3, 1, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(4, 15, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(5, 2, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 2, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 17, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 4, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(3, 1, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(4, 15, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(5, 2, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
 
 			t.MergeCells(i, 0, 5);
@@ -401,9 +401,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 			i = 0;
 
-			t.SetColumnStats(0, 2, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 27, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 7, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 2, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 27, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 7, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
             t.InsertText(i++, 0, GetText("P.R.NeedsAnalysis"));
 			t.InsertSeparatorLine(i++);
@@ -474,12 +474,12 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			i = 0;
 
             t = (IFixedFormatReportTable)table.InsertTable(currentRow, 1, 6);
-			t.SetColumnStats(0, 2, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 19, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 1, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(3, 1, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(4, 17, PrintingEnum.Justification.LEFT, 1, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(5, 1, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 2, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 19, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 1, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(3, 1, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(4, 17, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(5, 1, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
 			t.MergeCells(i, 0, 2);  
             t.InsertText(i, 0, GetText("P.R.InterestedIn"));
@@ -566,27 +566,27 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
             t.InsertText(i, 1, GetText("P.R.ReadyDate"));
             t.MergeCells(i, 4, 1);
-			t.SetCellJustification(i, 4, PrintingEnum.Justification.RIGHT);
+			t.SetCellJustification(i, 4, PrintingEnum.Justification.Right);
 			t.InsertText(i++, 4, v["READYDATE"] != DBNull.Value ? Convert.ToDateTime(v["READYDATE"]).ToString("MM/dd/yyyy") :  string.Empty);
 
             t.InsertText(i, 1, GetText("P.R.PkgDate"));
             t.MergeCells(i, 4, 1);
-			t.SetCellJustification(i, 4, PrintingEnum.Justification.RIGHT);
+			t.SetCellJustification(i, 4, PrintingEnum.Justification.Right);
 			t.InsertText(i++, 4, v["PACKDATE"] != DBNull.Value ? Convert.ToDateTime(v["PACKDATE"]).ToString("MM/dd/yyyy") :  string.Empty);
 
             t.InsertText(i, 1, GetText("P.R.ProcDate"));
             t.MergeCells(i, 4, 1);
-			t.SetCellJustification(i, 4, PrintingEnum.Justification.RIGHT);
+			t.SetCellJustification(i, 4, PrintingEnum.Justification.Right);
 			t.InsertText(i++, 4, v["ENDDATE"] != DBNull.Value ? Convert.ToDateTime(v["ENDDATE"]).ToString("MM/dd/yyyy") :  string.Empty);
 
             t.InsertText(i, 1, GetText("P.R.RecDate"));
             t.MergeCells(i, 4, 1);
-			t.SetCellJustification(i, 4, PrintingEnum.Justification.RIGHT);
+			t.SetCellJustification(i, 4, PrintingEnum.Justification.Right);
 			t.InsertText(i++, 4, v["RECDATE"] != DBNull.Value ? Convert.ToDateTime(v["RECDATE"]).ToString("MM/dd/yyyy") :  string.Empty);
 
             t.InsertText(i, 1, GetText("P.R.LastModBy"));
             t.MergeCells(i, 2, 1);
-			t.SetCellJustification(i, 2, PrintingEnum.Justification.LEFT);
+			t.SetCellJustification(i, 2, PrintingEnum.Justification.Left);
 			t.InsertText(i, 2, v["UPDID"] == DBNull.Value ? string.Empty : v["UPDID"].ToString());
             t.InsertText(i++, 5, v["UPDDATETIME"] != DBNull.Value ? Convert.ToDateTime(v["UPDDATETIME"]).ToString("MM/dd/yyyy") :  string.Empty);
 
@@ -599,21 +599,21 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 
             table = ((IFixedFormatReportEngine)Report).InsertTable(1);
-			table.SetColumnStats(0, 95, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
+			table.SetColumnStats(0, 95, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
 			t = (IFixedFormatReportTable)table.InsertTable(currentRow, 0, 10);
 
 			i = 0;
 
-			t.SetColumnStats(0, 10, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 7, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 9, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(3, 9, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(4, 9, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(5, 9, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(6, 7, PrintingEnum.Justification.CENTER, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(7, 7, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(8, 10, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(9, 9, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 10, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 9, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(3, 9, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(4, 9, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(5, 9, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(6, 7, PrintingEnum.Justification.Center, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(7, 7, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(8, 10, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(9, 9, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
             t.InsertText(i++, 0, GetText("P.R.AwardedFunds"));
 			t.InsertSeparatorLine(i++);
@@ -793,8 +793,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 			i = 0;
 
-			t.SetColumnStats(0, 31, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 14, PrintingEnum.Justification.LEFT, 1, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 31, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 14, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
 
            t.InsertText(i, 0, GetText("P.R.LastAwdLetInfo"));
 		   t.InsertText(i, 1, string.Empty);
@@ -823,15 +823,15 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 			i = 0;
 
-			t.SetColumnStats(0, 20, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 7, PrintingEnum.Justification.RIGHT, 1, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 10, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(3, 26, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(4, 12, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(5, 25, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 20, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 7, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 10, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(3, 26, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(4, 12, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(5, 25, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
             t.InsertText(i, 0, GetText("P.R.Budget:"));
-			t.SetCellJustification(i, 1, PrintingEnum.Justification.LEFT);
+			t.SetCellJustification(i, 1, PrintingEnum.Justification.Left);
 			t.InsertText(i, 1, v["BUDTITLE"] == DBNull.Value ? string.Empty : v["BUDTITLE"].ToString());
             t.InsertText(i++, 3, v["BUDCODE"] == DBNull.Value ? string.Empty : v["BUDCODE"].ToString());
 			t.InsertSeparatorLine(i++);
@@ -866,9 +866,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 			i = 0;
 
-			t.SetColumnStats(0, 3, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(1, 50, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-			t.SetColumnStats(2, 50, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(0, 3, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(1, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+			t.SetColumnStats(2, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
 
 			 t.MergeCells(i, 0, 2);
              t.InsertText(i++, 0, GetText("P.R.UDForms"));
@@ -884,7 +884,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			foreach (DataRow r2 in rows)
 			{
 				count++;
-				t.SetCellJustification(i, 0, PrintingEnum.Justification.CENTER);
+				t.SetCellJustification(i, 0, PrintingEnum.Justification.Center);
 				t.InsertText(i, 0, count.ToString());
 				t.InsertText(i, 1, r2["CODE"] == DBNull.Value ? string.Empty : r2["CODE"].ToString());
 				string str = string.Format("{0} {1} {2}", r2["FIELD1"] == DBNull.Value ? string.Empty : r2["FIELD1"].ToString(), r2["OPERAND"] == DBNull.Value ? string.Empty : r2["OPERAND"].ToString(), r2["FIELD2"] == DBNull.Value ? string.Empty : r2["FIELD2"].ToString()); 
@@ -939,9 +939,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
             header = ((IFixedFormatReportEngine)Report).AddHeaderTable(3);
 
-            header.SetColumnStats(0, 18, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-            header.SetColumnStats(1, 37, PrintingEnum.Justification.LEFT, 0, PrintingEnum.WrappingMode.WordWrap);
-            header.SetColumnStats(2, 50, PrintingEnum.Justification.RIGHT, 0, PrintingEnum.WrappingMode.WordWrap);
+            header.SetColumnStats(0, 18, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            header.SetColumnStats(1, 37, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            header.SetColumnStats(2, 50, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.WordWrap);
 
             header.InsertText(currentRow, 0, GetText("P.R.StudentSSN"));
             header.InsertText(currentRow, 1, studentSSN);

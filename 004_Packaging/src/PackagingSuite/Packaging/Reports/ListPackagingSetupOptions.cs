@@ -56,7 +56,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         {
             get
             {
-                return PrintingEnum.PrinterOutputOptions.PreviewPrintExport;
+                return PrintingEnum.PrinterOutputOptions.All;
             }
         }
 

@@ -115,7 +115,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         {
 
             // setup the base class members than can be set
-            IFixedFormatReportEngine Output = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.CrystalReport);
+            IFixedFormatReportEngine Output = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
             Output.NewReport(1);
             Output.InitStandardHeader(Application.ProductName, this.ReportName, this.QueryTitle, this.SortOrder, true);
             LoadReportText("PackagingListStudent");
@@ -123,14 +123,14 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
             // setup the report columns
             table = Output.InsertTable(8);
-            table.SetColumnStats(0, 8, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(1, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(2, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(3, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(4, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(5, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(6, 7, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.NoWrap);
-            table.SetColumnStats(7, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.NoWrap);
+            table.SetColumnStats(0, 8, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(1, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(2, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(3, 4, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(4, 16, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(5, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(6, 7, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
+            table.SetColumnStats(7, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
 
             int lineCounter = 1;
 

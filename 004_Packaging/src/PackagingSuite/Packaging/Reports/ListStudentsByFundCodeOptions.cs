@@ -59,7 +59,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         {
             get
             {
-                return PrintingEnum.PrinterOutputOptions.PreviewPrintExport;
+                return PrintingEnum.PrinterOutputOptions.All;
             }
         }
 

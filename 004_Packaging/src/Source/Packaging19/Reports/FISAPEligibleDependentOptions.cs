@@ -39,7 +39,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// <summary>
         /// Gets the output options for the report.
         /// </summary>
-        public PrintingEnum.PrinterOutputOptions OutputOptions { get { return PrintingEnum.PrinterOutputOptions.Word | PrintingEnum.PrinterOutputOptions.Excel | PrintingEnum.PrinterOutputOptions.File; } }
+        public PrintingEnum.PrinterOutputOptions OutputOptions { get { return PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.File; } }
         /// <summary>
         /// This option does not use the unimplemented SSN file.
         /// </summary>

@@ -21,7 +21,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 		public bool AllowSingle { get { return true; } }			 //allow single
 		public bool AllowSSN { get { return false; } }
         public string Name { get { return ApplicationObjects.DataDictionary.GetText("P.L.FISAPIndepSummaryReport(0)"); } }
-		public PrintingEnum.PrinterOutputOptions OutputOptions { get { return PrintingEnum.PrinterOutputOptions.Word | PrintingEnum.PrinterOutputOptions.Excel | PrintingEnum.PrinterOutputOptions.File; } } //WD, XL, & FILE capable
+		public PrintingEnum.PrinterOutputOptions OutputOptions { get { return PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.File | PrintingEnum.PrinterOutputOptions.File; } } //WD, XL, & FILE capable
 		public bool BuildSSNFile()
 		{
             return false;

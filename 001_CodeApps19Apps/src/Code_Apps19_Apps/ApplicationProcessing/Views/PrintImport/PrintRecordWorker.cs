@@ -66,8 +66,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports {
 			Report.WriteLine(string.Empty);
 			Report.WriteLine(string.Empty);
 			IFixedFormatReportColumns reportLine = Report.InsertColumns(2);
-			reportLine.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.End);
-			reportLine.SetColumnStats(1, 7, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.End);
+			reportLine.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+			reportLine.SetColumnStats(1, 7, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
 
 			reportLine.SetText(0, 0, $"{ApplicationObjects.DataDictionary.GetText("*.L.EDITREPORTTOTALACCEPTED")}: ");
 			reportLine.SetText(1, 0, $"{ApplicationObjects.DataDictionary.GetText("*.L.EDITREPORTTOTALERRORS")}: ");

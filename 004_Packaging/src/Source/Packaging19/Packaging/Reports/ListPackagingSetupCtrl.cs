@@ -140,7 +140,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// </summary>
         protected override bool SetupEngine()
         {
-            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.SimpleFixedFormatText);
+            IFixedFormatReportEngine engine = (IFixedFormatReportEngine)ReportFactory.Create(ReportFactory.EngineType.FixedFormat);
             engine.NewReport(1);
             engine.InitStandardHeader(Application.ProductName, ApplicationObjects.DataDictionary.GetText("P.L.ListPackagingSetup(1)"), string.Empty, string.Empty, true);
             this.LoadReportText("PkgListPackagingSetup");
@@ -148,8 +148,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             engine.WriteLine(string.Empty);
 
             this.table = engine.InsertTable(2);
-            this.table.SetColumnStats(0, 70, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-            this.table.SetColumnStats(1, 26, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+            this.table.SetColumnStats(0, 70, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+            this.table.SetColumnStats(1, 26, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
             return true;           
         }
 
@@ -254,9 +254,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 2:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(3);
-                    this.table.SetColumnStats(0, 34, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 22, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(2, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 34, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 22, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(2, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
                     r = this.table.RowCount;
 
                     if (this.reportData.Tables["tbl_P_Term"].DefaultView.Count > 0)
@@ -342,8 +342,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 3:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(2);
-                    this.table.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 66, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 66, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
                     r = this.table.RowCount;
                     if (this.reportData.Tables["tbl_P_Fund"].DefaultView.Count > 0)
                     {
@@ -364,10 +364,10 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                             this.table.InsertText(r++, 0, string.Empty);
                             this.table.MergeCells(r, 0, 1);
                             IFixedFormatReportTable subtable = this.table.InsertTable(4);
-                            subtable.SetColumnStats(0, 17, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(1, 31, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(2, 13, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(3, 15, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.TruncateAtMargin);
+                            subtable.SetColumnStats(0, 17, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(1, 31, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(2, 13, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(3, 15, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
                             r = subtable.RowCount;
                             subtable.InsertText(r, 0, GetText("P.R.BeginBal", string.Empty));
                             subtable.InsertText(r, 1, GetText("P.R.AdjToBegBal", string.Empty));
@@ -389,10 +389,10 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                             this.table.InsertText(r++, 0, string.Empty);
                             this.table.MergeCells(r, 0, 1);
                             IFixedFormatReportTable subtable2 = this.table.InsertTable(4);
-                            subtable2.SetColumnStats(0, 3, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable2.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable2.SetColumnStats(2, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable2.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.TruncateAtMargin);
+                            subtable2.SetColumnStats(0, 3, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
+                            subtable2.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                            subtable2.SetColumnStats(2, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.Truncate);
+                            subtable2.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.Truncate);
                             r = 0;
                             subtable2.SetCellJustification(r, 0, PrintingEnum.Justification.Center);
                             subtable2.InsertText(r, 0, GetText("P.R.PoundSign", string.Empty));
@@ -431,8 +431,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 4:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(2);
-                    this.table.SetColumnStats(0, 40, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 56, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 40, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 56, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
                     if (this.reportData.Tables["tbl_P_Methodology"].DefaultView.Count > 0)
                     {
                         foreach (DataRowView methrow in this.reportData.Tables["tbl_P_Methodology"].DefaultView)
@@ -459,12 +459,12 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                             this.table.InsertText(r++, 0, string.Empty);
                             this.table.MergeCells(r, 0, 1);
                             IFixedFormatReportTable subtable = this.table.InsertTable(6);
-                            subtable.SetColumnStats(0, 9, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(1, 13, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(2, 10, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(3, 10, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(4, 7, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.TruncateAtMargin);
-                            subtable.SetColumnStats(5, 7, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.TruncateAtMargin);
+                            subtable.SetColumnStats(0, 9, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(1, 13, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(2, 10, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(3, 10, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(4, 7, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.Truncate);
+                            subtable.SetColumnStats(5, 7, PrintingEnum.Justification.Right, 5, PrintingEnum.WrappingMode.Truncate);
                             r = subtable.RowCount;
                             subtable.InsertText(r, 0, GetText("P.R.FundCode", string.Empty));
                             subtable.InsertText(r, 1, GetText("P.R.FundPriority", string.Empty));
@@ -495,10 +495,10 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                                 this.table.SetCellJustification(r - 1, 0, PrintingEnum.Justification.Left);
                                 this.table.MergeCells(r, 0, 1);
                                 IFixedFormatReportTable subtable2 = this.table.InsertTable(4);
-                                subtable2.SetColumnStats(0, 3, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                                subtable2.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.TruncateAtMargin);
-                                subtable2.SetColumnStats(2, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.TruncateAtMargin);
-                                subtable2.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.TruncateAtMargin);
+                                subtable2.SetColumnStats(0, 3, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
+                                subtable2.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                                subtable2.SetColumnStats(2, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.Truncate);
+                                subtable2.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 10, PrintingEnum.WrappingMode.Truncate);
                                 r = subtable2.RowCount;
                                 string currentFundCode = string.Empty;
                                 foreach (DataRowView drow in this.reportData.Tables["tbl_P_Award_RemNeed"].DefaultView)
@@ -548,9 +548,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 5:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(3);
-                    this.table.SetColumnStats(0, 33, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(2, 32, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 33, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(2, 32, PrintingEnum.Justification.Right, 0, PrintingEnum.WrappingMode.Truncate);
                     r = this.table.RowCount;
                     if (this.reportData.Tables["tbl_P_Budget"].DefaultView.Count > 0)
                     {
@@ -639,10 +639,10 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 6:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(4);
-                    this.table.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 10, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(2, 6, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(3, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 10, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(2, 6, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(3, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
                     r = this.table.RowCount;
                     if (this.reportData.Tables["tbl_P_UserFormulas"].DefaultView.Count > 0)
                     {
@@ -683,9 +683,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                     break;
                 case 7:
                     this.table = ((IFixedFormatReportEngine)this.Report).InsertTable(3);
-                    this.table.SetColumnStats(0, 36, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(1, 17, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
-                    this.table.SetColumnStats(2, 33, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.TruncateAtMargin);
+                    this.table.SetColumnStats(0, 36, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(1, 17, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                    this.table.SetColumnStats(2, 33, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
                     r = this.table.RowCount;
                     if (this.reportData.Tables["tbl_P_SAP"].DefaultView.Count > 0)
                     {

@@ -250,15 +250,15 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         {
             switch (this.OutputTo)
             {
-                case PrintingEnum.PrinterOutputOptions.PrintToLetterQuality:
+                case PrintingEnum.PrinterOutputOptions.Printer:
                     engine.Print(null);
                     break;
-                case PrintingEnum.PrinterOutputOptions.PrintPreview:
+                case PrintingEnum.PrinterOutputOptions.Screen:
                     string tempPDF = Path.Combine(Path.GetTempPath(), string.Format("{0}{1}", Guid.NewGuid(), @".pdf"));
                     engine.Save(tempPDF, string.Empty);
                     PackagingModule.Instance.ParentApplication.PrintPreview(tempPDF);
                     break;
-                case PrintingEnum.PrinterOutputOptions.SaveToFile:
+                case PrintingEnum.PrinterOutputOptions.File:
                     engine.Save(this.ReportFile, this.ReportPassword);
                     break;
             }
@@ -901,7 +901,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             var report = ReportFactory.Create(ReportFactory.EngineType.FixedFormat) as IFixedFormatReportEngine;
             IFixedFormatReportTable table = null;
 
-            report.NewReport(PrintingEnum.OrientationTypes.PORTRAIT);
+            report.NewReport(1);
             report.InitStandardHeader(Application.ProductName, FMS.Global.ApplicationObjects.DataDictionary.GetText("*.L.MultipleEntryEditReport"), PackagingModule.Instance.Name, string.Empty);
 
             // load report text.
@@ -914,9 +914,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             // setup table.
             table = report.InsertTable(4);
 
-            table.SetColumnStats(0, 23, PrintingEnum.Justification.LeftJustified, 0, PrintingEnum.WrappingMode.WordBreaking);
-            table.SetColumnStats(1, 27, PrintingEnum.Justification.LeftJustified, 0, PrintingEnum.WrappingMode.WordBreaking);
-            table.SetColumnStats(2, 99, PrintingEnum.Justification.LeftJustified, 0, PrintingEnum.WrappingMode.WordBreaking);
+            table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(1, 27, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+            table.SetColumnStats(2, 99, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
 
             // setup headers.
             table.InsertText(rbCount, 0, this.GetText("*.R.SSN"));
@@ -958,7 +958,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             table.InsertText(rbCount++, 0, string.Empty);
 
             table.MergeCells(rbCount, 0, 2);
-            table.SetCellJustification(rbCount, 0, PrintingEnum.Justification.Centered);
+            table.SetCellJustification(rbCount, 0, PrintingEnum.Justification.Center);
 
             if (this.TotalRecordsError > 0 || this.TotalFieldsError > 0)
             {

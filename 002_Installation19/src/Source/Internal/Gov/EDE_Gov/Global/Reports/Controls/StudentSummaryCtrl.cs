@@ -146,8 +146,8 @@ namespace DradaVia.ED.Gov.Global.Reports
 	      int iRow = 0;
         this.table = fe.InsertTable(2);
 
-        this.table.SetColumnStats(0, 26, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-        this.table.SetColumnStats(1, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
+        this.table.SetColumnStats(0, 26, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+        this.table.SetColumnStats(1, 50, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
 
         this.table.InsertText(iRow++, 0, string.Empty);
         this.table.InsertText(iRow, 0, GetText("B.R.Name"));
@@ -176,7 +176,7 @@ namespace DradaVia.ED.Gov.Global.Reports
         // If we are printing to a screen or other destination that supports breaking
         // up the viewing output, let's break up the data. We cannot break the data for
         // printer output since it would actually start a new page.
-        if (!this.OutputTo.HasFlag(PrintingEnum.PrinterOutputOptions.Print) &&
+        if (!this.OutputTo.HasFlag(PrintingEnum.PrinterOutputOptions.Printer) &&
           this.RecordsPrinted > 0 &&
           (this.RecordsPrinted + 1) % MaxRecordsPerReport == 0 &&
           this.RecordsPrinted < (this.reportData.Tables["Tbl_A_Demographic"].Rows.Count - 1))
@@ -442,9 +442,9 @@ namespace DradaVia.ED.Gov.Global.Reports
           int iRow = 0;
 
           this.table = fe.InsertTable(3);
-          this.table.SetColumnStats(0, 17, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 13, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 17, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 13, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
 
           this.table.InsertText(iRow++, 0, GetText("B.R.ISIR"));
           this.table.InsertText(iRow++, 0, string.Empty);
@@ -484,11 +484,11 @@ namespace DradaVia.ED.Gov.Global.Reports
           string trans = reportData.Tables["tbl_P_StudentFund"].Select(string.Format("SSNORIG = '{0}'", SSN))[0]["TRANS"] == DBNull.Value ? string.Empty : reportData.Tables["tbl_P_StudentFund"].Select(string.Format("SSNORIG = '{0}'", SSN))[0]["TRANS"].ToString();
 
           this.table = fe.InsertTable(5);
-          this.table.SetColumnStats(0, 25, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 8, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 7, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(3, 8, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(4, 8, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 25, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 8, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 7, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(3, 8, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(4, 8, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
 
           this.table.InsertText(iRow++, 0, GetText("B.R.FUNDS"));
           this.table.InsertText(iRow++, 0, string.Empty);
@@ -595,11 +595,11 @@ namespace DradaVia.ED.Gov.Global.Reports
                 if (!bContinue)
                 {
                   this.table = fe.InsertTable(5);
-                  this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(3, 9, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(4, 9, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
+                  this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(3, 9, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(4, 9, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
 
                   this.table.InsertText(iRow++, 0, GetText("B.R.DIRECT"));
 
@@ -618,11 +618,11 @@ namespace DradaVia.ED.Gov.Global.Reports
                   this.table.InsertSeparatorLine(iRow++);
                   this.table.WriteToReport();
                   this.table = fe.InsertTable(5);
-                  this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(3, 9, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-                  this.table.SetColumnStats(4, 9, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
+                  this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(3, 9, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+                  this.table.SetColumnStats(4, 9, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
 
                   iRow = 0;
                   bContinue = true;
@@ -661,11 +661,11 @@ namespace DradaVia.ED.Gov.Global.Reports
           int iRow = 0;
 
           this.table = fe.InsertTable(5);
-          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(3, 11, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(4, 11, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(3, 11, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(4, 11, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
 
           this.table.InsertText(iRow++, 0, GetText("B.R.PELL"));
           this.table.InsertText(iRow++, 2, GetText("B.R.AwdAmt"));
@@ -682,11 +682,11 @@ namespace DradaVia.ED.Gov.Global.Reports
           this.table.WriteToReport();
 
           this.table = fe.InsertTable(5);
-          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(4, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(3, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(4, 11, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
           iRow = 0;
 
           foreach (DataRow rStudent in this.reportData.Tables["tbl_Pell_Student"].Select(string.Format("SSNORIG = '{0}'", SSN), "ORIGID, TRANS"))
@@ -788,11 +788,11 @@ namespace DradaVia.ED.Gov.Global.Reports
           int iRow = 0;
 
           this.table = fe.InsertTable(5);
-          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(3, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(3, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(4, 12, PrintingEnum.Justification.Left, 3, PrintingEnum.WrappingMode.Truncate);
 
           this.table.InsertText(iRow++, 0, GetText("B.R.TEACH"));
           this.table.InsertText(iRow++, 2, GetText("B.R.AwdAmt"));
@@ -809,11 +809,11 @@ namespace DradaVia.ED.Gov.Global.Reports
           this.table.WriteToReport();
 
           this.table = fe.InsertTable(5);
-          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(3, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
-          this.table.SetColumnStats(4, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.NoWrapping);
+          this.table.SetColumnStats(0, 23, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(1, 7, PrintingEnum.Justification.Center, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(2, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(3, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
+          this.table.SetColumnStats(4, 12, PrintingEnum.Justification.Right, 3, PrintingEnum.WrappingMode.Truncate);
           iRow = 0;
 
           foreach (DataRow rStudent in this.reportData.Tables["tbl_TEACH_Student"].Select(string.Format("SSNORIG = '{0}'", SSN), "AwardID, Trans"))

@@ -78,8 +78,8 @@ namespace DradaVia.ED.Gov.Packaging.Imports
       this.Report.WriteLine(string.Empty);
 
       var footer = this.Report.InsertColumns(2);
-      footer.SetColumnStats(0, 30, DradaViaNet.PrintingEnum.Justification.Left, 0);
-      footer.SetColumnStats(1, 7, DradaViaNet.PrintingEnum.Justification.Right, 0);
+      footer.SetColumnStats(0, 30, PrintingEnum.Justification.Left, 0);
+      footer.SetColumnStats(1, 7, PrintingEnum.Justification.Right, 0);
       footer.SetText(0, 0, ApplicationObjects.DataDictionary.GetText("*.L.TOTAL_RECORDS_ACCEPTED[:]"));
       footer.SetText(1, 0, ApplicationObjects.DataDictionary.GetText("*.L.TOTAL_RECORDS_IN_ERROR[:]"));
       footer.SetText(2, 0, ApplicationObjects.DataDictionary.GetText("*.L.TOTAL_RECORDS_SKIPPED[:]"));
