@@ -141,7 +141,10 @@ namespace DradaVia.ED.Gov
 					// the next part keeps the pages' layout, header and footer
 					Section next = this.Report.LastSection;
 					next.PageSetup = previous.PageSetup.Clone();
-					next.PageSetup.StartingNumber = startPageNumber;
+					if (startPageNumber > 0)
+					{
+						next.PageSetup.StartingNumber = startPageNumber;
+					}
 					next.Headers = previous.Headers.Clone();
 					next.Footers = previous.Footers.Clone();
 				}
@@ -226,7 +229,7 @@ namespace DradaVia.ED.Gov
 		/// <param name="password">Password needed to open the file; none when empty</param>
 		protected void Render(Document document, string filename, string password)
 		{
-			PdfDocumentRenderer renderer = new PdfDocumentRenderer(true);
+			PdfDocumentRenderer renderer = new PdfDocumentRenderer(false);
 			renderer.Document = document.Clone();
 			renderer.RenderDocument();
 			renderer.PdfDocument.Info.Title = this.Title ?? string.Empty;
