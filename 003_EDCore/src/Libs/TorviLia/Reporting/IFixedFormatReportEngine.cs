@@ -51,8 +51,10 @@ namespace DradaVia.ED.Gov
 		IFixedFormatReportColumns InsertColumns(int columns);
 
 		/// <summary>
-		/// Starts two columns of text: a left one and a right one
+		/// Starts two columns of text: a left one and a right one, with the rest of the line between them
 		/// </summary>
+		/// <param name="column1width">Width of the left column in characters</param>
+		/// <param name="column2width">Width of the right column in characters</param>
 		IFixedFormatNewspaper InsertNewspaper(int column1width, int column2width = 15);
 
 		/// <summary>
