@@ -44,13 +44,16 @@ namespace DradaVia.ED.Gov
         /// <summary>
         /// Logs an exception
         /// </summary>
-        public void LogException(Exception exception, bool EventLog = false, ExceptionLoggingEnum.ExceptionType exceptionType = ExceptionLoggingEnum.ExceptionType.Error, ExceptionLoggingEnum.LoggingVerbosity verbosity = ExceptionLoggingEnum.LoggingVerbosity.Default)
+        public bool LogException(Exception exception, bool EventLog = false, ExceptionLoggingEnum.ExceptionType exceptionType = ExceptionLoggingEnum.ExceptionType.Error, ExceptionLoggingEnum.LoggingVerbosity verbosity = ExceptionLoggingEnum.LoggingVerbosity.Default)
         {
-            if (exception != null)
+            if (exception == null)
             {
-                Write(exceptionType, exception.ToString());
-                Tell(exception.Message, exceptionType, verbosity);
+                return false;
             }
+
+            Write(exceptionType, exception.ToString());
+            Tell(exception.Message, exceptionType, verbosity);
+            return true;
         }
 
         /// <summary>

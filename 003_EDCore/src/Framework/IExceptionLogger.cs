@@ -14,7 +14,8 @@ namespace DradaVia.ED.Gov
         /// <param name="EventLog">True to write it to the event log as well</param>
         /// <param name="exceptionType">Kind of exception</param>
         /// <param name="verbosity">How much is shown to the user</param>
-        void LogException(Exception exception, bool EventLog = false, ExceptionLoggingEnum.ExceptionType exceptionType = ExceptionLoggingEnum.ExceptionType.Error, ExceptionLoggingEnum.LoggingVerbosity verbosity = ExceptionLoggingEnum.LoggingVerbosity.Default);
+        /// <returns>True once the exception is logged</returns>
+        bool LogException(Exception exception, bool EventLog = false, ExceptionLoggingEnum.ExceptionType exceptionType = ExceptionLoggingEnum.ExceptionType.Error, ExceptionLoggingEnum.LoggingVerbosity verbosity = ExceptionLoggingEnum.LoggingVerbosity.Default);
 
         /// <summary>
         /// Logs a message as an exception
