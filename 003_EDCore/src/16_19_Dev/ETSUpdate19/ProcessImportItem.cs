@@ -13,7 +13,7 @@ namespace DradaVia.ED.Gov
 
         private ImportEnums.PromptForDuplicate duplicateResponse = ImportEnums.PromptForDuplicate.Undefined;
 
-        public ProcessImportItem(System.Data.DataTable data, string[] keys, bool prompt, bool whitelist = false)
+        public ProcessImportItem(System.Data.DataTable data, string[] keys, bool prompt = false, bool whitelist = false)
         {
             ID = 1;
             lookupData = data;

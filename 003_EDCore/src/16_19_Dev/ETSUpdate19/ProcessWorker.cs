@@ -92,7 +92,7 @@ namespace DradaVia.ED.Gov
             while (Items.Count >= QueueSize)
             {
                 WaitItemComplete.Reset();
-                while (!IsStopped && !WaitItemComplete.WaitOne(20000) && Items.Count >= QueueSize)
+                while (!IsStopped && Items.Count >= QueueSize && !WaitItemComplete.WaitOne(20000))
                 {
                     if (!IsBusy)
                     {
@@ -143,6 +143,10 @@ namespace DradaVia.ED.Gov
         protected void OnQueueEmpty()
         {
             WaitProcess.Reset();
+            if (!Items.IsEmpty)
+            {
+                WaitProcess.Set();
+            }
             WaitItemComplete.Set();
             QueueEmpty?.Invoke(this, new EventArgs());
         }
