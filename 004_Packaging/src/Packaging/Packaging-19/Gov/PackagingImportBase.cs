@@ -275,7 +275,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 		/// </summary>
 		protected virtual void InitImportStream()
 		{
-			if (FileType == ImportEnums.FileType.Zip)
+			if (FileType == ImportEnums.FileType.Archive)
 			{
 				var archive = new ImportFileArchive();
 				ImportStream = archive.GetFileFromArchive(ImportFile);
@@ -314,9 +314,9 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 			try
 			{
 				var importFile = new ImportFileArchive();
-				if (FileType == ImportEnums.FileType.Fixed)
+				if (FileType == ImportEnums.FileType.NewFile)
 					success = importFile.ArchiveFile(ImportFile, MessageClass, PackagingModule.Instance.IdentityCode);
-				else if (FileType == ImportEnums.FileType.Zip)
+				else if (FileType == ImportEnums.FileType.Archive)
 					success = importFile.Reimport(ImportFile);
 			}
 			catch (Exception ex)
