@@ -11,9 +11,7 @@ namespace DradaVia.ED.Gov
         public enum FileType
         {
             NewFile,
-            Archive,
-            Fixed,
-            Zip
+            Archive
         }
 
         /// <summary>
