@@ -106,10 +106,11 @@ namespace DradaVia.ED.Gov.Stubs
                     }
 
                     tokens = Rewrite(statement, false);
-                    for (int i = 1; i + 1 < tokens.Count; i++)
+                    foreach (int i in Enumerable.Range(1, Math.Max(0, tokens.Count - 2)).Where(i => tokens[i].Is("+")))
                     {
-                        // Jet's + joins text
-                        if (tokens[i].Is("+") && (IsText(tokens, i - 1, false, columnType) || IsText(tokens, i + 1, true, columnType)))
+                        // Jet's + joins text, unless one side is a number
+                        Type left = OperandType(tokens, i - 1, false, columnType), right = OperandType(tokens, i + 1, true, columnType);
+                        if ((left == typeof(string) || right == typeof(string)) && (left ?? typeof(string)) == (right ?? typeof(string)))
                         {
                             tokens[i] = new Token(Kind.Symbol, "||");
                         }
@@ -160,15 +161,20 @@ namespace DradaVia.ED.Gov.Stubs
         internal static object ToStorage(object value, DbType type)
         {
             DateTime date;
+            bool truth;
             string text = value as string;
 
             if (value == null || value is DBNull)
             {
                 return DBNull.Value;
             }
-            else if (value is bool || type == DbType.Boolean)
+            else if (value is bool)
             {
-                return ToBoolean(value) ? -1L : 0L;
+                return (bool)value ? -1L : 0L;
+            }
+            else if (type == DbType.Boolean && TryParseBoolean(text, out truth))
+            {
+                return truth ? -1L : 0L;
             }
             else if (value is DateTime)
             {
@@ -218,7 +224,8 @@ namespace DradaVia.ED.Gov.Stubs
             }
             else if (type == typeof(bool))
             {
-                return ToBoolean(raw);
+                bool truth;
+                return raw is string ? (TryParseBoolean((string)raw, out truth) ? (object)truth : raw) : Convert.ToDouble(raw, CultureInfo.InvariantCulture) != 0;
             }
             else if (type == typeof(DateTime))
             {
@@ -255,19 +262,14 @@ namespace DradaVia.ED.Gov.Stubs
                 || DateTime.TryParse(text, UsCulture, DateTimeStyles.None, out date);
         }
 
-        /// <summary>Reads a Jet boolean: any non-zero number, True, Yes or On</summary>
-        private static bool ToBoolean(object value)
+        /// <summary>Reads text Jet takes as a boolean: True/False, Yes/No, On/Off or a number (true if not zero)</summary>
+        private static bool TryParseBoolean(string text, out bool truth)
         {
             double number;
-            string text = (value as string)?.Trim();
-
-            if (text == null)
-            {
-                return value is bool ? (bool)value : Convert.ToDouble(value, CultureInfo.InvariantCulture) != 0;
-            }
-
-            return new[] { "True", "Yes", "On" }.Contains(text, StringComparer.OrdinalIgnoreCase)
-                || (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number) && number != 0);
+            text = text?.Trim() ?? string.Empty;
+            bool numeric = double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+            truth = numeric ? number != 0 : new[] { "True", "Yes", "On" }.Contains(text, StringComparer.OrdinalIgnoreCase);
+            return numeric || truth || new[] { "False", "No", "Off" }.Contains(text, StringComparer.OrdinalIgnoreCase);
         }
 
         /// <summary>Cuts a statement into pieces; [table.column] gives two names, as Access names hold no period</summary>
@@ -400,26 +402,26 @@ namespace DradaVia.ED.Gov.Stubs
             return result;
         }
 
-        /// <summary>Tells whether the operand of + at i (after the + if forward) is text: a literal, a text column or a text function</summary>
-        private static bool IsText(List<Token> tokens, int i, bool forward, Func<string, string, Type> columnType)
+        /// <summary>Gives the Jet type of the operand of + at i (after the + if forward): literal, column or function; null if unknown</summary>
+        private static Type OperandType(List<Token> tokens, int i, bool forward, Func<string, string, Type> columnType)
         {
             Token token = tokens[i];
             Type type;
 
-            if (token.Kind == Kind.Text || !token.IsIdentifier)
+            if (!token.IsIdentifier)
             {
-                return token.Kind == Kind.Text;
+                return token.Kind == Kind.Text ? typeof(string) : token.Kind == Kind.Number ? typeof(double) : null;
             }
             else if (forward && i + 1 < tokens.Count && tokens[i + 1].Is("("))
             {
-                return FunctionTypes.TryGetValue(token.Text, out type) && type == typeof(string);
+                return FunctionTypes.TryGetValue(token.Text, out type) ? type : null;
             }
             else if (forward && i + 2 < tokens.Count && tokens[i + 1].Is("."))
             {
-                return columnType(token.Text, tokens[i + 2].Text) == typeof(string);
+                return columnType(token.Text, tokens[i + 2].Text);
             }
 
-            return columnType(!forward && i >= 2 && tokens[i - 1].Is(".") ? tokens[i - 2].Text : null, token.Text) == typeof(string);
+            return columnType(!forward && i >= 2 && tokens[i - 1].Is(".") ? tokens[i - 2].Text : null, token.Text);
         }
 
         /// <summary>Turns SELECT [DISTINCT] TOP n into LIMIT n at the end of that SELECT</summary>
