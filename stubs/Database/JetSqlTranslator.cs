@@ -638,7 +638,7 @@ namespace DradaVia.ED.Gov.Stubs
 
         /// <summary>
         /// Works out the Jet types of a select list's expressions: COUNT and CLng give a Long, Format text, SUM/MIN/MAX/FIRST
-        /// of a column the column's type...; null for an item whose declared type applies, or for a list with a *
+        /// of a column the column's type, IIF the type of its first choice...; null for a list with a *
         /// </summary>
         private static Type[] SelectTypes(List<Token> tokens, Func<string, string, Type> columnType)
         {
@@ -670,14 +670,15 @@ namespace DradaVia.ED.Gov.Stubs
             return types;
         }
 
-        /// <summary>Works out the Jet type of a select list expression, null if it is not a function Jet types</summary>
+        /// <summary>Works out the Jet type of an expression: a column, text, @@IDENTITY, IIF, or a function Jet types; else null</summary>
         private static Type ExpressionType(List<Token> item, Func<string, string, Type> columnType)
         {
             Type type;
 
-            if (item.Count == 1 && item[0].Is("@@IDENTITY"))
+            if (item.Count == 1 || (item.Count == 3 && item[1].Is(".")))
             {
-                return typeof(int);
+                return item[0].Is("@@IDENTITY") ? typeof(int) : item[0].Kind == Kind.Text ? typeof(string)
+                    : !item[0].IsIdentifier ? null : item.Count == 1 ? columnType(null, item[0].Text) : columnType(item[0].Text, item[2].Text);
             }
             else if (item.Count < 3 || item[0].Kind != Kind.Word || !item[1].Is("(") || Close(item, 1, true) != item.Count - 1)
             {
@@ -689,14 +690,14 @@ namespace DradaVia.ED.Gov.Stubs
             }
 
             string function = item[0].Text.ToUpperInvariant();
-            List<Token> argument = Split(item, 2, item.Count - 1, ",")[0];
-            type = argument.Count == 1 && argument[0].IsIdentifier ? columnType(null, argument[0].Text)
-                : argument.Count == 3 && argument[1].Is(".") ? columnType(argument[0].Text, argument[2].Text) : null;
-            if (type == null || !new[] { "SUM", "AVG", "MIN", "MAX", "FIRST", "NZ" }.Contains(function))
+            List<List<Token>> arguments = Split(item, 2, item.Count - 1, ",");
+            if (function == "IIF" && arguments.Count == 3)
             {
-                return null;
+                return ExpressionType(arguments[1], columnType) ?? ExpressionType(arguments[2], columnType);
             }
-            else if (function == "AVG" || (function == "SUM" && type == typeof(float)))
+
+            type = new[] { "SUM", "AVG", "MIN", "MAX", "FIRST", "NZ" }.Contains(function) ? ExpressionType(arguments[0], columnType) : null;
+            if (type != null && (function == "AVG" || (function == "SUM" && type == typeof(float))))
             {
                 return typeof(double);
             }
