@@ -272,7 +272,7 @@ namespace DradaVia.ED.Gov.Stubs
             return numeric || truth || new[] { "False", "No", "Off" }.Contains(text, StringComparer.OrdinalIgnoreCase);
         }
 
-        /// <summary>Cuts a statement into pieces; [table.column] gives two names, as Access names hold no period</summary>
+        /// <summary>Cuts statements into pieces; [table.column] gives two names, as Access names hold no period</summary>
         private static List<Token> Tokenize(string sql)
         {
             List<Token> tokens = new List<Token>();
@@ -283,6 +283,11 @@ namespace DradaVia.ED.Gov.Stubs
                 if (char.IsWhiteSpace(c))
                 {
                     i++;
+                }
+                else if (string.CompareOrdinal(sql, i, "--", 0, 2) == 0)
+                {
+                    // A comment of a schema script, to the end of the line
+                    i = sql.IndexOf('\n', i) < 0 ? sql.Length : sql.IndexOf('\n', i);
                 }
                 else if (char.IsLetter(c) || c == '_' || c == '@')
                 {
