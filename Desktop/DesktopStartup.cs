@@ -102,7 +102,7 @@ namespace DradaVia.ED.Gov.Desktop
         /// Hands the desktop to the modules, checks their data and tells them the desktop is loading
         /// </summary>
         /// <param name="desktop">The main window</param>
-        /// <returns>False if a module stops the start</returns>
+        /// <returns>False if a required module's check fails or a module stops the start</returns>
         public bool Load(IApplication desktop)
         {
             foreach (ModuleBase module in Modules)
@@ -115,6 +115,10 @@ namespace DradaVia.ED.Gov.Desktop
                 if (!module.VerifyDatabase())
                 {
                     ApplicationObjects.Logger.LogCustomException(string.Format("{0}: the database check failed.", module.Name), false, ExceptionLoggingEnum.ExceptionType.Database);
+                    if (module.IsRequired)
+                    {
+                        return false;
+                    }
                 }
             }
 
