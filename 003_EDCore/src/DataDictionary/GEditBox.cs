@@ -13,7 +13,7 @@ namespace DradaVia.ED.Gov
     /// <summary>
     /// A custom text box control that increases the data entry capabilities.
     /// </summary>
-    public class GEditBox : MaskedTextBox, INotifyPropertyChanged,IDataGridViewEditingControl, IRequiredChangedControl
+    public class GEditBox : TypeValidatingMaskedTextBox, INotifyPropertyChanged,IDataGridViewEditingControl, IRequiredChangedControl
     {
         #region Custom element declarations
         /// <summary>

@@ -8,8 +8,6 @@ namespace DradaVia.ED.Gov
     public class GEditBoxButton : UserControl { }
     public class GDBControl : UserControl { }
     public class DBCtrlMovingEventArgs : CancelEventArgs { }
-    public class DradaViaMask { }
-    public interface IRequiredChangedControl { }
     public static class PrintingEnum
     {
         public enum Justification { Left, Center, Right }
