@@ -9,7 +9,7 @@ namespace DradaVia.ED.Gov
     /// <summary>
     /// A datagrid cell that displays a GEditBoxButton
     /// </summary>
-    public class DataGridViewGEditBoxButtonCell : DataGridViewTextBoxCell
+    public class DataGridViewGEditBoxButtonCell : DataGridViewControlTextBoxCell
     {
         #region Private Fields
         private bool isChanged;

@@ -7,7 +7,7 @@ using System.Data;
 
 namespace DradaVia.ED.Gov
 {
-    public class DataGridViewGEditBoxCell : DataGridViewTextBoxCell
+    public class DataGridViewGEditBoxCell : DataGridViewControlTextBoxCell
     {
         #region Private Fields
         private bool isChanged;
