@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov
 {
-    public class GEditBoxButton : UserControl { }
     public class GDBControl : UserControl { }
     public class DBCtrlMovingEventArgs : CancelEventArgs { }
     public static class PrintingEnum
