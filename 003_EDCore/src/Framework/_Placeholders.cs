@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov
 {
-    public class GDBControl : UserControl { }
-    public class DBCtrlMovingEventArgs : CancelEventArgs { }
     public static class PrintingEnum
     {
         public enum Justification { Left, Center, Right }

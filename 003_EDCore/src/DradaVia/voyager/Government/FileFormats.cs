@@ -322,7 +322,7 @@ namespace DradaVia.ED.Gov
     public bool ActiveStateChanged(VisualComponentEnum.ActivationState state)
     {
         bool stillEditing = false;
-        if (state != VisualComponentEnum.ActivationState.ACTIVE)
+        if (state != VisualComponentEnum.ActivationState.Active)
         {
             stillEditing = CheckForChanges();
             if (stillEditing == false)
@@ -825,10 +825,10 @@ namespace DradaVia.ED.Gov
 
             (dataGridView1.DataSource as DataTable).DefaultView.Sort = defaultSort;
             dataGridView1.Columns["FIELDID"].Visible = false;
-            dataGridView1.Columns["RECORDTYPE"].Visible = false;
+            dataGridView1.Columns["RecordType"].Visible = false;
             dataGridView1.Columns["ID"].Visible = false;
             dataGridView1.Columns["NullEmptyCheck"].Visible = false;
-            dataGridView1.Columns["FIELD NAME"].Visible = false;
+            dataGridView1.Columns["Field Name"].Visible = false;
             dataGridView1.Columns["Select"].SortMode = DataGridViewColumnSortMode.NotSortable;
             dataGridView1.Columns["Field Description"].SortMode = DataGridViewColumnSortMode.NotSortable;
             dataGridView1.Columns["Table/System"].SortMode = DataGridViewColumnSortMode.NotSortable;
@@ -1421,9 +1421,9 @@ namespace DradaVia.ED.Gov
         this.buttonSelect = new System.Windows.Forms.Button();
         this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
         this.label1 = new System.Windows.Forms.Label();
-        this.gEditBoxFormatCode = new DradaVia.GEditBox();
+        this.gEditBoxFormatCode = new GEditBox();
         this.label2 = new System.Windows.Forms.Label();
-        this.gEditBoxFormatDescription = new DradaVia.GEditBox();
+        this.gEditBoxFormatDescription = new GEditBox();
         this.gdbControl1 = new GDBControl();
         this.dataGridView1 = new System.Windows.Forms.DataGridView();
         this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
