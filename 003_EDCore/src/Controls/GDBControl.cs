@@ -70,10 +70,10 @@ namespace DradaVia.ED.Gov
             this.buttonDelete.Click += (s, e) => this.PerformClickDelete();
             this.buttonRetrieve.Click += (s, e) => this.PerformClickRetrieve();
             this.Controls.Add(layout);
-            this.ButtonCaptionAdd = "*.L.ADDBUTTON";
+            this.ButtonCaptionAdd = "*.L.ADDBUTTON(1)";
             this.ButtonCaptionSave = "*.L.SAVEBUTTON";
-            this.ButtonCaptionDelete = "*.L.DELETEBUTTON";
-            this.ButtonCaptionRetrieve = "*.L.RETRIEVEBUTTON";
+            this.ButtonCaptionDelete = "*.L.DELETEBUTTON(1)";
+            this.ButtonCaptionRetrieve = "*.L.RETRIEVEBUTTON(1)";
             this.UpdateNavigation();
         }
 
