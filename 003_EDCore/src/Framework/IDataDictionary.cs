@@ -67,9 +67,9 @@ namespace DradaVia.ED.Gov
         DataTable GetEntryList(string id, DataDictionaryEnum.DDElementType type, string module);
 
         /// <summary>
-        /// Returns the entry restriction value of an element
+        /// Returns the entry restriction value of an element: a mask, or a min|max range
         /// </summary>
-        object GetEntryRestrictionValue(string id, DataDictionaryEnum.DDElementType type, string module);
+        string GetEntryRestrictionValue(string id, DataDictionaryEnum.DDElementType type, string module);
 
         /// <summary>
         /// Returns the entry restriction type of an element
@@ -79,7 +79,8 @@ namespace DradaVia.ED.Gov
         /// <summary>
         /// Sets captions, lengths and formats of the columns of a table from the fields of the named tables
         /// </summary>
-        void PrepDataTable(DataTable table, string module, string[] tables);
+        /// <returns>The table</returns>
+        DataTable PrepDataTable(DataTable table, string module, params string[] tables);
 
         /// <summary>
         /// Sets the validation of the columns of a table from the fields of the named tables
