@@ -274,6 +274,11 @@ namespace DradaVia.ED.Gov
                 case GEditBoxButton _:
                     Control input = (Control)control;
                     string fieldid = input.Tag as string;
+                    if (ItemDecoder.IsMatch(input.Text ?? string.Empty))
+                    {
+                        input.Text = this.GetText(input.Text);
+                    }
+
                     if (ItemDecoder.IsMatch(fieldid ?? string.Empty))
                     {
                         this.SetupInput(input, fieldid, setrequired, setdefaults);
@@ -543,9 +548,14 @@ namespace DradaVia.ED.Gov
             return tables == null || tables.Length == 0 ? Preferred(fields, module) : null;
         }
 
+        /// <summary>
+        /// Picks among the items of one field: the module's own first, then the common module; an item named after its column first
+        /// </summary>
         private static DataRow Preferred(IEnumerable<DataRow> fields, string module)
         {
-            return fields.OrderBy(r => string.Equals((string)r["Module"], module, StringComparison.OrdinalIgnoreCase) ? 0 : (string)r["Module"] == "*" ? 1 : 2).FirstOrDefault();
+            return fields.OrderBy(r => string.Equals((string)r["Module"], module, StringComparison.OrdinalIgnoreCase) ? 0 : (string)r["Module"] == "*" ? 1 : 2)
+                .ThenBy(r => Text(r, "TableFieldName").EndsWith("." + r["ID"], StringComparison.OrdinalIgnoreCase) ? 0 : 1)
+                .FirstOrDefault();
         }
 
         /// <summary>
@@ -769,36 +779,38 @@ namespace DradaVia.ED.Gov
                 }
 
                 Type type = PrimitiveTypeOf(this.item);
-                string text = Convert.ToString(value, CultureInfo.CurrentCulture);
+                string text = Convert.ToString(value, CultureInfo.InvariantCulture);
                 string[] range = Text(this.item, "DataRestrictionValue").Split('|');
                 try
                 {
                     if (type == typeof(DateTime))
                     {
                         DateTime date = Convert.ToDateTime(value, CultureInfo.CurrentCulture);
-                        return range.Length != 2 || !DateTime.TryParse(range[0], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime start) || !DateTime.TryParse(range[1], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime end)
-                            || (date >= start && date <= end);
+                        if (range.Length == 2 && DateTime.TryParse(range[0], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime start) && DateTime.TryParse(range[1], CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime end)
+                            && (date < start || date > end))
+                        {
+                            return false;
+                        }
                     }
-
-                    if (IsNumeric(type))
+                    else if (IsNumeric(type))
                     {
                         decimal number = Convert.ToDecimal(value, CultureInfo.CurrentCulture);
-                        return range.Length != 2 || !decimal.TryParse(range[0], NumberStyles.Any, CultureInfo.InvariantCulture, out decimal min) || !decimal.TryParse(range[1], NumberStyles.Any, CultureInfo.InvariantCulture, out decimal max)
-                            || (number >= min && number <= max);
+                        if (range.Length == 2 && decimal.TryParse(range[0], NumberStyles.Any, CultureInfo.InvariantCulture, out decimal min) && decimal.TryParse(range[1], NumberStyles.Any, CultureInfo.InvariantCulture, out decimal max)
+                            && (number < min || number > max))
+                        {
+                            return false;
+                        }
                     }
-
-                    if (type == typeof(bool))
+                    else if (type == typeof(bool))
                     {
                         Convert.ToBoolean(value, CultureInfo.CurrentCulture);
-                        return true;
+                    }
+                    else if (FieldSizeOf(this.item) > 0 && text.Length > FieldSizeOf(this.item))
+                    {
+                        return false;
                     }
                 }
                 catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
-                {
-                    return false;
-                }
-
-                if (FieldSizeOf(this.item) > 0 && text.Length > FieldSizeOf(this.item))
                 {
                     return false;
                 }
