@@ -56,6 +56,11 @@ namespace DradaVia.ED.Gov.Desktop
         public List<ModuleBase> Modules { get; } = new List<ModuleBase>();
 
         /// <summary>
+        /// The signed-in user
+        /// </summary>
+        public SecurityAccess User { get; private set; }
+
+        /// <summary>
         /// The user's desktop settings
         /// </summary>
         public DesktopSettings Desktop { get; private set; }
@@ -91,9 +96,17 @@ namespace DradaVia.ED.Gov.Desktop
 
             startup.CreateModules();
             startup.Desktop = DesktopSettings.Load(Path.Combine(startup.SettingsFolder, "Desktop.xml"));
-            SecurityAccess user = SignIn.CurrentUser(startup.Modules.Select(m => m.GetSecurityGroupComponent()).Where(g => g != null), startup.Desktop);
-            Thread.CurrentPrincipal = user;
-            AppDomain.CurrentDomain.SetThreadPrincipal(user);
+            startup.User = SignIn.CurrentUser(startup.Modules.Select(m => m.GetSecurityGroupComponent()).Where(g => g != null), startup.Desktop);
+            try
+            {
+                AppDomain.CurrentDomain.SetThreadPrincipal(startup.User);
+            }
+            catch (System.Security.Policy.PolicyException)
+            {
+                // The host already gave the threads of this domain their principal.
+            }
+
+            Thread.CurrentPrincipal = startup.User;
 
             return startup;
         }

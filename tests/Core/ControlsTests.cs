@@ -64,111 +64,30 @@ namespace DradaVia.ED.Gov.Tests
             table.Rows.Add("B2", "Beta");
             table.Rows.Add("C3", "Gamma");
 
-            WithDataDictionary(new TextOnlyDictionary(), () =>
+            Assert.NotNull(TestProgram.Startup);
+            using (var owner = new Form())
             {
-                using (var owner = new Form())
+                var grid = new GDBGrid();
+                owner.Controls.Add(grid);
+                owner.Show();
+                grid.Data = table;
+
+                using (var find = new FrmFindInField(grid, table, 1))
                 {
-                    var grid = new GDBGrid();
-                    owner.Controls.Add(grid);
-                    owner.Show();
-                    grid.Data = table;
+                    var where = (GComboBox)find.Controls.Find("gComboBox1", true)[0];
+                    find.Show();
 
-                    using (var find = new FrmFindInField(grid, table, 1))
-                    {
-                        var where = (GComboBox)find.Controls.Find("gComboBox1", true)[0];
-                        var modes = new DataTable();
-                        modes.Columns.Add("Value");
-                        modes.Rows.Add("Match Whole Field");
-                        modes.Rows.Add("Any Part of Field");
-                        modes.Rows.Add("Start of Field");
-                        where.ValueMember = where.DisplayMember = "Value";
-                        where.DataSource = modes;
-                        find.Show();
+                    where.SelectedValue = "Any Part of Field";
+                    find.Controls.Find("textBoxFindWhat", true)[0].Text = "amm";
+                    ((Button)find.Controls.Find("buttonFindFirst", true)[0]).PerformClick();
 
-                        where.SelectedValue = "Any Part of Field";
-                        find.Controls.Find("textBoxFindWhat", true)[0].Text = "amm";
-                        ((Button)find.Controls.Find("buttonFindFirst", true)[0]).PerformClick();
+                    Assert.Equal(2, grid.CurrentCell.RowIndex);
+                    Assert.Equal("Gamma", grid.CurrentCell.Value);
 
-                        Assert.Equal(2, grid.CurrentCell.RowIndex);
-                        Assert.Equal("Gamma", grid.CurrentCell.Value);
+                    ((Button)find.Controls.Find("buttonFilter", true)[0]).PerformClick();
 
-                        ((Button)find.Controls.Find("buttonFilter", true)[0]).PerformClick();
-
-                        Assert.Single(grid.Rows.Cast<DataGridViewRow>());
-                    }
+                    Assert.Single(grid.Rows.Cast<DataGridViewRow>());
                 }
-            });
-        }
-
-        private static void WithDataDictionary(IDataDictionary dictionary, Action action)
-        {
-            try
-            {
-                ApplicationObjects.AllowReset = true;
-            }
-            catch (InvalidOperationException)
-            {
-                // Already decided by an earlier test.
-            }
-
-            IDataDictionary previous = ApplicationObjects.DataDictionary;
-            ApplicationObjects.DataDictionary = dictionary;
-
-            try
-            {
-                action();
-            }
-            finally
-            {
-                ApplicationObjects.DataDictionary = previous;
-            }
-        }
-
-        /// <summary>
-        /// A data dictionary that answers every text with its item.
-        /// </summary>
-        private sealed class TextOnlyDictionary : IDataDictionary
-        {
-            public string GetText(string id) => id;
-
-            public DialogResult MessageBox(string id, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, bool translate = true) => DialogResult.OK;
-
-            public DialogResult MessageBox(string id, object[] args, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None) => DialogResult.OK;
-
-            public DialogResult MessageBox(string id, object arg, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None) => DialogResult.OK;
-
-            public string GetTableName(string id) => id;
-
-            public object GetItemPart(string id, DataDictionaryEnum.DataPart part) => null;
-
-            public string GetFieldItem(string tablefield, string module) => tablefield;
-
-            public DataTable GetListItems(string listname) => new DataTable();
-
-            public string GetCaption(string id, DataDictionaryEnum.DDElementType type, string module, bool alternate) => id;
-
-            public string GetFieldCaption(string tablefield, string module) => tablefield;
-
-            public DataTable GetEntryList(string id, DataDictionaryEnum.DDElementType type, string module) => new DataTable();
-
-            public object GetEntryRestrictionValue(string id, DataDictionaryEnum.DDElementType type, string module) => null;
-
-            public DataDictionaryEnum.EntryRestritionType GetEntryRestritionType(string id, DataDictionaryEnum.DDElementType type, string module) => DataDictionaryEnum.EntryRestritionType.Free;
-
-            public void PrepDataTable(DataTable table, string module, string[] tables)
-            {
-            }
-
-            public void SetDataTableValidators(DataTable table, string module, string[] tables)
-            {
-            }
-
-            public void InitAllFields(Control control, bool setrequired = true, bool setdefaults = true)
-            {
-            }
-
-            public void InitField(object control, bool setrequired, bool setdefaults = true)
-            {
             }
         }
     }
