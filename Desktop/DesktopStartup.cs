@@ -27,7 +27,8 @@ namespace DradaVia.ED.Gov.Desktop
         public const string AwardYear = "2018-2019";
 
         /// <summary>
-        /// Parts whose schemas create a new database, in the order they depend on each other
+        /// Parts whose schemas create a new database, in the order they depend on each other;
+        /// in each part School.sql (Application.sql) runs first, then School.*.sql (Application.*.sql) by name
         /// </summary>
         private static readonly string[] SchemaParts = { "003_EDCore", "002_Installation19", "001_CodeApps19Apps", "004_Packaging" };
 
@@ -181,8 +182,9 @@ namespace DradaVia.ED.Gov.Desktop
             {
                 foreach (string part in SchemaParts)
                 {
-                    string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", part, schema + ".sql");
-                    if (File.Exists(script))
+                    string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", part);
+                    IEnumerable<string> scripts = Directory.Exists(folder) ? Directory.GetFiles(folder, schema + "*.sql") : new string[0];
+                    foreach (string script in scripts.OrderBy(f => Path.GetFileName(f).Length != schema.Length + 4).ThenBy(f => f, StringComparer.Ordinal))
                     {
                         RunScript(database, File.ReadAllText(script));
                     }
