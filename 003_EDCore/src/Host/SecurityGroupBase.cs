@@ -6,13 +6,13 @@ using System.Linq;
 namespace DradaVia.ED.Gov
 {
     /// <summary>
-    /// Base of a module's security group: its rights are the roles of the data dictionary's
-    /// SecurityRights list that begin with the group's name.
+    /// Base of a module's security group: its rights are the roles of the data dictionary list
+    /// named after the group followed by "Rights" (spaces left out), such as PackagingRights.
     /// </summary>
     public abstract class SecurityGroupBase : ISecurityRights
     {
         /// <summary>
-        /// Name of the group, also the prefix of its roles
+        /// Name of the group
         /// </summary>
         public string Name { get; protected set; }
 
@@ -31,11 +31,8 @@ namespace DradaVia.ED.Gov
         {
             get
             {
-                DataTable list = ApplicationObjects.DataDictionary.GetListItems("SecurityRights");
-                return list == null ? new string[0] : list.Rows.Cast<DataRow>()
-                    .Select(r => Convert.ToString(r["Value"]))
-                    .Where(r => r.StartsWith(Name + "_", StringComparison.OrdinalIgnoreCase))
-                    .ToArray();
+                DataTable list = ApplicationObjects.DataDictionary.GetListItems(Name.Replace(" ", string.Empty) + "Rights");
+                return list == null ? new string[0] : list.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Value"])).ToArray();
             }
         }
     }
