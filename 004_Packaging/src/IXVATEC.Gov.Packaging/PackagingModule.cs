@@ -2,7 +2,6 @@ using DradaVia.ED.Gov.Packaging.Exports;
 using DradaVia.ED.Gov.Packaging.Imports;
 using DradaVia.ED.Gov.Packaging.Reports;
 using DradaVia.ED.Gov.Packaging.Setups;
-using DradaVia.ED.Gov.Packaging.Tools;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Threading;
 using System.Windows.Forms;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {
@@ -126,20 +127,20 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                                 else
                                 {
                                     report.PrintError(this, row["CODE"].ToString(), "*.M.DUPLCATE_PRIORITY");
-                                    this.progress.Report(new ProgressEventArgs());
+                                    ((IProgress<ProgressEventArgs>)this.progress).Report(new ProgressEventArgs());
                                 }
 
                             }
                             else
                             {
                                 report.PrintError(this, row["CODE"].ToString(), "*.M.InvalidQuery");
-                                this.progress.Report(new ProgressEventArgs());
+                                ((IProgress<ProgressEventArgs>)this.progress).Report(new ProgressEventArgs());
                             }
                         }
                         else
                         {
                             report.PrintError(this, row["CODE"].ToString(), "*.L.RECORD_EXISTS");
-                            this.progress.Report(new ProgressEventArgs());
+                            ((IProgress<ProgressEventArgs>)this.progress).Report(new ProgressEventArgs());
                         }
 
                     }
@@ -267,7 +268,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
         {
             if (e.Errors == null)
                 editReport.PrintAdded(this, e.Row["CODE"].ToString());
-            progress.Report(new ProgressEventArgs());
+            ((IProgress<ProgressEventArgs>)progress).Report(new ProgressEventArgs());
         }
 
         #endregion

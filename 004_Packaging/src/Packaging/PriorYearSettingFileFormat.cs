@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Windows.Forms;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {
@@ -126,13 +127,13 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                             else
                             {
                                 report.PrintError(this, layoutrow["CODE"].ToString(), "*.M.INVALID_FIELD");
-                                this.progress.Report(new ProgressEventArgs());
+                                ((IProgress<ProgressEventArgs>)this.progress).Report(new ProgressEventArgs());
                             }
                         }
                         else
                         {
                             report.PrintError(this, layoutrow["CODE"].ToString(), "*.L.RECORD_EXISTS");
-                            this.progress.Report(new ProgressEventArgs());
+                            ((IProgress<ProgressEventArgs>)this.progress).Report(new ProgressEventArgs());
                         }
                     }
 
@@ -433,7 +434,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     }
                 }
             }
-            progress.Report(new ProgressEventArgs());
+            ((IProgress<ProgressEventArgs>)progress).Report(new ProgressEventArgs());
         }
 
         #endregion

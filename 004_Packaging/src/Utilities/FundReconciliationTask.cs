@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.IO;
 using System.Threading.Tasks;
-using DradaVia.ED.Gov.Packaging.ReportModel;
 
 namespace DradaVia.ED.Gov.Packaging
 {
@@ -215,9 +214,9 @@ namespace DradaVia.ED.Gov.Packaging
                 using (IDbCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "Update TBL_P_FUND SET CURRBALANCE = ?, FUNDAWARD = FUNDAWARD - ? WHERE [CODE] = ?";
-                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Current"));
-                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Delta"));
-                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Code"));
+                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Current", null));
+                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Delta", null));
+                    cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("Code", null));
 
                     foreach (DataRow row in ds.Tables["Tbl_P_Fund"].Rows)
                     {

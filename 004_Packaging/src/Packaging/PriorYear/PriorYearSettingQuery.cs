@@ -5,9 +5,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using GALVONIX.Modules.Packaging;
-using GALVONIX.Modules.Packaging.Data;
-using GALVONIX.Modules.Shared;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {

@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Windows.Forms;
-using GALVONIX.Modules.Packaging;
-using GALVONIX.Modules.Packaging.Data;
-using GALVONIX.Modules.Shared;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {

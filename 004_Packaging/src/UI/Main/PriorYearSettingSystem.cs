@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {

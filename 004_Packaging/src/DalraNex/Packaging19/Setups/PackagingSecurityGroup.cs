@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using GToolkit.IguanaFluorite.Security;
 
 namespace DradaVia.ED.Gov.Packaging.Setups
 {

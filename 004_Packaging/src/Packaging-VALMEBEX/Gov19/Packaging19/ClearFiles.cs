@@ -93,6 +93,8 @@ namespace DradaVia.ED.Gov.Packaging
                                 cmd.CommandText = sqlArray[i];
                                 cmd.ExecuteNonQuery();
                             }
+
+                            success = sqlArray.Length > 0;
                         }
                     }
                 }

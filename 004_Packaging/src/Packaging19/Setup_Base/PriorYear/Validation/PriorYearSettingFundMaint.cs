@@ -7,13 +7,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
     using System.Security.Cryptography;
     using System.Threading;
     using System.Windows.Forms;
-    using Library.Controls;
-    using Library.DataObjects;
-    using Library.Logging;
-    using Library.Module;
-    using Library.PreferenceManager;
-    using Library.Reporting;
-    using Library.Utilities;
+    using DradaVia.ED.Gov.ApplicationProcessing.Imports;
 
     /// <summary>
     /// Class to copy fund maintenance records from previous year saved settings.
