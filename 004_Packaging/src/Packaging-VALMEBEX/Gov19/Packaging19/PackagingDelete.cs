@@ -1,0 +1,66 @@
+using System.Windows.Forms;
+
+namespace DradaVia.ED.Gov.Packaging
+{
+    /// <summary>
+    /// Deletes the packaging records of the open student (File | Delete Student Records), as the Delete item of the
+    /// Awards tab does: a packaged student must be unpackaged first.
+    /// </summary>
+    internal class PackagingDelete : IDeleteRecord
+    {
+        /// <summary>
+        /// Gets the name of the records deleted.
+        /// </summary>
+        public string Name
+        {
+            get { return ApplicationObjects.DataDictionary.GetText("P.L.PACKAGINGRECORDS"); }
+        }
+
+        /// <summary>
+        /// Deletes the student's packaging records and marks the student's ISIRs as not pulled into packaging.
+        /// </summary>
+        /// <param name="student">The open student</param>
+        /// <returns>True if records were deleted</returns>
+        public bool Delete(IStudent student)
+        {
+            bool deleted = false;
+
+            if (student != null)
+            {
+                using (PkgDomain domain = new PkgDomain(PkgDomain.Mode.Single))
+                {
+                    if (!domain.LoadStudent(student.OriginalSSN, string.Empty, string.Empty, false) || domain.NumberOfAwards == 0)
+                    {
+                        ApplicationObjects.DataDictionary.MessageBox("P.M.RecordNotExist", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    else if (IsPackaged(domain))
+                    {
+                        ApplicationObjects.DataDictionary.MessageBox("P.M.UnpackageBeforeDelete", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
+                    else
+                    {
+                        // a student may have a packaging record per name ID and transaction: delete each one not packaged
+                        for (int records = domain.NumberOfAwards; records > 0 && !IsPackaged(domain) && domain.DeleteStudent(); records--)
+                        {
+                            deleted = true;
+                            if (!domain.LoadStudent(student.OriginalSSN, string.Empty, string.Empty, false) || domain.NumberOfAwards == 0)
+                            {
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return deleted;
+        }
+
+        /// <summary>
+        /// True if the current packaging record is packaged (status P, H or M)
+        /// </summary>
+        private static bool IsPackaged(PkgDomain domain)
+        {
+            return ComparisonExtensions.InIgnoreCase(domain.GetField<string>("Tbl_P_Student", "PkgStat"), new string[] { "P", "H", "M" });
+        }
+    }
+}
