@@ -20,6 +20,7 @@ namespace DradaVia.ED.Gov.Packaging
         private IDeleteRecord[] deleteRecords;
         private OpenStudentBar openStudentBar;
         private Coordinator coordinator;
+        private IStudent currentStudent;
         public PackagingModule ( )
         {
             if (Instance == null)
@@ -190,6 +191,14 @@ namespace DradaVia.ED.Gov.Packaging
             get
             {
                 return openStudentBar;
+            }
+        }
+
+        public IStudent CurrentStudent
+        {
+            get
+            {
+                return currentStudent;
             }
         }
 
@@ -727,6 +736,8 @@ namespace DradaVia.ED.Gov.Packaging
 
         private void Application_StudentChanged(object sender, StudentChangedEventArgs e)
         {
+            this.currentStudent = e.Student;
+
             //if modal student selection only
             if (this.ParentApplication.GetDisplayMode() == ApplicationEnum.DisplayMode.StudentDatabase)
             {
