@@ -55,7 +55,6 @@ namespace DradaVia.ED.Gov.Packaging
             if (this.userInterface == null)
             {
                 this.InitializeComponent();
-                this.LoadStudent();
             }
 
             return this.userInterface;
@@ -130,10 +129,16 @@ namespace DradaVia.ED.Gov.Packaging
         }
 
         /// <summary>
-        /// Reads the student's packaging status and the tracked documents required for packaging.
+        /// Reads the student's packaging status and the tracked documents required for packaging,
+        /// once the user interface is shown (its grid binds at once, which needs a window handle).
         /// </summary>
         private void LoadStudent()
         {
+            if (!this.userInterface.IsHandleCreated)
+            {
+                return;
+            }
+
             string status = string.Empty;
             DataTable documents = new DataTable("tbl_A_DocTracking");
 
@@ -210,6 +215,7 @@ namespace DradaVia.ED.Gov.Packaging
             this.userInterface.Name = "PackagingDocumentTracking";
             this.userInterface.Size = new Size(480, 240);
             this.userInterface.HelpRequested += (s, e) => this.DisplayHelp();
+            this.userInterface.HandleCreated += (s, e) => this.LoadStudent();
             ((System.ComponentModel.ISupportInitialize)this.gridDocuments).EndInit();
             this.userInterface.ResumeLayout(false);
             this.userInterface.PerformLayout();
