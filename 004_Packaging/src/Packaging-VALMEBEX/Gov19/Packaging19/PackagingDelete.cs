@@ -1,3 +1,4 @@
+using System.Data;
 using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.Packaging
@@ -17,7 +18,8 @@ namespace DradaVia.ED.Gov.Packaging
         }
 
         /// <summary>
-        /// Deletes the student's packaging records and marks the student's ISIRs as not pulled into packaging.
+        /// Deletes the student's packaging records, marks the student's ISIRs as not pulled into packaging
+        /// and, once no record is left, the student as having no packaging record.
         /// </summary>
         /// <param name="student">The open student</param>
         /// <returns>True if records were deleted</returns>
@@ -40,19 +42,43 @@ namespace DradaVia.ED.Gov.Packaging
                     else
                     {
                         // a student may have a packaging record per name ID and transaction: delete each one not packaged
+                        bool remaining = true;
                         for (int records = domain.NumberOfAwards; records > 0 && !IsPackaged(domain) && domain.DeleteStudent(); records--)
                         {
                             deleted = true;
                             if (!domain.LoadStudent(student.OriginalSSN, string.Empty, string.Empty, false) || domain.NumberOfAwards == 0)
                             {
+                                remaining = false;
                                 break;
                             }
+                        }
+
+                        if (!remaining)
+                        {
+                            ResetHasPackage(student.OriginalSSN);
                         }
                     }
                 }
             }
 
             return deleted;
+        }
+
+        /// <summary>
+        /// Marks the student as having no packaging record
+        /// </summary>
+        private static void ResetHasPackage(string ssn)
+        {
+            using (IDbConnection connection = ApplicationObjects.SchoolDatabase.CreateConnection())
+            {
+                connection.Open();
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "UPDATE tbl_A_Demographic SET HAS_PACKAGE = No WHERE SSNORIG = ?";
+                    command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("1", ssn));
+                    command.ExecuteNonQuery();
+                }
+            }
         }
 
         /// <summary>
