@@ -2,7 +2,6 @@ using DradaVia.ED.Gov.Packaging.Exports;
 using DradaVia.ED.Gov.Packaging.Imports;
 using DradaVia.ED.Gov.Packaging.Reports;
 using DradaVia.ED.Gov.Packaging.Setups;
-using DradaVia.ED.Gov.Packaging.Tools;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,6 +20,7 @@ namespace DradaVia.ED.Gov.Packaging
         private IDeleteRecord[] deleteRecords;
         private OpenStudentBar openStudentBar;
         private Coordinator coordinator;
+        private IStudent currentStudent;
         public PackagingModule ( )
         {
             if (Instance == null)
@@ -191,6 +191,14 @@ namespace DradaVia.ED.Gov.Packaging
             get
             {
                 return openStudentBar;
+            }
+        }
+
+        public IStudent CurrentStudent
+        {
+            get
+            {
+                return currentStudent;
             }
         }
 
@@ -728,6 +736,8 @@ namespace DradaVia.ED.Gov.Packaging
 
         private void Application_StudentChanged(object sender, StudentChangedEventArgs e)
         {
+            this.currentStudent = e.Student;
+
             //if modal student selection only
             if (this.ParentApplication.GetDisplayMode() == ApplicationEnum.DisplayMode.StudentDatabase)
             {
