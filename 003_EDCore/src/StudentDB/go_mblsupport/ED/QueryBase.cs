@@ -22,7 +22,19 @@ namespace DradaVia.ED.Gov
             Demographic,
             Primary,
             Secondary,
-            Tertiary
+            Tertiary,
+            All,
+            Baseline,
+            Full,
+            Student,
+            Students,
+            StudentType,
+            StudentRecord,
+            StudentInformation,
+            StudentPackaging,
+            Award,
+            A,
+            DistinctNonSensitive
         }
 
         public string LoadedQueryTitle { get; protected set; } = string.Empty;
@@ -37,6 +49,21 @@ namespace DradaVia.ED.Gov
         protected abstract string BuildQueryJoin(RecordType typeofrecords);
 
         protected abstract string BuildResultFrom(RecordType typeofrecords, bool keyonly);
+
+        public virtual DataTable RunQuery(RecordType typesofrecords)
+        {
+            return RunQuery(typesofrecords, false);
+        }
+
+        public virtual DataTable RunQuery(string title)
+        {
+            return RunQuery(title, RecordType.All, true);
+        }
+
+        public virtual bool VerifyMergeTable(DataTable tbl)
+        {
+            return VerifyMergeTable(tbl, RecordType.All);
+        }
 
         public virtual bool IsQueryLoaded { get; protected set; }
 
