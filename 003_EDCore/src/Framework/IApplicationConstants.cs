@@ -40,5 +40,13 @@ namespace DradaVia.ED.Gov
         /// <param name="key">Name of the constant</param>
         /// <returns>The constant, or the default of T</returns>
         T GetModuleConstant<T>(string module, string key);
+
+        /// <summary>
+        /// Sets a constant of a module, which the other modules read through GetModuleConstant
+        /// </summary>
+        /// <param name="module">Identity code of the module</param>
+        /// <param name="key">Name of the constant</param>
+        /// <param name="value">The constant</param>
+        void SetModuleConstant(string module, string key, object value);
     }
 }

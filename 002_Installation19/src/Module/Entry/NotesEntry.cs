@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using System.Windows.Forms;
 using DradaVia.ED.Gov.Global.Reports;
-using GToolkit.Windows.Controls;
 
 namespace DradaVia.ED.Gov.Global.Entry
 {

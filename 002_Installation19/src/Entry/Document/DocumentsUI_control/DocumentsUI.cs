@@ -418,8 +418,8 @@ namespace DradaVia.ED.Gov.Global.Entry
                         dataGridViewDocuments.DataSource = documentTrackingData.Tables["Tbl_A_DocTracking"];
                         DocAddDate.ReadOnly = true;
 
-                        DocReceivedDate.DateFormat = GEditBox.DateFormats.Default;
-                        DocAddDate.DateFormat = GEditBox.DateFormats.Default;
+                        DocReceivedDate.DateFormat = GEditBox.DateFormats.FullDate;
+                        DocAddDate.DateFormat = GEditBox.DateFormats.FullDate;
 
                         // Add a relationship between the document and the doc tracking table so that we can count instances
                         if (!documentTrackingData.Relations.Contains("SetupToStudent"))

@@ -1,4 +1,3 @@
-using CommonUtilities;
 using System.Collections.Generic;
 using System;
 using System.Data;
@@ -13,7 +12,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Management;
-using Global19.Properties;
 
 
 namespace DradaVia.ED.Gov.Global
@@ -21,7 +19,7 @@ namespace DradaVia.ED.Gov.Global
     public class StartupChecks 
     {
         //This class does the startup checks which are used in the desktop.
-        public System.Collections.Generic.List<DradaVia.ED.Gov.Global.StartupMessage> Messages { get; private set; }
+        public System.Collections.Generic.List<DradaVia.ED.Gov.StartupMessage> Messages { get; private set; }
 
         public bool RunSoftwareValidationChecks()
         {
@@ -196,7 +194,7 @@ namespace DradaVia.ED.Gov.Global
             }
             catch (Exception ex)
             {
-                ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application);
+                ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application, ExceptionLoggingEnum.LoggingVerbosity.Silence);
             }
         }
 
