@@ -236,6 +236,9 @@ namespace DradaVia.ED.Gov.Global
                     GlobalEntryScreenBase[] entries = { new NotesEntryComponent(), new UserDataEntryComponent(), new DocumentsEntryComponent() };
                     foreach (GlobalEntryScreenBase entry in entries)
                     {
+                        //the tabs load the student into their menus: they are made before a tab is first activated
+                        ((IEntry)entry).GetMenuBar();
+
                         //the tabs start on the student already open
                         entry.FollowStudent(new StudentChangedEventArgs(this.currentStudent, StudentChangingEnum.StudentChangedAction.StudentChanged));
                     }

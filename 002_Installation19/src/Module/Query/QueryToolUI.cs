@@ -116,7 +116,7 @@ namespace DradaVia.ED.Gov
             }
 
             this.results = found;
-            this.gridResults.Data = found;
+            this.ShowResults(found);
             this.labelCount.Text = string.Format(ApplicationObjects.DataDictionary.GetText("B.L.QueryRecordsFound"), found.DefaultView.Count);
             this.buttonOpen.Enabled = found.Columns.Contains("SSNORIG") && found.Rows.Count > 0 && Thread.CurrentPrincipal.IsInRole("Global_FILE MENU_Entry");
             return true;
@@ -321,9 +321,22 @@ namespace DradaVia.ED.Gov
         private void ClearResults()
         {
             this.results = null;
-            this.gridResults.Data = new DataTable();
+            this.ShowResults(new DataTable());
             this.labelCount.Text = string.Empty;
             this.buttonOpen.Enabled = false;
+        }
+
+        /// <summary>
+        /// Shows records in the results grid, which binds them at once and needs its window for that
+        /// </summary>
+        private void ShowResults(DataTable records)
+        {
+            if (!this.gridResults.IsHandleCreated)
+            {
+                _ = this.gridResults.Handle;
+            }
+
+            this.gridResults.Data = records;
         }
 
         /// <summary>

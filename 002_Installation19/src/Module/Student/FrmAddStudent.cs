@@ -145,7 +145,7 @@ namespace DradaVia.ED.Gov
             if (!this.nameIDEdited)
             {
                 string last = new string(this.editLastName.Text.Where(char.IsLetter).ToArray()).ToUpperInvariant();
-                this.editNameID.Text = last.Length > 2 ? last.Substring(0, 2) : last;
+                this.editNameID.Data = last.Length > 2 ? last.Substring(0, 2) : last;
             }
         }
 

@@ -113,7 +113,6 @@ namespace DradaVia.ED.Gov.Global.Entry
             // 
             // dataGridViewDocuments
             // 
-            this.dataGridViewDocuments.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridViewDocuments.BackgroundColor = System.Drawing.SystemColors.Control;
             this.dataGridViewDocuments.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dataGridViewDocuments.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
@@ -123,6 +122,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.DocStatus,
             this.DocReceivedDate,
             this.DocAddDate});
+            this.dataGridViewDocuments.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.tableLayoutPanel1.SetColumnSpan(this.dataGridViewDocuments, 6);
             this.dataGridViewDocuments.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dataGridViewDocuments.Location = new System.Drawing.Point(3, 78);
