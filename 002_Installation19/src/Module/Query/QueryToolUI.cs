@@ -93,7 +93,7 @@ namespace DradaVia.ED.Gov
                 return false;
             }
 
-            QueryBase.RecordType recordtype = this.comboRecordType.SelectedValue is QueryBase.RecordType type ? type : QueryBase.RecordType.All;
+            QueryBase.RecordType recordtype = this.SelectedRecordType();
             DataTable found = null;
             Cursor = Cursors.WaitCursor;
             try
@@ -120,6 +120,25 @@ namespace DradaVia.ED.Gov
             this.labelCount.Text = string.Format(ApplicationObjects.DataDictionary.GetText("B.L.QueryRecordsFound"), found.DefaultView.Count);
             this.buttonOpen.Enabled = found.Columns.Contains("SSNORIG") && found.Rows.Count > 0 && Thread.CurrentPrincipal.IsInRole("Global_FILE MENU_Entry");
             return true;
+        }
+
+        /// <summary>
+        /// The kind of records chosen to show (the list may hold the kinds by name or by number)
+        /// </summary>
+        private QueryBase.RecordType SelectedRecordType()
+        {
+            object value = this.comboRecordType.SelectedValue;
+            if (value is QueryBase.RecordType type)
+            {
+                return type;
+            }
+
+            if (value is string name && Enum.TryParse(name, out QueryBase.RecordType named))
+            {
+                return named;
+            }
+
+            return value == null || value is DBNull ? QueryBase.RecordType.All : (QueryBase.RecordType)Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -518,7 +537,7 @@ namespace DradaVia.ED.Gov
                 parameters = this.query.GetQueryStatement().Where(s => asked.Contains(s.ID)).ToDictionary(s => s.ID, s => s.Value);
             }
 
-            QueryBase.RecordType recordtype = this.comboRecordType.SelectedValue is QueryBase.RecordType type ? type : QueryBase.RecordType.All;
+            QueryBase.RecordType recordtype = this.SelectedRecordType();
             DesktopQuery item = new DesktopQuery(this.loadedTitle, this.query.Module, this.loadedTitle, this.loadedTitle, recordtype) { Parameters = parameters };
             settings.RemoveQuery(item);
             settings.AddQuery(item);

@@ -70,6 +70,8 @@ namespace DradaVia.ED.Gov
             this.queryButton.DropDownOpening += (s, e) => this.FillQueryMenu();
             this.FillQueryMenu();
             this.addButton.Click += (s, e) => this.AddStudent();
+            //the bar outlives the entry screens showing it: it goes when the program ends
+            Application.ApplicationExit += (s, e) => this.Dispose();
             this.closeButton.Click += (s, e) =>
             {
                 if (this.CloseStudent())
@@ -212,6 +214,12 @@ namespace DradaVia.ED.Gov
         {
             text = (text ?? string.Empty).Trim();
             StudentIdentity selected = this.studentList.FirstOrDefault(s => s.ToString() == text);
+            if (selected == null && this.currentStudent != null
+                && new StudentIdentity(this.currentStudent.OriginalSSN, this.currentStudent.FirstName, this.currentStudent.MiddleName, this.currentStudent.LastName).ToString() == text)
+            {
+                selected = StudentIdentity.Load(this.currentStudent.OriginalSSN);
+            }
+
             if (selected == null && text.Length > 0)
             {
                 List<StudentIdentity> found;
