@@ -443,6 +443,11 @@ namespace DradaVia.ED.Gov.Global
             }
 
             DataTable existingQueries = new GlobalQuery().ListAvailableQueries(true);
+            if (existingQueries == null)
+            {
+                return;
+            }
+
             existingQueries.DefaultView.Sort = "Title";
             foreach (DesktopItem x in queryData)
             {
