@@ -33,12 +33,12 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.labelEmail2 = new System.Windows.Forms.Label();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.dataGridViewDocuments = new System.Windows.Forms.DataGridView();
-            this.DOCCODE = new DradaVia.DataGridViewGComboBoxColumn();
+            this.DOCCODE = new DradaVia.ED.Gov.DataGridViewGComboBoxColumn();
             this.RequiredForVerification = new System.Windows.Forms.DataGridViewCheckBoxColumn();
             this.RequiredToPackage = new System.Windows.Forms.DataGridViewCheckBoxColumn();
-            this.DocStatus = new DradaVia.DataGridViewGComboBoxColumn();
-            this.DocReceivedDate = new DradaVia.DataGridViewGEditBoxColumn();
-            this.DocAddDate = new DradaVia.DataGridViewGEditBoxColumn();
+            this.DocStatus = new DradaVia.ED.Gov.DataGridViewGComboBoxColumn();
+            this.DocReceivedDate = new DradaVia.ED.Gov.DataGridViewGEditBoxColumn();
+            this.DocAddDate = new DradaVia.ED.Gov.DataGridViewGEditBoxColumn();
             this.textBoxEmail = new System.Windows.Forms.TextBox();
             this.textBoxEmail2 = new System.Windows.Forms.TextBox();
             this.textBoxLastMailDate = new System.Windows.Forms.TextBox();
@@ -46,9 +46,9 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.textBoxLetterCount = new System.Windows.Forms.TextBox();
             this.labelEmail = new System.Windows.Forms.Label();
             this.labelLastMailDate = new System.Windows.Forms.Label();
-            this.dataGridViewGComboBoxColumn1 = new DradaVia.DataGridViewGComboBoxColumn();
-            this.dataGridViewGEditBoxColumn1 = new DradaVia.DataGridViewGEditBoxColumn();
-            this.dataGridViewGEditBoxColumn2 = new DradaVia.DataGridViewGEditBoxColumn();
+            this.dataGridViewGComboBoxColumn1 = new DradaVia.ED.Gov.DataGridViewGComboBoxColumn();
+            this.dataGridViewGEditBoxColumn1 = new DradaVia.ED.Gov.DataGridViewGEditBoxColumn();
+            this.dataGridViewGEditBoxColumn2 = new DradaVia.ED.Gov.DataGridViewGEditBoxColumn();
             this.tableLayoutPanel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridViewDocuments)).BeginInit();
             this.SuspendLayout();
@@ -113,7 +113,6 @@ namespace DradaVia.ED.Gov.Global.Entry
             // 
             // dataGridViewDocuments
             // 
-            this.dataGridViewDocuments.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridViewDocuments.BackgroundColor = System.Drawing.SystemColors.Control;
             this.dataGridViewDocuments.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dataGridViewDocuments.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
@@ -123,6 +122,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.DocStatus,
             this.DocReceivedDate,
             this.DocAddDate});
+            this.dataGridViewDocuments.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.tableLayoutPanel1.SetColumnSpan(this.dataGridViewDocuments, 6);
             this.dataGridViewDocuments.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dataGridViewDocuments.Location = new System.Drawing.Point(3, 78);
