@@ -226,8 +226,20 @@ namespace DradaVia.ED.Gov.Desktop
                 SetDisplayMode(ApplicationEnum.DisplayMode.StudentDatabase);
             }
 
+            IVisualComponent entry = CurrentStudent == null ? activeComponent as IEntry : null;
+            if (entry != null)
+            {
+                entry.ActiveStateChanged(VisualComponentEnum.ActivationState.Inactive);
+                activeComponent = null;
+            }
+
             deleteItem.Enabled = CurrentStudent != null;
             StudentChanged?.Invoke(this, new StudentChangedEventArgs(CurrentStudent, operation));
+            if (entry != null && activeComponent == null && components.Contains(entry))
+            {
+                Activate(entry);
+            }
+
             return true;
         }
 
@@ -256,7 +268,7 @@ namespace DradaVia.ED.Gov.Desktop
 
             foreach (ModuleBase module in startup.Modules.Where(m => m.IncludedFunctions.Functions.HasFlag(Pages[index].Item2)))
             {
-                components.AddRange(module.GetVisualComponent(kind.Value) ?? new IVisualComponent[0]);
+                components.AddRange((module.GetVisualComponent(kind.Value) ?? new IVisualComponent[0]).Where(c => !components.Any(o => o.GetType() == c.GetType())));
             }
 
             if (kind == ModuleEnum.VisualComponent.Database)
@@ -325,8 +337,8 @@ namespace DradaVia.ED.Gov.Desktop
             activeComponent = component;
             if (component != null)
             {
-                component.ActiveStateChanged(VisualComponentEnum.ActivationState.Active);
                 SetEntryBars(component as IEntry);
+                component.ActiveStateChanged(VisualComponentEnum.ActivationState.Active);
                 if (tabs != null)
                 {
                     TabPage page = tabs.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Tag == component);
@@ -385,30 +397,16 @@ namespace DradaVia.ED.Gov.Desktop
         /// </summary>
         private void SetEntryBars(IEntry entry)
         {
-            if (entryMenu != null)
-            {
-                Controls.Remove(entryMenu);
-            }
-
-            foreach (ToolStrip bar in entryToolbars)
+            foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
                 toolPanel.Controls.Remove(bar);
             }
 
             entryMenu = entry?.GetMenuBar();
             entryToolbars = entry?.GetToolBars()?.Where(t => t != null).ToArray() ?? new ToolStrip[0];
-            if (entryMenu != null)
+            foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
-                entryMenu.Dock = DockStyle.Top;
-                Controls.Add(entryMenu);
-                entryMenu.BringToFront();
-                menuBar.SendToBack();
-                statusBar.SendToBack();
-            }
-
-            foreach (ToolStrip bar in entryToolbars)
-            {
-                toolPanel.Join(bar);
+                toolPanel.Join(bar, toolPanel.Rows.Length);
             }
         }
 
@@ -440,7 +438,7 @@ namespace DradaVia.ED.Gov.Desktop
                 foreach (ToolStrip bar in module.GetGlobalToolbars() ?? new ToolStrip[0])
                 {
                     moduleToolbars.Add(bar);
-                    toolPanel.Join(bar);
+                    toolPanel.Join(bar, toolPanel.Rows.Length);
                 }
 
                 foreach (IToolStripItem item in module.GetGlobalToolStripItems() ?? new IToolStripItem[0])
@@ -448,7 +446,7 @@ namespace DradaVia.ED.Gov.Desktop
                     if (moduleToolbars.Count == 0)
                     {
                         moduleToolbars.Add(new ToolStrip());
-                        toolPanel.Join(moduleToolbars[0]);
+                        toolPanel.Join(moduleToolbars[0], toolPanel.Rows.Length);
                     }
 
                     moduleToolbars[0].Items.Add(item.GetItem());
