@@ -33,7 +33,10 @@ namespace DradaVia.ED.Gov
         /// </summary>
         public enum ProcessWorkers
         {
-            Import = 1
+            /// <summary>
+            /// The worker that writes the records into the database; it follows the duplicate check (ID 1)
+            /// </summary>
+            Import = 10
         }
     }
 }

@@ -3,8 +3,8 @@ using System.Collections.Concurrent;
 using System.Data;
 using System.Diagnostics;
 using System.Threading;
-using ApplicationObjects;
-using ExceptionLoggingEnum;
+using static DradaVia.ED.Gov.ApplicationObjects;
+using static DradaVia.ED.Gov.ExceptionLoggingEnum;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 {

@@ -1,11 +1,6 @@
-using DradaVia.ED.Gov.ApplicationProcessing.DataServices.RecordLayouts;
-using DradaVia.ED.Gov.ApplicationProcessing.Domain.Imports;
-using DradaVia.ED.Gov.ApplicationProcessing.Domain.Reports;
 using FileHelpers;
-using GenLib2;
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -864,7 +859,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
             }
             else if (prompt.SelectedOption.Equals(promptOptions[1]))
             {
-              args.Result = ImportEnums.PromptForDuplicate.SkipAll;
+              args.Result = ImportEnums.PromptForDuplicate.IgnoreAll;
             }
             else if (prompt.SelectedOption.Equals(promptOptions[2]))
             {
