@@ -158,7 +158,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
                     ApplicationObjects.TempFiles.AddFile(extracted, true);
                 }
 
-                return completed && !failed && controller.ImportResult;
+                return completed && !failed && controller.ImportResult && !controller.CancelSource.IsCancellationRequested;
             }
         }
 

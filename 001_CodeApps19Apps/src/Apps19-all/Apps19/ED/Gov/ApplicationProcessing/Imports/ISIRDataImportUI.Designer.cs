@@ -48,7 +48,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
             this.tableLayoutPanel1.Controls.Add(this.checkBoxUpdateDemo, 0, 3);
             this.tableLayoutPanel1.Controls.Add(this.checkBoxIdentifyActivatedTransactions, 0, 4);
             this.tableLayoutPanel1.Controls.Add(this.checkBoxIdentifyExistingRecords, 0, 5);
-            this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Top;
             this.tableLayoutPanel1.Name = "tableLayoutPanel1";
             this.tableLayoutPanel1.RowCount = 6;
             this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());

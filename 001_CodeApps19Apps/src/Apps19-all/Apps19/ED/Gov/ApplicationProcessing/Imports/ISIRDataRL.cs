@@ -5,7 +5,7 @@ using FileHelpers;
 namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 {
     /// <summary>
-    /// Data record of an ISIR file (2,446 characters). Each field names through DatabaseField the columns it is written to:
+    /// Data record of an ISIR file (2,476 characters). Each field names through DatabaseField the columns it is written to:
     /// tbl_A_Demographic (by the field's own name), tbl_E_Student, tbl_E_Parent, tbl_E_EntryISIR, tbl_E_Demo_History, tbl_E_ISIR
     /// and tbl_E_NSLDS; the school codes go to tbl_E_Vendor and the NSLDS details to tbl_E_NSLDSPell, tbl_E_NSLDSLoan and
     /// tbl_E_NSLDSTEACH. Text fields keep their blanks (the domain worker trims them); numbers and dates are checked
@@ -1304,11 +1304,11 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 
         // Highlighted and corrected items: one flag per SAR item number (SarNumber.Number)
 
-        [FieldFixedLength(150)]
+        [FieldFixedLength(165)]
         [DatabaseField("tbl_E_ISIR", "HIGHFLAGS")]
         public string HIGHFLAGS;
 
-        [FieldFixedLength(150)]
+        [FieldFixedLength(165)]
         [DatabaseField("tbl_E_ISIR", "CORRFLAGS")]
         public string CORRFLAGS;
 

@@ -11,7 +11,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
         /// <summary>
         /// Text of the query
         /// </summary>
-        [FieldFixedLength(2446)]
+        [FieldFixedLength(2476)]
         [FieldTrim(TrimMode.Both)]
         public string QueryHeader;
 
