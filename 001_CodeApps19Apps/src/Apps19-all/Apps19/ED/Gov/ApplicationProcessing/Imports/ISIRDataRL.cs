@@ -1302,7 +1302,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
         [DatabaseField("tbl_E_ISIR", "ASTUDTHRESHOLD")]
         public string ASTUDTHRESHOLD;
 
-        // Highlighted and corrected items: one flag per SAR item number (SarNumber.Number)
+        // Highlighted and corrected items: one character per SAR item number (SarNumber.Number), 1 (or 2 for a correction) when set, 0 otherwise
 
         [FieldFixedLength(165)]
         [DatabaseField("tbl_E_ISIR", "HIGHFLAGS")]
