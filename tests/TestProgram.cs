@@ -51,6 +51,16 @@ namespace DradaVia.ED.Gov.Tests
         private static DesktopStartup Start()
         {
             Directory.CreateDirectory(Folder);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+            {
+                try
+                {
+                    Directory.Delete(Folder, true);
+                }
+                catch (IOException)
+                {
+                }
+            };
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.xml"), Path.Combine(Folder, "Settings.xml"));
             DesktopStartup startup = DesktopStartup.Start(Path.Combine(Folder, "Settings.xml"));
             ((DataDictionaryManager)ApplicationObjects.DataDictionary).ShowMessage = Answer;

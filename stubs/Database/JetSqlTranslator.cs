@@ -583,7 +583,7 @@ namespace DradaVia.ED.Gov.Stubs
 
         /// <summary>
         /// Translates a column definition: text compares without case, as in Jet (MEMO is declared LONGTEXT, its Access
-        /// synonym, to be stored as text); a COUNTER becomes the rowid alias, so that @@IDENTITY gives it back
+        /// synonym, to be stored as text); a COUNTER becomes the rowid alias, so that @@IDENTITY gives it back; a Yes/No is never Null
         /// </summary>
         private static List<Token> Column(List<Token> definition, bool counter)
         {
@@ -618,6 +618,16 @@ namespace DradaVia.ED.Gov.Stubs
             constraints = counter ? PrimaryToUnique(constraints) : constraints;
             constraints.RemoveAll(t => autonumber && t.Is("UNIQUE"));
             result.AddRange(constraints);
+            if (DeclaredType(type) == typeof(bool))
+            {
+                // Jet's Yes/No is never Null: a Null written becomes the default, No unless the column names one
+                result.Add(new Token(Kind.Word, "NOT NULL ON CONFLICT REPLACE"));
+                if (Find(constraints, 0, constraints.Count, "DEFAULT") < 0)
+                {
+                    result.Add(new Token(Kind.Word, "DEFAULT 0"));
+                }
+            }
+
             return result;
         }
 
