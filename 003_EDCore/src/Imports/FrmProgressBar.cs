@@ -66,6 +66,23 @@ namespace DradaVia.ED.Gov
         }
 
         /// <summary>
+        /// Name of the job, shown in the caption and above the bar
+        /// </summary>
+        public string Title
+        {
+            get
+            {
+                return labelTitle.Text;
+            }
+
+            set
+            {
+                Text = value;
+                labelTitle.Text = value;
+            }
+        }
+
+        /// <summary>
         /// Follows the reports of a progress, or stops following it when it is the one followed
         /// </summary>
         /// <param name="progress">The progress; a Progress&lt;ProgressEventArgs&gt;</param>

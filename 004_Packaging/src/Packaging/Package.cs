@@ -103,7 +103,7 @@ namespace DradaVia.ED.Gov.Packaging
                 {
                     frmProgressBar.Cancelled += (sr, ea) => { isCancelled = true; }; //Listen for cancelled process.
 
-                    frmProgressBar.SetProgressRange(recordsProcessed, students.DefaultView.Count, FrmProgressBar.AnimationType.Marque);
+                    frmProgressBar.SetProgressRange(recordsProcessed, students.DefaultView.Count, FrmProgressBar.AnimationType.Marquee);
                     WaitController<FrmProgressBar>.ShowWaitScreen(frmProgressBar);
 
                     frmProgressBar.HookProgress(WaitController<FrmProgressBar>.Progress);

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Gen = DradaVia.ED.Gov.Packaging.ApplicationObjects;
-using SqlD;
+using Gen = DradaVia.ED.Gov.ApplicationObjects;
 
 namespace DradaVia.ED.Gov.Packaging
 {

@@ -2,13 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using ED.Gov.Packaging.Utilities;
-using ED.Gov.Packaging.Utilities.ErrorCheck;
-using GToolkit.BusinessLogic;
-using GToolkit.DataFormatter;
-using GToolkit.Documents;
-using GToolkit.ExceptionHandling;
-using GToolkit.Utilities;
 
 namespace DradaVia.ED.Gov.Packaging
 {

@@ -114,7 +114,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.data, "B", new string[] { "tbl_A_Demographic" });
                     FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.data, "P", new string[] { "tbl_P_Student" });
 
-                    this.data.DefaultView.Sort = (this.SortOption == "SSNORIG" ? "SSNORIG" : "NAMEL");
+                    this.data.DefaultView.Sort = (this.SortOption == "SSN" ? "SSNORIG" : "NAMEL");
                     this.data.PrimaryKey = new DataColumn[] { this.data.Columns["SSNORIG"] };
 
 
@@ -462,9 +462,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             // award letter date
             this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.AWARDLTRDATE"));
             this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateEdit = true;
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateFormat = FMS.Global.GEditBox.DateFormats.Date;
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateFormat = GEditBox.DateFormats.FullDate;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Style.Format = "d";
 
             DateTime indate1;
@@ -556,7 +556,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             // disbursement rule code
             this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.REV"));
             this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             string[] array = FMS.Global.ApplicationObjects.DataDictionary.GetEntryRestrictionValue("REV", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
 
             if(array != null)
@@ -588,7 +588,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
             // Pell Coa code
             this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.STUDENTPELLCOA"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.STUDENTPELLCOA"));
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             array = FMS.Global.ApplicationObjects.DataDictionary.GetEntryRestrictionValue("STUDENTPELLCOA", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
 
             if (array != null)
