@@ -54,7 +54,17 @@ namespace DradaVia.ED.Gov.Stubs
         public override void Close() => Inner.Close();
 
         /// <inheritdoc/>
-        public override void Open() => Inner.Open();
+        public override void Open()
+        {
+            Inner.Open();
+
+            // Relationships cascade their updates and deletes, as the Access relationships do
+            using (SqliteCommand pragma = Inner.CreateCommand())
+            {
+                pragma.CommandText = "PRAGMA foreign_keys = ON";
+                pragma.ExecuteNonQuery();
+            }
+        }
 
         /// <summary>
         /// Starts a transaction. As in Jet, it locks nothing until it writes, so other connections may write meanwhile.

@@ -252,6 +252,12 @@ namespace DradaVia.ED.Gov.Packaging
                 DataRowView newRow = dataNavigator[(int)table].AddNew() as DataRowView;
                 if (newRow != null)
                 {
+                    int newPosition = dataNavigator[(int)table].IndexOf(newRow);
+                    if (newPosition > -1 && dataNavigator[(int)table].Position != newPosition)
+                    {
+                        dataNavigator[(int)table].Position = newPosition;
+                    }
+
                     if (parentRow != null)
                     {
                         foreach (DataRelation dr in newRow.Row.Table.ParentRelations)

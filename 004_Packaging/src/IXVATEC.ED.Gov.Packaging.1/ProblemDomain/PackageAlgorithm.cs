@@ -355,8 +355,8 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
                 fundrow["Query"] = DBNull.Value;
             }
 
-            if (!DBNull.Value.Equals(fundrow["Query"]) && this.methdologies.Tables["MethodStudents"].Rows.Find(new object[] {
-                    fundrow["Code"],this.domain.GetField<string>("Tbl_P_Student", "SSNORIG"),
+            if (!DBNull.Value.Equals(fundrow["Query"]) && this.methdologies.Tables["FundStudents"].Rows.Find(new object[] {
+                    methodfund["Sequential_Index"],this.domain.GetField<string>("Tbl_P_Student", "SSNORIG"),
                     this.domain.GetField<string>("Tbl_P_Student", "NAMEID"),
                     this.domain.GetField<string>("Tbl_P_Student", "TRANS")}) == null)
             {
@@ -1028,7 +1028,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
                         tbl.Columns.Add("SSNORIG", typeof(string)).MaxLength = 9;
                         tbl.Columns.Add("NAMEID", typeof(string)).MaxLength = 2;
                         tbl.Columns.Add("TRANS", typeof(string)).MaxLength = 2;
-                        tbl.PrimaryKey = new DataColumn[] { tbl.Columns["FundCode"], tbl.Columns["SSNORIG"], tbl.Columns["NAMEID"],
+                        tbl.PrimaryKey = new DataColumn[] { tbl.Columns["Sequential_Index"], tbl.Columns["SSNORIG"], tbl.Columns["NAMEID"],
                         tbl.Columns["TRANS"]};
                         methdologies.Tables.Add(tbl);
 
