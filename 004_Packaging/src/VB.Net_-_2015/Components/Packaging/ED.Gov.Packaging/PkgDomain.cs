@@ -1472,7 +1472,7 @@ namespace DradaVia.ED.Gov.Packaging
                 Object compute;
                 if (string.IsNullOrEmpty(dv.RowFilter)) //Check if there is a filter
                 {
-                    compute = student.Data.Tables["tbl_P_StudentFund"].Compute("Sum(Rev)", string.Format("Code = '{0}'", field));
+                    compute = student.Data.Tables["tbl_P_StudentFund"].Compute("Sum(Rev)", string.Format("SSNORIG = '{0}' AND NAMEID = '{1}' AND TRANS = '{2}' AND Code = '{3}'", GetField<string>("Tbl_P_Student", "SSNORIG"), GetField<string>("Tbl_P_Student", "NAMEID").Replace("'", "''"), GetField<string>("Tbl_P_Student", "TRANS"), field));
                 }
                 else 
                 {
