@@ -6,7 +6,7 @@ namespace DradaVia.ED.Gov.Packaging
     /// <summary>
     /// Helpers that compare the versions of a data row.
     /// </summary>
-    internal static class DataRowExtensions
+    internal static class DataRowVersionExtensions
     {
         /// <summary>
         /// True if a column holds different values in two versions of the row
