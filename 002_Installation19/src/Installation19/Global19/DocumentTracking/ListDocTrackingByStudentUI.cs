@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Enumerations;
-using GToolkit;
 
 namespace DradaVia.ED.Gov.Global.Reports
 {

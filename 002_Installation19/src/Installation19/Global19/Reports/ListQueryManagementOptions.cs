@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Enumerations;
-using GToolkit;
 
 namespace DradaVia.ED.Gov.Global.Reports
 {

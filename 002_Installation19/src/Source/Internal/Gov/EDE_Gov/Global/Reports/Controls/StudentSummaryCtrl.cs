@@ -4,9 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
-using ED.Framework.Printing;
-using ED.Framework.Utility;
-
 using DradaVia.ED.Gov.Global.Reports;
 
 namespace DradaVia.ED.Gov.Global.Reports

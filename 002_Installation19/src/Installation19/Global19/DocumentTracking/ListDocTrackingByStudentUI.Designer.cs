@@ -1,5 +1,3 @@
-using GToolkit;
-
 namespace DradaVia.ED.Gov.Global.Reports
 {
     partial class ListDocTrackingByStudentUI
