@@ -95,7 +95,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
                     _ = ApplicationObjects.DataDictionary.PrepDataTable(data, "B", new string[] { "tbl_A_Demographic" });
 
-                    data.DefaultView.Sort = SortOption == @"SSNORIG" ? @"SSNORIG" : @"NAMEL";
+                    data.DefaultView.Sort = SortOption == @"SSN" ? @"SSNORIG" : @"NAMEL";
 
                     data.PrimaryKey = new[] { data.Columns[@"SSNORIG"] };
 
@@ -270,7 +270,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"B.F.PELLSTAT"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"B.F.PELLSTAT"));
             var gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.Tag = @"B.F.PELLSTAT";
             gridViewMultiEditCell.DataSource = ApplicationObjects.DataDictionary.GetEntryList(@"PELLSTAT", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode);
             gridViewMultiEditCell.ValueMember = @"Value";
@@ -281,7 +281,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
 
             if (GetDateRange(@"INTERVIEWDATE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode, out DateTime startDate, out DateTime endDate))
@@ -294,7 +294,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
 
             if (GetDateRange(@"COUNSCOMPDATE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode, out startDate, out endDate))
@@ -307,7 +307,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
             if (GetDateRange(@"TEACHENTRANCEDATE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode, out startDate, out endDate))
             {
@@ -319,7 +319,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
             if (GetDateRange(@"TEACHEXITDATE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode, out startDate, out endDate))
             {
@@ -345,7 +345,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"B.F.DocumentCode"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"*.F.DOCTRACKINGDOCCODE"));
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.DataSource = documentCodes;
 
             gridViewMultiEditCell.ValueMember = @"Code";
@@ -355,7 +355,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"*.F.DOCTRACKINGDOCSTATUS"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"*.F.DOCTRACKINGDOCSTATUS"));
             dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.DataSource = ApplicationObjects.DataDictionary.GetEntryList(@"DOCTRACKINGDOCSTATUS", DataDictionaryEnum.DDElementType.System, @"*");
             gridViewMultiEditCell.ValueMember = @"Value";
             gridViewMultiEditCell.DisplayMember = @"Display";
@@ -366,7 +366,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
 
             if (GetDateRange(@"DOCTRACKINGDOCRECEIVEDDATE", DataDictionaryEnum.DDElementType.System, "*", out startDate, out endDate))
@@ -377,7 +377,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"*.L.UserField"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"*.L.UserField"));
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.DataSource = userDatabase;
             gridViewMultiEditCell.ValueMember = @"Caption";
             gridViewMultiEditCell.DisplayMember = @"Caption";
@@ -420,7 +420,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
             gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
             gridViewMultiEditCell.DateEdit = true;
-            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.ShortDate;
+            gridViewMultiEditCell.DateFormat = GEditBox.DateFormats.FullDate;
             gridViewMultiEditCell.Style.Format = "d";
 
             if (GetDateRange(@"ATBCOMPLETIONDATE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode, out startDate, out endDate))
@@ -431,7 +431,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"B.F.ATBSTATECODE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"B.F.ATBSTATECODE"));
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.DataSource = ApplicationObjects.DataDictionary.GetEntryList(@"ATBSTATECODE", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode);
             gridViewMultiEditCell.ValueMember = @"Value";
             gridViewMultiEditCell.DisplayMember = @"Display";
@@ -469,7 +469,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             _ = dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText(@"B.F.ENROLLSTAT"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName(@"B.F.ENROLLSTAT"));
             gridViewMultiEditCell = dataGridView1.Rows[dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell;
-            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.GComboBox;
+            gridViewMultiEditCell.EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             gridViewMultiEditCell.DataSource = ApplicationObjects.DataDictionary.GetEntryList(@"ENROLLSTAT", DataDictionaryEnum.DDElementType.System, GlobalModule.Instance.IdentityCode);
             gridViewMultiEditCell.ValueMember = @"Value";
             gridViewMultiEditCell.DisplayMember = @"Display";
@@ -511,7 +511,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                     switch (row[@"PrimitiveType"].ToString())
                     {
                         case @"System.Boolean":
-                            (cellValue as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.Checkbox;
+                            (cellValue as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
                             cellValue.Value = false;
                             break;
 
@@ -519,7 +519,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                             (cellValue as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.Editbox;
                             (cellValue as DataGridViewMultiEditCell).Numeric = false;
                             (cellValue as DataGridViewMultiEditCell).DateEdit = true;
-                            (cellValue as DataGridViewMultiEditCell).DateFormat = GEditBox.DateFormats.ShortDate;
+                            (cellValue as DataGridViewMultiEditCell).DateFormat = GEditBox.DateFormats.FullDate;
                             (cellValue as DataGridViewMultiEditCell).Style.Format = "d";
 
                             (cellValue as DataGridViewMultiEditCell).StartDate = new DateTime(1900, 01, 01);
@@ -1134,7 +1134,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             table.InsertText(rowCount++, 2, GetText(@"B.R.DataInQuestion"));
             table.InsertText(rowCount++, 0, GetText(@"*.R.ErrorMsg"));
             table.InsertSeparatorLine(rowCount++);
-            _ = table.InsertText(rowCount++, 0, string.Empty);
+            table.InsertText(rowCount++, 0, string.Empty);
 
             foreach (Tuple<string, string, string, string, string> _args in Errors)
             {
@@ -1148,11 +1148,11 @@ namespace DradaVia.ED.Gov.Global.Entry
                 table.InsertText(rowCount, 0, _args.Item3);
                 table.InsertText(rowCount++, 2, _args.Item4);
                 table.InsertText(rowCount++, 0, _args.Item5);
-                _ = table.InsertText(rowCount++, 0, string.Empty);
+                table.InsertText(rowCount++, 0, string.Empty);
             }
 
-            _ = table.InsertText(rowCount++, 0, string.Empty);
-            _ = table.InsertText(rowCount++, 0, string.Empty);
+            table.InsertText(rowCount++, 0, string.Empty);
+            table.InsertText(rowCount++, 0, string.Empty);
 
             table.InsertText(rowCount, 0, GetText(@"B.R.TotRecRead"));
             table.InsertText(rowCount++, 2, TotalRecordsRead);
@@ -1169,7 +1169,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             table.InsertText(rowCount, 0, GetText(@"B.R.TotFieldsError"));
             table.InsertText(rowCount++, 2, TotalFieldsError);
 
-            _ = table.InsertText(rowCount++, 0, string.Empty);
+            table.InsertText(rowCount++, 0, string.Empty);
 
             table.MergeCells(rowCount, 0, 2);
             table.SetCellJustification(rowCount, 0, PrintingEnum.Justification.Center);

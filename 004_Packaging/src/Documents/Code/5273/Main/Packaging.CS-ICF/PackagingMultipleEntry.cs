@@ -10,7 +10,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
     /// <summary>
     /// Provides multiple packaging entry.
     /// </summary>
-    public class PackagingMultipleEntry : FMS.Global.MultipleEntry
+    public class PackagingMultipleEntry : MultipleEntry
     {
         /// <summary>
         /// The query
@@ -72,13 +72,13 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         /// </summary>
         public PackagingMultipleEntry()
         {
-            this.Name = FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.PackagingMultipleEntry");
-            FMS.Global.ApplicationObjects.DataDictionary.InitAllFields(this, false, false);
+            this.Name = ApplicationObjects.DataDictionary.GetText("P.L.PackagingMultipleEntry");
+            ApplicationObjects.DataDictionary.InitAllFields(this, false, false);
 
             this.GetData();
             this.SetupGrid();
 
-            this.SortOptions = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("Sort_LastName_SSN", DataDictionaryEnum.DDElementType.FT, "*");
+            this.SortOptions = ApplicationObjects.DataDictionary.GetEntryList("Sort_LastName_SSN", DataDictionaryEnum.DDElementType.FT, "*");
 
             // hook events.
             this.dataGridView1.CellValueChanged += this.DataGridView1_CellValueChanged;
@@ -96,7 +96,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
             // primary data load.
             this.data = new DataTable("tbl_P_Student");
-            using (IDbConnection conn = FMS.Global.ApplicationObjects.SchoolDatabase.CreateConnection())
+            using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
             {
                 conn.Open();
                 using (IDbCommand cmd = conn.CreateCommand())
@@ -111,8 +111,8 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.data.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.data, "B", new string[] { "tbl_A_Demographic" });
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.data, "P", new string[] { "tbl_P_Student" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.data, "B", new string[] { "tbl_A_Demographic" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.data, "P", new string[] { "tbl_P_Student" });
 
                     this.data.DefaultView.Sort = (this.SortOption == "SSNORIG" ? "SSNORIG" : "NAMEL");
                     this.data.PrimaryKey = new DataColumn[] { this.data.Columns["SSNORIG"] };
@@ -128,7 +128,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.studentTermDef.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.studentTermDef, "P", new string[] { "tbl_P_StudentTermDef" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.studentTermDef, "P", new string[] { "tbl_P_StudentTermDef" });
 
                     this.studentTermDef.DefaultView.Sort = "SSNORIG, NAMEID, TRANS, TERM";
                     this.studentTermDef.PrimaryKey = new DataColumn[] { this.studentTermDef.Columns["SSNORIG"], this.studentTermDef.Columns["NAMEID"], this.studentTermDef.Columns["TRANS"], this.studentTermDef.Columns["TERM"] };
@@ -143,7 +143,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.studentFund.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.studentFund, "P", new string[] { "tbl_P_StudentFund" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.studentFund, "P", new string[] { "tbl_P_StudentFund" });
 
                     this.studentFund.DefaultView.Sort = "SSNORIG, NAMEID, TRANS, CODE";
                     this.studentFund.PrimaryKey = new DataColumn[] { this.studentFund.Columns["SSNORIG"], this.studentFund.Columns["NAMEID"], this.studentFund.Columns["TRANS"], this.studentFund.Columns["CODE"] };
@@ -165,7 +165,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             if (this.data == null || this.data.Rows.Count == 0)
             {
                 // no data.
-                FMS.Global.ApplicationObjects.DataDictionary.MessageBox("*.M.NONE_SELECTED", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                ApplicationObjects.DataDictionary.MessageBox("*.M.NONE_SELECTED", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             else
             {
@@ -203,14 +203,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         /// <returns>true if able to lock.</returns>
         public override bool Lock()
         {
-            var currentID = FMS.Global.ApplicationObjects.RecordLock.ControlToProcessID(this);
+            var currentID = ApplicationObjects.RecordLock.ControlToProcessID(this);
 
-            if (!(this.IsLocked || (FMS.Global.ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_Student", true) && 
-                                    FMS.Global.ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_StudentAwardTerms", true) &&
-                                    FMS.Global.ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_StudentFund", true))))
+            if (!(this.IsLocked || (ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_Student", true) && 
+                                    ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_StudentAwardTerms", true) &&
+                                    ApplicationObjects.RecordLock.LockTable(currentID, "tbl_P_StudentFund", true))))
             {
                 this.ReleaseAllRecordLocks();
-                FMS.Global.ApplicationObjects.DataDictionary.MessageBox("*.M.DBTableInUseMultiEntry", new object[] { (Thread.CurrentPrincipal as SecurityAccess)?.UserId }, MessageBoxButtons.OK, MessageBoxIcon.None);
+                ApplicationObjects.DataDictionary.MessageBox("*.M.DBTableInUseMultiEntry", new object[] { (Thread.CurrentPrincipal as SecurityAccess)?.UserId }, MessageBoxButtons.OK, MessageBoxIcon.None);
             }
             else
             {
@@ -269,7 +269,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         /// </summary>
         private void GetData()
         {
-            using (IDbConnection conn = FMS.Global.ApplicationObjects.SchoolDatabase.CreateConnection())
+            using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
             {
                 conn.Open();
                 using (IDbCommand cmd = conn.CreateCommand())
@@ -279,7 +279,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.terms.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.terms, "P", new string[] { "tbl_P_Term" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.terms, "P", new string[] { "tbl_P_Term" });
 
                     this.terms.DefaultView.Sort = "CODE";
                     this.terms.PrimaryKey = new DataColumn[] { this.terms.Columns["CODE"] };
@@ -294,7 +294,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.budgets.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.budgets, "B", new string[] { "tbl_A_Document" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.budgets, "B", new string[] { "tbl_A_Document" });
 
                     this.budgets.DefaultView.Sort = "Code";
                     this.budgets.PrimaryKey = new DataColumn[] { this.budgets.Columns["Code"] };
@@ -309,7 +309,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.sap.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.sap, "P", new string[] { "tbl_P_SAP" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.sap, "P", new string[] { "tbl_P_SAP" });
 
                     this.sap.DefaultView.Sort = "SAPCode";
                     this.sap.PrimaryKey = new DataColumn[] { this.sap.Columns["SAPCode"] };
@@ -324,7 +324,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.funds.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.funds, "P", new string[] { "tbl_P_Fund" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.funds, "P", new string[] { "tbl_P_Fund" });
 
                     this.funds.DefaultView.Sort = "Code";
                     this.funds.PrimaryKey = new DataColumn[] { this.funds.Columns["Code"] };
@@ -339,7 +339,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     this.termDefinition.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(this.termDefinition, "P", new string[] { "tbl_P_TermDefinition" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(this.termDefinition, "P", new string[] { "tbl_P_TermDefinition" });
 
                     this.termDefinition.DefaultView.Sort = "Code, Sequence";
                     this.termDefinition.PrimaryKey = new DataColumn[] { this.termDefinition.Columns["Code"], this.termDefinition.Columns["Sequence"] };
@@ -361,7 +361,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             this.dataGridView1.Columns[3].HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
 
             // assessment year profile
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.AYPROFILE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.AYPROFILE"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.AYPROFILE";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = this.terms;
@@ -370,10 +370,10 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Title";
 
             // housing plan.
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.HOUSE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.HOUSE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.HOUSE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.HOUSE"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.HOUSE";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("HOUSE", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("HOUSE", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
@@ -387,48 +387,48 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             }
 
             // dependency status
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("B.F.DEPENDENCYSTATUS"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("B.F.DEPENDENCYSTATUS"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("B.F.DEPENDENCYSTATUS"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("B.F.DEPENDENCYSTATUS"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "B.F.DEPENDENCYSTATUS";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("DEPENDENCYSTATUS", DataDictionaryEnum.DDElementType.PF, "B");
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("DEPENDENCYSTATUS", DataDictionaryEnum.DDElementType.PF, "B");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.DEFAULTSTATUS"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.DEFAULTSTATUS"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.DEFAULTSTATUS";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("DEFAULTSTATUS", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("DEFAULTSTATUS", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("B.F.STATELEGAL"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("B.F.STATELEGAL"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("B.F.STATELEGAL"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("B.F.STATELEGAL"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "B.F.STATELEGAL";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("STATELEGAL", DataDictionaryEnum.DDElementType.PF, "B");
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("STATELEGAL", DataDictionaryEnum.DDElementType.PF, "B");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.PARSTLEGAL"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.PARSTLEGAL"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.PARSTLEGAL"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.PARSTLEGAL"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.PARSTLEGAL";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("PARSTLEGAL", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("PARSTLEGAL", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.YRCOLL"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.YRCOLL"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.YRCOLL"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.YRCOLL"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.YRCOLL";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("YRCOLL", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("YRCOLL", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
             // budget code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.BUDCODE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.BUDCODE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.BUDCODE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.BUDCODE"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.BUDCODE";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = this.budgets;
@@ -437,7 +437,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Title";
 
             // sap code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.SAP(1)"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.SAP(1)"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.SAP(1)"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.SAP(1)"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.SAP(1)";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = this.sap;
@@ -446,25 +446,25 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Description";
 
             // status code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.PKGRSLT"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.PKGRSLT"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.PKGRSLT"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.PKGRSLT"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.PKGRSLT";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("PKGRSLT", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("PKGRSLT", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
             // award letter
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.AWARDLTR"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.AWARDLTR"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ReadOnly = true;
 
             // award letter date
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.AWARDLTRDATE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.AWARDLTRDATE"));
             this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateEdit = true;
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateFormat = FMS.Global.GEditBox.DateFormats.Date;
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DateFormat = GEditBox.DateFormats.Date;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Style.Format = "d";
 
             DateTime indate1;
@@ -477,56 +477,56 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             }
             
             // next batch.
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.NEXTBATCH"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.NEXTBATCH"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
 
             // barr based.
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.BARRBASED"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.BARRBASED"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.BARRBASED"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.BARRBASED"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
 
             // enrollment descriptions
-            this.dataGridView1.Rows.Add(false, string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "1");
+            this.dataGridView1.Rows.Add(false, string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "1");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.ENROLLDESC";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "2");
+            this.dataGridView1.Rows.Add(false, string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "2");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.ENROLLDESC";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "3");
+            this.dataGridView1.Rows.Add(false, string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "3");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.ENROLLDESC";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "4");
+            this.dataGridView1.Rows.Add(false, string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "4");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.ENROLLDESC";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
-            this.dataGridView1.Rows.Add(false, string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "5");
+            this.dataGridView1.Rows.Add(false, string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.ENROLLDESC") + "5");
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.ENROLLDESC";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("ENROLLDESC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
 
             // disbursement code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.CODE"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.CODE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.CODE"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.CODE"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.CODE";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = this.funds;
@@ -535,11 +535,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Title";
 
             // disbursement status
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.DEC(1)"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.DEC(1)"));
             this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.ComboBox;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).Tag = "P.F.DEC(1)";
-            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = FMS.Global.ApplicationObjects.DataDictionary.GetEntryList("DEC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
+            (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DataSource = ApplicationObjects.DataDictionary.GetEntryList("DEC", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode);
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ValueMember = "Value";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).DisplayMember = "Display";
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).ToolTipMember = "Tooltip";
@@ -554,10 +554,10 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             }
 
             // disbursement rule code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.REV"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.REV"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.REV"));
             this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[0].ReadOnly = true;
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
-            string[] array = FMS.Global.ApplicationObjects.DataDictionary.GetEntryRestrictionValue("REV", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
+            string[] array = ApplicationObjects.DataDictionary.GetEntryRestrictionValue("REV", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
 
             if(array != null)
             {
@@ -583,13 +583,13 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             }
 
             // IsPellEligible
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.PELL_ELIGIBLE"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.PELL_ELIGIBLE"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.PELL_ELIGIBLE"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.PELL_ELIGIBLE"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
 
             // Pell Coa code
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.STUDENTPELLCOA"), string.Empty, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.STUDENTPELLCOA"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.STUDENTPELLCOA"), string.Empty, false, ApplicationObjects.DataDictionary.GetTableName("P.F.STUDENTPELLCOA"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.TextBox;
-            array = FMS.Global.ApplicationObjects.DataDictionary.GetEntryRestrictionValue("STUDENTPELLCOA", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
+            array = ApplicationObjects.DataDictionary.GetEntryRestrictionValue("STUDENTPELLCOA", DataDictionaryEnum.DDElementType.PF, PackagingModule.Instance.IdentityCode).ToString().Split('|');
 
             if (array != null)
             {
@@ -615,14 +615,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             }
 
             // Work Study
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.INTWORKSTUDY"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.INTWORKSTUDY"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.INTWORKSTUDY"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.INTWORKSTUDY"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
 
             // Loan
-            this.dataGridView1.Rows.Add(false, FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.INTLOAN"), false, false, FMS.Global.ApplicationObjects.DataDictionary.GetTableName("P.F.INTLOAN"));
+            this.dataGridView1.Rows.Add(false, ApplicationObjects.DataDictionary.GetText("P.F.INTLOAN"), false, false, ApplicationObjects.DataDictionary.GetTableName("P.F.INTLOAN"));
             (this.dataGridView1.Rows[this.dataGridView1.Rows.Count - 1].Cells[2] as DataGridViewMultiEditCell).EditControlType = DataGridViewMultiEditCell.MultiEditType.CheckBox;
 
-            FMS.Global.ApplicationObjects.DataDictionary.InitAllFields(this, false, false);
+            ApplicationObjects.DataDictionary.InitAllFields(this, false, false);
         }
             
         /// <summary>
@@ -632,7 +632,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         /// <param name="e">Event arguments</param>
         private void Frm_BrowseData(object sender, SingleTypeCancelEventArgs<DataTable> e)
         {
-            using (IDbConnection conn = FMS.Global.ApplicationObjects.SchoolDatabase.CreateConnection())
+            using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
             {
                 conn.Open();
                 using (IDbCommand cmd = conn.CreateCommand())
@@ -662,7 +662,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                     set.Load(cmd.ExecuteReader());
 
-                    FMS.Global.ApplicationObjects.DataDictionary.PrepDataTable(set, "P", new string[] { "tbl_P_Student" });
+                    ApplicationObjects.DataDictionary.PrepDataTable(set, "P", new string[] { "tbl_P_Student" });
 
                     set.DefaultView.Sort = "SSNORIG";
                     set.PrimaryKey = new DataColumn[] { set.Columns["SSNORIG"] };
@@ -717,11 +717,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     }
                 }
 
-                DialogResult result = FMS.Global.ApplicationObjects.DataDictionary.MessageBox("*.M.AreYouSureUpdateRecords", new object[] { this.TotalRecordsRead }, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None);
+                DialogResult result = ApplicationObjects.DataDictionary.MessageBox("*.M.AreYouSureUpdateRecords", new object[] { this.TotalRecordsRead }, MessageBoxButtons.YesNoCancel, MessageBoxIcon.None);
 
                 if (result == DialogResult.Yes)
                 {
-                    using (IDbConnection conn = FMS.Global.ApplicationObjects.SchoolDatabase.CreateConnection())
+                    using (IDbConnection conn = ApplicationObjects.SchoolDatabase.CreateConnection())
                     {
                         conn.Open();
                         using (IDbCommand cmd = conn.CreateCommand())
@@ -860,7 +860,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                                 }
                                 catch (Exception ex)
                                 {
-                                    FMS.Global.ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application);
+                                    ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application);
                                     successful = false;
                                 }
                                 finally
@@ -880,14 +880,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 }
                 else if (result == DialogResult.No)
                 {
-                    FMS.Global.ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_NOT_SAVED", MessageBoxButtons.OK, MessageBoxIcon.None);
+                    ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_NOT_SAVED", MessageBoxButtons.OK, MessageBoxIcon.None);
 
                     successful = true;
                 }
             }
             catch (Exception ex)
             {
-                FMS.Global.ApplicationObjects.Logger.LogException(ex, true, ExceptionLoggingEnum.ExceptionType.Application);
+                ApplicationObjects.Logger.LogException(ex, true, ExceptionLoggingEnum.ExceptionType.Application);
             }
 
             e.Cancel = !successful;
@@ -902,7 +902,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             IFixedFormatReportTable table = null;
 
             report.NewReport(1);
-            report.InitStandardHeader(Application.ProductName, FMS.Global.ApplicationObjects.DataDictionary.GetText("*.L.MultipleEntryEditReport"), PackagingModule.Instance.Name, string.Empty);
+            report.InitStandardHeader(Application.ProductName, ApplicationObjects.DataDictionary.GetText("*.L.MultipleEntryEditReport"), PackagingModule.Instance.Name, string.Empty);
 
             // load report text.
             this.LoadReportText("Common");
@@ -962,11 +962,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
             if (this.TotalRecordsError > 0 || this.TotalFieldsError > 0)
             {
-                table.InsertText(rbCount++, 0, FMS.Global.ApplicationObjects.DataDictionary.GetText("*.L.REVIEW_SKIPPED(2)"));
+                table.InsertText(rbCount++, 0, ApplicationObjects.DataDictionary.GetText("*.L.REVIEW_SKIPPED(2)"));
             }
             else
             {
-                table.InsertText(rbCount++, 0, FMS.Global.ApplicationObjects.DataDictionary.GetText("*.L.SUCCESS_NO_WARNINGS(2)"));
+                table.InsertText(rbCount++, 0, ApplicationObjects.DataDictionary.GetText("*.L.SUCCESS_NO_WARNINGS(2)"));
             }
 
             table.WriteToReport();
@@ -1205,7 +1205,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             bool result = false;
 
             // load form.
-            using (FrmMultipleEntrySave frm = new FrmMultipleEntrySave(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.PackagingMultipleEntry(1)")))
+            using (FrmMultipleEntrySave frm = new FrmMultipleEntrySave(ApplicationObjects.DataDictionary.GetText("P.L.PackagingMultipleEntry(1)")))
             {
                 // insert data.
                 DataGridView dataGridView = frm.GetDataGridView();
@@ -1240,7 +1240,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 {
                     DataColumn col = new DataColumn(string.Format("ENROLLDESC{0}", i));
 
-                    col.Caption = string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), i);
+                    col.Caption = string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), i);
 
                     this.data.Columns.Add(col);
                 }
@@ -1249,17 +1249,17 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
                 codeCol = new DataColumn("CODE");
 
-                codeCol.Caption = FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.CODE");
+                codeCol.Caption = ApplicationObjects.DataDictionary.GetText("P.F.CODE");
                 this.data.Columns.Add(codeCol);
 
                 DataColumn decCol = new DataColumn("DEC");
 
-                decCol.Caption = FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)");
+                decCol.Caption = ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)");
                 this.data.Columns.Add(decCol);
 
                 DataColumn revCol = new DataColumn("REV");
 
-                revCol.Caption = FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV");
+                revCol.Caption = ApplicationObjects.DataDictionary.GetText("P.F.REV");
                 this.data.Columns.Add(revCol);
                 // END prepare dataview
 
@@ -1359,14 +1359,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     {
                         bool isValid = true;
 
-                        if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE") || 
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS") || 
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.SAP") ||
-                            dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1) ||
-                            dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2) ||
-                            dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3) ||
-                            dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4) ||
-                            dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5))
+                        if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE") || 
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS") || 
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.SAP") ||
+                            dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1) ||
+                            dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2) ||
+                            dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3) ||
+                            dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4) ||
+                            dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5))
                         {
                             string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1380,9 +1380,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                                 }
                             }
                         }
-                        else if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.CODE") ||
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)") ||
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"))
+                        else if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.CODE") ||
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)") ||
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.REV"))
                         {
                             string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1396,9 +1396,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                                 }
                             }
                         }
-                        else if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR") ||
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE") ||
-                            dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"))
+                        else if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR") ||
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE") ||
+                            dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"))
                         {
                             string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1614,14 +1614,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                         {
                             bool isValid = true;
 
-                            if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.SAP") ||
-                                dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1) ||
-                                dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2) ||
-                                dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3) ||
-                                dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4) ||
-                                dgv.Columns[cn].HeaderText == string.Format(FMS.Global.ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5))
+                            if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AYPROFILE") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEFAULTSTATUS") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.SAP") ||
+                                dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 1) ||
+                                dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 2) ||
+                                dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 3) ||
+                                dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 4) ||
+                                dgv.Columns[cn].HeaderText == string.Format(ApplicationObjects.DataDictionary.GetText("P.L.TermEnrollment"), 5))
                             {
                                 string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1635,9 +1635,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                                     }
                                 }
                             }
-                            else if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.CODE") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"))
+                            else if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.CODE") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.REV"))
                             {
                                 string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1651,9 +1651,9 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                                     }
                                 }
                             }
-                            else if (dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE") ||
-                                dgv.Columns[cn].HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"))
+                            else if (dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE") ||
+                                dgv.Columns[cn].HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.NEXTBATCH"))
                             {
                                 string recordID = drow.Cells["SSNORIG"].Value.ToString();
 
@@ -1747,11 +1747,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 bool flagChanged = true;
 
                 // handle award letter change
-                if(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"))
+                if(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"))
                 {
                     foreach(DataGridViewColumn col in dgv.Columns)
                     {
-                        if(col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"))
+                        if(col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"))
                         {
                             dgv.CellValueChanged -= this.DataGridViewSave_CellValueChanged;
                             dgv.CellMouseUp -= this.DataGridViewSave_CellMouseUp;
@@ -1769,11 +1769,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     }
                 }
                 // handle award date change
-                else if(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"))
+                else if(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTRDATE"))
                 {
                     foreach (DataGridViewColumn col in dgv.Columns)
                     {
-                        if (col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"))
+                        if (col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.AWARDLTR"))
                         {
                             dgv.CellValueChanged -= this.DataGridViewSave_CellValueChanged;
                             dgv.CellMouseUp -= this.DataGridViewSave_CellMouseUp;
@@ -1791,19 +1791,19 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     }
                 }
                 // handle disbursement code change
-                else if (dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.CODE"))
+                else if (dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.CODE"))
                 {
                     if (dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value == null || (dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value != null && string.IsNullOrWhiteSpace(dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString())))
                     {
                         foreach (DataGridViewColumn col in dgv.Columns)
                         {
-                            if (col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"))
+                            if (col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"))
                             {
                                 dgv.Rows[e.RowIndex].Cells[col.Index].Value = DBNull.Value;
                                 dgv.Rows[e.RowIndex].Cells[col.Index].ReadOnly = true;
                                 (dgv.Rows[e.RowIndex].Cells[col.Index] as DataGridViewGComboBoxCell).Changed = false;
                             }
-                            else if (col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"))
+                            else if (col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.REV"))
                             {
                                 dgv.Rows[e.RowIndex].Cells[col.Index].Value = DBNull.Value;
                                 dgv.Rows[e.RowIndex].Cells[col.Index].ReadOnly = true;
@@ -1815,11 +1815,11 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                     {
                         foreach (DataGridViewColumn col in dgv.Columns)
                         {
-                            if (col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"))
+                            if (col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.DEC(1)"))
                             {
                                 dgv.Rows[e.RowIndex].Cells[col.Index].ReadOnly = false;
                             }
-                            else if (col.HeaderText == FMS.Global.ApplicationObjects.DataDictionary.GetText("P.F.REV"))
+                            else if (col.HeaderText == ApplicationObjects.DataDictionary.GetText("P.F.REV"))
                             {
                                 dgv.Rows[e.RowIndex].Cells[col.Index].ReadOnly = false;
                             }
