@@ -72,6 +72,23 @@ namespace DradaVia.ED.Gov
             return !args.Cancel;
         }
 
+        /// <summary>
+        /// Gives the cells of each field column the column's table.field (its Tag), which the save reads from the cells.
+        /// </summary>
+        private void DataGridView1_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            foreach (DataGridViewRow row in this.dataGridView1.Rows)
+            {
+                foreach (DataGridViewCell cell in row.Cells)
+                {
+                    if (cell.OwningColumn.Tag != null && cell.Tag == null)
+                    {
+                        cell.Tag = cell.OwningColumn.Tag;
+                    }
+                }
+            }
+        }
+
         private void SetSelected(bool selected)
         {
             this.dataGridView1.EndEdit();
@@ -109,6 +126,7 @@ namespace DradaVia.ED.Gov
             this.dataGridView1.EditMode = DataGridViewEditMode.EditOnEnter;
             this.dataGridView1.Name = "dataGridView1";
             this.dataGridView1.SelectionMode = DataGridViewSelectionMode.CellSelect;
+            this.dataGridView1.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(this.DataGridView1_DataBindingComplete);
             // 
             // columnSelected
             // 

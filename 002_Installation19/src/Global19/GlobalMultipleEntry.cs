@@ -867,7 +867,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                                         if (userDefines.ContainsKey(@"DOCCODE"))
                                         {
                                             Tuple<string, string, string, string, string> _arg = new Tuple<string, string, string, string, string>(Genlib.FormatSSN(row.Cells[4].Value.ToString()),
-                                                Genlib.FormatName(row.Cells[1].Value.ToString(), row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), true),
+                                                Genlib.FormatName(row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), row.Cells[1].Value.ToString(), true),
                                                 ApplicationObjects.DataDictionary.GetText(@"*.F.DOCTRACKINGDOCCODE"),
                                                 userDefines.ContainsKey(@"DOCCODE") ? userDefines[@"DOCCODE"].ToString() : string.Empty,
                                                 ApplicationObjects.DataDictionary.GetText(@"*.L.UnableModDocsForPkgRecord(2)"));
@@ -880,7 +880,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                                         if (userDefines.ContainsKey(@"DOCSTATUS"))
                                         {
                                             Tuple<string, string, string, string, string> _arg = new Tuple<string, string, string, string, string>(Genlib.FormatSSN(row.Cells[4].Value.ToString()),
-                                                Genlib.FormatName(row.Cells[1].Value.ToString(), row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), true),
+                                                Genlib.FormatName(row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), row.Cells[1].Value.ToString(), true),
                                                 ApplicationObjects.DataDictionary.GetText(@"*.F.DOCTRACKINGDOCSTATUS"),
                                                 userDefines.ContainsKey(@"DOCSTATUS") ? userDefines[@"DOCSTATUS"].ToString() : string.Empty,
                                                 ApplicationObjects.DataDictionary.GetText(@"*.L.UnableModDocsForPkgRecord(2)"));
@@ -893,7 +893,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                                         if (userDefines.ContainsKey(@"RECDATE"))
                                         {
                                             Tuple<string, string, string, string, string> _arg = new Tuple<string, string, string, string, string>(Genlib.FormatSSN(row.Cells[4].Value.ToString()),
-                                                Genlib.FormatName(row.Cells[1].Value.ToString(), row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), true),
+                                                Genlib.FormatName(row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), row.Cells[1].Value.ToString(), true),
                                                 ApplicationObjects.DataDictionary.GetText(@"*.F.DOCTRACKINGDOCRECEIVEDDATE"),
                                                 userDefines.ContainsKey(@"RECDATE") ? userDefines[@"RECDATE"].ToString() : string.Empty,
                                                 ApplicationObjects.DataDictionary.GetText(@"*.L.UnableModDocsForPkgRecord(2)"));
@@ -975,7 +975,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                                                 }
 
                                                 comm.Parameters.Clear();
-                                                comm.CommandText = @"INSERT INTO tbl_A_DocTracking (SSNORIG, DOCCODE, DOCSTATUS, RECDATE, DOCVERREQ, DOCPKGREQ, DOCDTADD, ADDID, UPDID) Values (?,?,?,Now(),?,?,?,?,?)";
+                                                comm.CommandText = @"INSERT INTO tbl_A_DocTracking (SSNORIG, DOCCODE, DOCSTATUS, DOCDTADD, DOCVERREQ, DOCPKGREQ, RECDATE, ADDID, UPDID) Values (?,?,?,Now(),?,?,?,?,?)";
                                                 comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter(@"SSNORIG", row.Cells[4].Value));
                                                 comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter(@"DOCCODE", docCode));
                                                 comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter(@"DOCSTATUS", string.IsNullOrWhiteSpace(docStatus) ? "N" : docStatus));
@@ -1011,9 +1011,10 @@ namespace DradaVia.ED.Gov.Global.Entry
 
                                                 if (docStatusSet || receivedDateSet)
                                                 {
-                                                    comm.CommandText += "UPDID = ? WHERE SSNORIG = ?";
+                                                    comm.CommandText += "UPDID = ? WHERE SSNORIG = ? AND DOCCODE = ?";
                                                     comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("UPDID", Thread.CurrentPrincipal is SecurityAccess security ? security.UserId : null));
                                                     comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter(@"SSNORIG", row.Cells[4].Value));
+                                                    comm.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter(@"DOCCODE", docCode));
 
                                                     _ = comm.ExecuteNonQuery();
 
@@ -1024,7 +1025,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                                                 else
                                                 {
                                                     Tuple<string, string, string, string, string> _arg = new Tuple<string, string, string, string, string>(Genlib.FormatSSN(row.Cells[4].Value.ToString()),
-                                                        Genlib.FormatName(row.Cells[1].Value.ToString(), row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), true),
+                                                        Genlib.FormatName(row.Cells[2].Value.ToString(), row.Cells[3].Value.ToString(), row.Cells[1].Value.ToString(), true),
                                                         ApplicationObjects.DataDictionary.GetText(@"*.F.DOCTRACKINGDOCCODE"),
                                                         userDefines[@"DOCCODE"].ToString(),
                                                         ApplicationObjects.DataDictionary.GetText(@"*.L.NoChangeToDocFields"));

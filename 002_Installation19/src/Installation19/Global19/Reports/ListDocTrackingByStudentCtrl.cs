@@ -128,8 +128,8 @@ namespace DradaVia.ED.Gov.Global.Reports
             this.Report = engine;
 
             this.table = engine.InsertTable(7);
-            this.table.SetColumnStats(0, 10, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
-            this.table.SetColumnStats(1, 30, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
+            this.table.SetColumnStats(0, 12, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+            this.table.SetColumnStats(1, 28, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
             this.table.SetColumnStats(2, 18, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.WordWrap);
             this.table.SetColumnStats(3, 10, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
             this.table.SetColumnStats(4, 10, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
