@@ -183,7 +183,6 @@ namespace DradaVia.ED.Gov
             // 
             // report
             // 
-            report.AutoSize = true;
             report.ColumnCount = 4;
             report.ColumnStyles.Add(new ColumnStyle());
             report.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
@@ -201,13 +200,13 @@ namespace DradaVia.ED.Gov
             report.Controls.Add(this.textBoxVerifyPassword, 3, 2);
             report.Dock = DockStyle.Fill;
             report.RowCount = 3;
-            report.RowStyles.Add(new RowStyle());
-            report.RowStyles.Add(new RowStyle());
-            report.RowStyles.Add(new RowStyle());
+            report.RowStyles.Add(new RowStyle(SizeType.Absolute, 26F));
+            report.RowStyles.Add(new RowStyle(SizeType.Absolute, 32F));
+            report.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             // 
             // groupBoxReport
             // 
-            this.groupBoxReport.AutoSize = true;
+            this.groupBoxReport.Height = 112;
             this.groupBoxReport.Controls.Add(report);
             this.groupBoxReport.Dock = DockStyle.Bottom;
             this.groupBoxReport.Name = "groupBoxReport";

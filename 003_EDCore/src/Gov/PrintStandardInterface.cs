@@ -455,8 +455,8 @@ namespace DradaVia.ED.Gov
             tableLayoutPanel1.Name = "tableLayoutPanel1";
             tableLayoutPanel1.RowCount = 4;
             tableLayoutPanel1.RowStyles.Add(new RowStyle());
-            tableLayoutPanel1.RowStyles.Add(new RowStyle());
-            tableLayoutPanel1.RowStyles.Add(new RowStyle());
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 132F));
+            tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Absolute, 112F));
             tableLayoutPanel1.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             tableLayoutPanel1.Size = new Size(530, 420);
             tableLayoutPanel1.TabIndex = 0;
@@ -486,7 +486,6 @@ namespace DradaVia.ED.Gov
             // 
             // groupBox1
             // 
-            groupBox1.AutoSize = true;
             groupBox1.Controls.Add(tableLayoutPanel2);
             groupBox1.Dock = DockStyle.Fill;
             groupBox1.Name = "groupBox1";
@@ -496,7 +495,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel2
             // 
-            tableLayoutPanel2.AutoSize = true;
             tableLayoutPanel2.ColumnCount = 2;
             tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 20F));
             tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
@@ -508,9 +506,9 @@ namespace DradaVia.ED.Gov
             tableLayoutPanel2.Dock = DockStyle.Fill;
             tableLayoutPanel2.Name = "tableLayoutPanel2";
             tableLayoutPanel2.RowCount = 3;
-            tableLayoutPanel2.RowStyles.Add(new RowStyle());
-            tableLayoutPanel2.RowStyles.Add(new RowStyle());
-            tableLayoutPanel2.RowStyles.Add(new RowStyle());
+            tableLayoutPanel2.RowStyles.Add(new RowStyle(SizeType.Absolute, 24F));
+            tableLayoutPanel2.RowStyles.Add(new RowStyle(SizeType.Absolute, 24F));
+            tableLayoutPanel2.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             tableLayoutPanel2.TabIndex = 0;
             // 
             // radioButtonSingle
@@ -535,7 +533,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel7
             // 
-            tableLayoutPanel7.AutoSize = true;
             tableLayoutPanel7.ColumnCount = 2;
             tableLayoutPanel7.ColumnStyles.Add(new ColumnStyle());
             tableLayoutPanel7.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
@@ -547,8 +544,8 @@ namespace DradaVia.ED.Gov
             tableLayoutPanel7.Margin = new Padding(0);
             tableLayoutPanel7.Name = "tableLayoutPanel7";
             tableLayoutPanel7.RowCount = 2;
-            tableLayoutPanel7.RowStyles.Add(new RowStyle());
-            tableLayoutPanel7.RowStyles.Add(new RowStyle());
+            tableLayoutPanel7.RowStyles.Add(new RowStyle(SizeType.Absolute, 24F));
+            tableLayoutPanel7.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             tableLayoutPanel7.TabIndex = 2;
             // 
             // radioButtonSelectionCriteria
@@ -573,7 +570,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel3
             // 
-            tableLayoutPanel3.AutoSize = true;
             tableLayoutPanel3.ColumnCount = 3;
             tableLayoutPanel3.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             tableLayoutPanel3.ColumnStyles.Add(new ColumnStyle());
@@ -622,7 +618,6 @@ namespace DradaVia.ED.Gov
             // 
             // groupBox2
             // 
-            groupBox2.AutoSize = true;
             groupBox2.Controls.Add(tableLayoutPanel6);
             groupBox2.Dock = DockStyle.Fill;
             groupBox2.Name = "groupBox2";
@@ -632,7 +627,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel6
             // 
-            tableLayoutPanel6.AutoSize = true;
             tableLayoutPanel6.ColumnCount = 5;
             tableLayoutPanel6.ColumnStyles.Add(new ColumnStyle());
             tableLayoutPanel6.ColumnStyles.Add(new ColumnStyle());
@@ -650,9 +644,9 @@ namespace DradaVia.ED.Gov
             tableLayoutPanel6.Dock = DockStyle.Fill;
             tableLayoutPanel6.Name = "tableLayoutPanel6";
             tableLayoutPanel6.RowCount = 3;
-            tableLayoutPanel6.RowStyles.Add(new RowStyle());
-            tableLayoutPanel6.RowStyles.Add(new RowStyle());
-            tableLayoutPanel6.RowStyles.Add(new RowStyle());
+            tableLayoutPanel6.RowStyles.Add(new RowStyle(SizeType.Absolute, 26F));
+            tableLayoutPanel6.RowStyles.Add(new RowStyle(SizeType.Absolute, 32F));
+            tableLayoutPanel6.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             tableLayoutPanel6.TabIndex = 0;
             // 
             // radioButtonPrintToPrinter
@@ -698,7 +692,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel4
             // 
-            tableLayoutPanel4.AutoSize = true;
             tableLayoutPanel4.ColumnCount = 2;
             tableLayoutPanel4.ColumnStyles.Add(new ColumnStyle());
             tableLayoutPanel4.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
@@ -735,7 +728,6 @@ namespace DradaVia.ED.Gov
             // 
             // tableLayoutPanel5
             // 
-            tableLayoutPanel5.AutoSize = true;
             tableLayoutPanel5.ColumnCount = 4;
             tableLayoutPanel5.ColumnStyles.Add(new ColumnStyle());
             tableLayoutPanel5.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50F));
