@@ -70,6 +70,15 @@ namespace DradaVia.ED.Gov
         }
 
         /// <summary>
+        /// Gets or sets the students the multiple entry changes, like the records of a query; all students when null.
+        /// </summary>
+        public System.Data.DataTable Filter
+        {
+            get { return this.entry.Filter; }
+            set { this.entry.Filter = value; }
+        }
+
+        /// <summary>
         /// Checks where the edit report goes, hands it to the multiple entry and runs it.
         /// </summary>
         /// <returns>True if the multiple entry ran.</returns>
