@@ -12,8 +12,8 @@ namespace DradaVia.ED.Gov.Stubs
     /// </summary>
     public sealed class JetCommand : DbCommand
     {
-        /// <summary>Holds the parameters the callers add</summary>
-        private readonly SqliteCommand parameterHolder = new SqliteCommand();
+        /// <summary>Holds the parameters the callers add, in order</summary>
+        private readonly JetParameterCollection parameters = new JetParameterCollection();
 
         /// <summary>SQLite command being run, for Cancel</summary>
         private SqliteCommand running;
@@ -37,7 +37,7 @@ namespace DradaVia.ED.Gov.Stubs
         protected override DbConnection DbConnection { get; set; }
 
         /// <summary>Gets the parameters, bound in order to the ? markers whatever their names</summary>
-        protected override DbParameterCollection DbParameterCollection => parameterHolder.Parameters;
+        protected override DbParameterCollection DbParameterCollection => parameters;
 
         /// <inheritdoc/>
         protected override DbTransaction DbTransaction { get; set; }
