@@ -1,10 +1,9 @@
 using DradaVia.ED.Gov.ApplicationProcessing.Entry;
-using DradaVia.ED.Gov.Common.DataDictionary;
 using System;
 using System.Data;
 using System.Windows.Forms;
-using static ExceptionLoggingEnum;
-using static GridEnum;
+using static DradaVia.ED.Gov.ExceptionLoggingEnum;
+using static DradaVia.ED.Gov.GridEnum;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 {

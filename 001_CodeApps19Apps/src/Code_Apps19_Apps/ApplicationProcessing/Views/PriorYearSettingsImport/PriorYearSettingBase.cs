@@ -3,9 +3,9 @@ using System.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 
-namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
+namespace DradaVia.ED.Gov
 {
-	abstract class PriorYearSettingBase : IPriorYearSettingImport, INotifyPropertyChanged
+	public abstract class PriorYearSettingBase : IPriorYearSettingImport, INotifyPropertyChanged
 	{
 		private string groupName = string.Empty;
 		public string GroupName

@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using ApplicationObjects.Notification;
 
 using DataConv = System.Convert;
 
 
-using DradaVia.ED.Gov.SkinListBox;
 
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ApplicationObjects;
-using ApplicationProcessing;
-using DradaVia.ED.Gov.SkinListBox;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 {
@@ -12,7 +9,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		#region Private Members
 
 		private FAFSAEntryUI userInterface;
-		private WebAppsToolbars toolbars;
+		private AppsToolbars toolbars;
 		private string faaMainURL = string.Empty;
 		private string faaAccessURL = string.Empty;
 		#endregion
@@ -63,7 +60,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 				{
 					ApplicationProcessingModule.Instance.ParentApplication.SetCaption(String.Format("[({0}) {1}]", Genlib.FormatSSN(CurrentStudent.OriginalSSN), Genlib.FormatName(CurrentStudent.FirstName, CurrentStudent.MiddleName, CurrentStudent.LastName, true)));
 					userInterface.OriginalSSN = CurrentStudent.OriginalSSN;
-					toolbars.CurrentStudent = CurrentStudent;
+					if (toolbars != null)
+						toolbars.CurrentStudent = CurrentStudent;
 				}
 				userInterface.LoadAutomationDialog();
 			}
@@ -157,13 +155,18 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			return retVal;
 		}
 
-		public override void SetStudent(ApplicationObjects.StudentChangedEventArgs studentinfo)
+		public override void SetStudent(StudentChangedEventArgs studentinfo)
 		{
 			CurrentStudent = studentinfo.Student;
 			if (toolbars != null)
 				toolbars.CurrentStudent = CurrentStudent;
 			//The UI is disabled if a student is not selected
-			DisplayState = studentinfo.Operation == ApplicationObjects.StudentChangingEnum.StudentChangedAction.StudentChanged ? VisualComponentEnum.ComponentState.Enabled : VisualComponentEnum.ComponentState.Disabled;
+			DisplayState = studentinfo.Operation == StudentChangingEnum.StudentChangedAction.StudentChanged ? VisualComponentEnum.ComponentState.Enabled : VisualComponentEnum.ComponentState.Disabled;
+			if (isActive && userInterface != null)
+			{
+				userInterface.OriginalSSN = CurrentStudent?.OriginalSSN;
+				userInterface.LoadAutomationDialog();
+			}
 		}
 
 		#endregion
@@ -174,7 +177,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		/// </summary>
 		private void InitToolbars()
 		{
-			toolbars = new WebAppsToolbars
+			toolbars = new AppsToolbars
 			{
 				CurrentStudent = CurrentStudent
 			};
@@ -190,6 +193,22 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			items = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].Enabled = false;
+			foreach (string item in new[] { "saveToolStripMenuItem", "printToolStripMenuItem" })
+			{
+				items = toolbars.StudentMenu.Items.Find(item, true);
+				if (items.Length > 0)
+					items[0].Enabled = false;
+			}
+			foreach (string item in new[] { "saveButton", "printButton" })
+			{
+				items = toolbars.WebToolbar.Items.Find(item, false);
+				if (items.Length > 0)
+					items[0].Enabled = false;
+			}
+			items = toolbars.StudentMenu.Items.Find("ListChangesToolStripMenuItem", true);
+			if (items.Length > 0)
+				items[0].Visible = true;
+			toolbars.MenuClicked += Toolbars_MenuClicked;
 			//Is there NSLDS Data for this student?
 			CoordinateEventArgs arg = new CoordinateEventArgs();
 			arg.DestinationIdentifierCode = "B";
