@@ -280,10 +280,12 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Reports
 			if (IsSummary)
 			{
 				table = report.InsertTable(10);
-				table.SetColumnStats(0, 19, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
-				for (int c = 1; c < 10; c++)
+				table.SetColumnStats(0, 18, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.WordWrap);
+				table.SetColumnStats(1, 8, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
+				table.SetColumnStats(2, 9, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
+				for (int c = 3; c < 10; c++)
 				{
-					table.SetColumnStats(c, c < 4 || c % 2 == 0 ? 6 : 9, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
+					table.SetColumnStats(c, c == 3 || c % 2 == 0 ? 6 : 9, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
 				}
 
 				table.InsertText(curRow, 1, GetTextParameter("A.R.FISAPFullTime"));
@@ -314,7 +316,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Reports
 				table.SetColumnStats(3, 12, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);
 				table.SetColumnStats(4, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
 				table.SetColumnStats(5, 8, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.Truncate);
-				table.SetColumnStats(6, 5, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+				table.SetColumnStats(6, 6, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
 
 				table.InsertText(curRow, 0, GetTextParameter("A.R.FISAPSSN"));
 				table.InsertText(curRow, 1, GetTextParameter("A.R.FISAPName"));

@@ -41,6 +41,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 		private Button buttonSelectAll;
 		private Button buttonDeselectAll;
 		private GroupBox groupBoxReportTo;
+		private FlowLayoutPanel flowLayoutPanelReportTo;
 		private RadioButton radioButtonScreen;
 		private RadioButton radioButtonPrinter;
 		private Button buttonImport;
@@ -487,6 +488,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 			this.buttonSelectAll = new Button();
 			this.buttonDeselectAll = new Button();
 			this.groupBoxReportTo = new GroupBox();
+			this.flowLayoutPanelReportTo = new FlowLayoutPanel();
 			this.radioButtonScreen = new RadioButton();
 			this.radioButtonPrinter = new RadioButton();
 			this.buttonImport = new Button();
@@ -634,24 +636,28 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 			// 
 			// groupBoxReportTo
 			// 
-			this.groupBoxReportTo.Controls.Add(this.radioButtonScreen);
-			this.groupBoxReportTo.Controls.Add(this.radioButtonPrinter);
+			this.groupBoxReportTo.Controls.Add(this.flowLayoutPanelReportTo);
 			this.groupBoxReportTo.Name = "groupBoxReportTo";
-			this.groupBoxReportTo.Size = new Size(190, 46);
+			this.groupBoxReportTo.Size = new Size(220, 50);
 			this.groupBoxReportTo.Text = "A.L.PriorYearReportTo";
+			// 
+			// flowLayoutPanelReportTo
+			// 
+			this.flowLayoutPanelReportTo.Controls.Add(this.radioButtonScreen);
+			this.flowLayoutPanelReportTo.Controls.Add(this.radioButtonPrinter);
+			this.flowLayoutPanelReportTo.Dock = DockStyle.Fill;
+			this.flowLayoutPanelReportTo.Name = "flowLayoutPanelReportTo";
 			// 
 			// radioButtonScreen
 			// 
 			this.radioButtonScreen.AutoSize = true;
 			this.radioButtonScreen.Checked = true;
-			this.radioButtonScreen.Location = new Point(8, 18);
 			this.radioButtonScreen.Name = "radioButtonScreen";
 			this.radioButtonScreen.Text = "*.L.PRINTTOSCREEN";
 			// 
 			// radioButtonPrinter
 			// 
 			this.radioButtonPrinter.AutoSize = true;
-			this.radioButtonPrinter.Location = new Point(96, 18);
 			this.radioButtonPrinter.Name = "radioButtonPrinter";
 			this.radioButtonPrinter.Text = "*.L.PRINTTOPRINTER";
 			// 

@@ -177,7 +177,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			arg.Hint = "Has_NSLDS";
 			ApplicationProcessingModule.Instance.OnRequestCoordination(ref arg);
 			if (arg.Handled)
-				StudentMenu.Items.Find("nSLDSToolStripMenuItem", true)[0].Enabled = Convert.ToBoolean(arg.Data);
+				StudentMenu.Items.FindItems("nSLDSToolStripMenuItem", true)[0].Enabled = Convert.ToBoolean(arg.Data);
 		}
 
 		#region Component Designer generated code

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 {
-	public class FAFSAEntryComponent : AppsEntryBase, IEntry
+	public class FAFSAEntryComponent : AppsEntryBase, IEntry, IDisposable
 	{
 		#region Private Members
 
@@ -184,18 +184,18 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			ToolStripItem[] items = toolbars.StudentMenu.Items.Find("processToolStripMenuItem", false);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("cODAcceptedStudentIDToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("cODAcceptedStudentIDToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("fAAAccessToCPSOnlineToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("fAAAccessToCPSOnlineToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].Enabled = false;
 			foreach (string item in new[] { "saveToolStripMenuItem", "printToolStripMenuItem" })
 			{
-				items = toolbars.StudentMenu.Items.Find(item, true);
+				items = toolbars.StudentMenu.Items.FindItems(item, true);
 				if (items.Length > 0)
 					items[0].Enabled = false;
 			}
@@ -205,7 +205,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 				if (items.Length > 0)
 					items[0].Enabled = false;
 			}
-			items = toolbars.StudentMenu.Items.Find("ListChangesToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("ListChangesToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].Visible = true;
 			toolbars.MenuClicked += Toolbars_MenuClicked;
@@ -216,7 +216,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			ApplicationProcessingModule.Instance.OnRequestCoordination(ref arg);
 			if (arg.Handled)
 			{
-				items = toolbars.StudentMenu.Items.Find("nSLDSToolStripMenuItem", true);
+				items = toolbars.StudentMenu.Items.FindItems("nSLDSToolStripMenuItem", true);
 				items[0].Enabled = Convert.ToBoolean(arg.Data);
 			}
 			//Adding the menu to ensure events are setup

@@ -205,7 +205,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			// 
 			this.textBoxSSN.Name = "textBoxSSN";
 			this.textBoxSSN.ReadOnly = true;
-			this.textBoxSSN.Width = 120;
+			this.textBoxSSN.MinimumSize = new Size(120, 0);
 			// 
 			// labelBrowser
 			// 
