@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using ApplicationObjects;
-using ApplicationProcessing;
-using DradaVia.ED.Gov.SkinListBox;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 {
-	public class FAFSAEntryComponent : AppsEntryBase, IEntry
+	public class FAFSAEntryComponent : AppsEntryBase, IEntry, IDisposable
 	{
 		#region Private Members
 
 		private FAFSAEntryUI userInterface;
-		private WebAppsToolbars toolbars;
+		private AppsToolbars toolbars;
 		private string faaMainURL = string.Empty;
 		private string faaAccessURL = string.Empty;
 		#endregion
@@ -63,7 +60,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 				{
 					ApplicationProcessingModule.Instance.ParentApplication.SetCaption(String.Format("[({0}) {1}]", Genlib.FormatSSN(CurrentStudent.OriginalSSN), Genlib.FormatName(CurrentStudent.FirstName, CurrentStudent.MiddleName, CurrentStudent.LastName, true)));
 					userInterface.OriginalSSN = CurrentStudent.OriginalSSN;
-					toolbars.CurrentStudent = CurrentStudent;
+					if (toolbars != null)
+						toolbars.CurrentStudent = CurrentStudent;
 				}
 				userInterface.LoadAutomationDialog();
 			}
@@ -157,13 +155,18 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			return retVal;
 		}
 
-		public override void SetStudent(ApplicationObjects.StudentChangedEventArgs studentinfo)
+		public override void SetStudent(StudentChangedEventArgs studentinfo)
 		{
 			CurrentStudent = studentinfo.Student;
 			if (toolbars != null)
 				toolbars.CurrentStudent = CurrentStudent;
 			//The UI is disabled if a student is not selected
-			DisplayState = studentinfo.Operation == ApplicationObjects.StudentChangingEnum.StudentChangedAction.StudentChanged ? VisualComponentEnum.ComponentState.Enabled : VisualComponentEnum.ComponentState.Disabled;
+			DisplayState = studentinfo.Operation == StudentChangingEnum.StudentChangedAction.StudentChanged ? VisualComponentEnum.ComponentState.Enabled : VisualComponentEnum.ComponentState.Disabled;
+			if (isActive && userInterface != null)
+			{
+				userInterface.OriginalSSN = CurrentStudent?.OriginalSSN;
+				userInterface.LoadAutomationDialog();
+			}
 		}
 
 		#endregion
@@ -174,22 +177,38 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		/// </summary>
 		private void InitToolbars()
 		{
-			toolbars = new WebAppsToolbars
+			toolbars = new AppsToolbars
 			{
 				CurrentStudent = CurrentStudent
 			};
 			ToolStripItem[] items = toolbars.StudentMenu.Items.Find("processToolStripMenuItem", false);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("cODAcceptedStudentIDToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("cODAcceptedStudentIDToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("fAAAccessToCPSOnlineToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("fAAAccessToCPSOnlineToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].GetCurrentParent().Items.Remove(items[0]);
-			items = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+			items = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
 			if (items.Length > 0)
 				items[0].Enabled = false;
+			foreach (string item in new[] { "saveToolStripMenuItem", "printToolStripMenuItem" })
+			{
+				items = toolbars.StudentMenu.Items.FindItems(item, true);
+				if (items.Length > 0)
+					items[0].Enabled = false;
+			}
+			foreach (string item in new[] { "saveButton", "printButton" })
+			{
+				items = toolbars.WebToolbar.Items.Find(item, false);
+				if (items.Length > 0)
+					items[0].Enabled = false;
+			}
+			items = toolbars.StudentMenu.Items.FindItems("ListChangesToolStripMenuItem", true);
+			if (items.Length > 0)
+				items[0].Visible = true;
+			toolbars.MenuClicked += Toolbars_MenuClicked;
 			//Is there NSLDS Data for this student?
 			CoordinateEventArgs arg = new CoordinateEventArgs();
 			arg.DestinationIdentifierCode = "B";
@@ -197,7 +216,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			ApplicationProcessingModule.Instance.OnRequestCoordination(ref arg);
 			if (arg.Handled)
 			{
-				items = toolbars.StudentMenu.Items.Find("nSLDSToolStripMenuItem", true);
+				items = toolbars.StudentMenu.Items.FindItems("nSLDSToolStripMenuItem", true);
 				items[0].Enabled = Convert.ToBoolean(arg.Data);
 			}
 			//Adding the menu to ensure events are setup
