@@ -92,6 +92,7 @@ namespace DradaVia.ED.Gov.Desktop
             ApplicationObjects.ApplicationDatabase = startup.OpenDatabase(overrides.ApplicationDatabase, "Application");
             ApplicationObjects.SchoolDatabase = startup.OpenDatabase(overrides.SchoolDatabase, "School");
             ApplicationObjects.DataDictionary = new DataDictionaryManager();
+            startup.CreateFolders();
             ReportFactory.Printer = new FolderPrinter(startup.FullPath(standins?.Element("PrinterFolder")?.Value ?? "Printed"));
             EmailMAPI.Outbox = startup.FullPath(standins?.Element("OutboxFolder")?.Value ?? "Outbox");
 
@@ -153,6 +154,28 @@ namespace DradaVia.ED.Gov.Desktop
         public void Dispose()
         {
             (ApplicationObjects.TempFiles as IDisposable)?.Dispose();
+        }
+
+        /// <summary>
+        /// Creates the default import, export and report folders the school database names, where missing
+        /// </summary>
+        private void CreateFolders()
+        {
+            using (System.Data.IDbConnection connection = ApplicationObjects.SchoolDatabase.CreateConnection())
+            {
+                connection.Open();
+                using (System.Data.IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT FILEDIR FROM tbl_A_Filenames WHERE FileTitle = 'DEFAULT' AND FILEDIR IS NOT NULL";
+                    using (System.Data.IDataReader reader = command.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Directory.CreateDirectory(FullPath(reader.GetString(0)));
+                        }
+                    }
+                }
+            }
         }
 
         /// <summary>
