@@ -33,6 +33,11 @@ namespace DradaVia.ED.Gov.Desktop
         private static readonly string[] SchemaParts = { "003_EDCore", "002_Installation19", "001_CodeApps19Apps", "004_Packaging" };
 
         /// <summary>
+        /// Databases created from the schemas in this start
+        /// </summary>
+        private readonly List<string> created = new List<string>();
+
+        /// <summary>
         /// Creates the start of the desktop for a settings file
         /// </summary>
         private DesktopStartup(string settingsfile)
@@ -92,7 +97,10 @@ namespace DradaVia.ED.Gov.Desktop
             ApplicationObjects.ApplicationDatabase = startup.OpenDatabase(overrides.ApplicationDatabase, "Application");
             ApplicationObjects.SchoolDatabase = startup.OpenDatabase(overrides.SchoolDatabase, "School");
             ApplicationObjects.DataDictionary = new DataDictionaryManager();
-            startup.CreateFolders();
+            if (startup.created.Contains("School"))
+            {
+                startup.CreateFolders();
+            }
             ReportFactory.Printer = new FolderPrinter(startup.FullPath(standins?.Element("PrinterFolder")?.Value ?? "Printed"));
             EmailMAPI.Outbox = startup.FullPath(standins?.Element("OutboxFolder")?.Value ?? "Outbox");
 
@@ -157,7 +165,7 @@ namespace DradaVia.ED.Gov.Desktop
         }
 
         /// <summary>
-        /// Creates the default import, export and report folders the school database names, where missing
+        /// Creates the default import, export and report folders a new school database names
         /// </summary>
         private void CreateFolders()
         {
@@ -203,6 +211,7 @@ namespace DradaVia.ED.Gov.Desktop
             SqliteDatabase database = new SqliteDatabase(file);
             if (create)
             {
+                created.Add(schema);
                 foreach (string part in SchemaParts)
                 {
                     string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", part);
