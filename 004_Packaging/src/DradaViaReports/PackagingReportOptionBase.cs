@@ -81,6 +81,14 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         }
 
         /// <summary>
+        /// Shows the help of the Packaging reports for the report's options.
+        /// </summary>
+        public void DisplayHelp()
+        {
+            Genlib.ShowHelp((this as IReportOptions)?.GetInterface(), "P", (int)Module.ModuleNameCodeValueEnum.Packaging);
+        }
+
+        /// <summary>
         /// Performs application-defined tasks associated with freeing, releasing, or resetting unmanaged resources.
         /// </summary>
         public void Dispose()

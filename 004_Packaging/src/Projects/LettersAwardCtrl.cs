@@ -3,26 +3,13 @@ using System.Data;
 using System.Data.Common;
 using System.Reflection;
 using System.Windows.Forms;
-using DradaVia.ED.Gov.Packaging.Data;
-using DradaVia.ED.Gov.Packaging.WizardMsg;
-using GTLogging = Genius.ApplicationLayer.LoggingEnum;
 using DradaVia.ED.Gov.Packaging;
-using GTAppLayer = Genius.ApplicationLayer;
-using DradaVia.ED.Gov.Packaging.Logic;
-using DradaVia.ED.Gov.Packaging.Views;
-using DradaVia.ED.Gov.Packaging.Menus;
-using GTSecurity = Genius.Security.Interface;
+using GTSecurity = DradaVia.ED.Gov;
 using System.IO;
-using GTStateMsg = Genius.ED.AppFrameworkMsg;
 
-using Genius.Lib;
-using Genius.Reporting31;
 
-using GTLib = Genius.ApplicationLayer.Lib;
-using DDE = Genius.ApplicationLayer.DataDictionaryEnum;
-using Conts = Genius.ApplicationLayer.Constants;
+using DDE = DradaVia.ED.Gov.DataDictionaryEnum;
 using System.Drawing;
-using Enc = Genius.ApplicationLayer.Lib.Encryption;
 using System.Collections.Generic;
 
 
@@ -204,7 +191,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 						{
 							reportData.Tables[0].DefaultView.Sort = "SSNORIG";
 						}
-						else if (string.Compare(SortOrder, "Last Name", true) == 0)
+						else if (string.Compare(SortOrder, "LastName", true) == 0)
 						{
 							reportData.Tables[0].DefaultView.Sort = "NAMEL, NAMEF, NAMEM, SSNORIG";
 						}
@@ -431,7 +418,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 				reportData.Tables["Tbl_A_Demographic"].Columns.Add(new DataColumn("Description", typeof(string), "SSNORIG"));
 				return retVal;
 			}
-			else if (string.Compare(SortOrder, "Last Name", true) == 0)
+			else if (string.Compare(SortOrder, "LastName", true) == 0)
 			{
 				reportData.Tables["Tbl_A_Demographic"].Columns.Add(new DataColumn("Description", typeof(string), "iif(NAMEL is null, '', NAMEL + iif(NAMEF is not null OR NAMEM is not null, ', ', '')) + iif(NAMEF is null, '', NAMEF) + iif(NAMEM is null, '', ' ' + NAMEM + '.')"));
 				return retVal;

@@ -30,7 +30,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
         public void DisplayHelp()
         {
-            Genlib.ShowHelp(GetInterface(), "P", Module.ModuleNameCodeValueEnum.Packaging);
+            Genlib.ShowHelp(GetInterface(), "P", (int)Module.ModuleNameCodeValueEnum.Packaging);
         }
 
         public List<IReportOptions> GetAvailableReports()

@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows.Forms;
-using DradaVia.ED.Gov.Packaging.Data;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using DradaVia.ED.Gov.Packaging.Data;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Windows.Forms;
-using DradaVia.ED.Gov.Packaging.Data;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

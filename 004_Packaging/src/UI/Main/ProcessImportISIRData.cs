@@ -1,6 +1,3 @@
-using DradaVia.ED.Gov.Packaging.Config;
-using DradaVia.ED.Gov.Packaging.Constants;
-using DradaVia.Packaging.Constants;
 using System;
 using System.Collections.Concurrent;
 using System.Data;

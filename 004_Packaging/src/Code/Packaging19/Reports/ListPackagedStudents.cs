@@ -3,8 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 
-using DradaVia.ED.Gov.DataDictionary;
-using DradaVia.ED.Gov.Common;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

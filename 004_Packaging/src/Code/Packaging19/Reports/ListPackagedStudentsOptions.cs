@@ -1,8 +1,6 @@
 using System.Data;
 using System.Windows.Forms;
 
-using DradaVia.ED.Gov.Common;
-using DradaVia.ED.Gov.DataDictionary;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

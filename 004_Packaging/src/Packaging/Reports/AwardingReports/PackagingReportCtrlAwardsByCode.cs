@@ -6,16 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using System.ComponentModel;
-using GSB.Reports;
-using GSB.Environment;
-using GSB.Utility;
-using GSB.Controls;
-using GSB.Printing;
-using GSB.Database;
-using GSB.Data;
-using GSB.Localization;
-using GSB.Logging;
-using GSB.Collections;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

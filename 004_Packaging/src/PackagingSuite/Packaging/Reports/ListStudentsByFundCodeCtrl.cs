@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using GeneralToolkit;
-using GeneralToolkitWeb;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

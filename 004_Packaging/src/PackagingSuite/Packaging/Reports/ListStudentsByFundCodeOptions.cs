@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using GeneralToolkit;
-using GeneralToolkitWeb;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
-using DradaVia.GovernmentDataGateway.RecordLayouts;
 using FileHelpers;
-using Genesis.ApplicationFramework;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Genesis.ApplicationFramework;
 using FileHelpers;
 
 namespace DradaVia.ED.Gov.Packaging.Imports

@@ -1,8 +1,6 @@
 using System.Data;
 using System.Data.Common;
 using System.Windows.Forms;
-using Torvavo.Gt2.Ed.Gov.Pl.Rpt;
-using Torvavo.Gt2;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

@@ -4,10 +4,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
     using System.Data;
     using System.Windows.Forms;
 
-    using GALVONIX.Modules.Shared;
 
-    using Printing.Reports;
-    using Printing.Reports.FixedReport;
 
     /// <summary>
     /// Set reports parameters and displays report

@@ -1,10 +1,6 @@
-using DradaVia.ED.Gov.Packaging.UserInterface;
-using DradaVia.ED.Gov.Packaging.Utilities;
-using DradaVia.ED.Query;
 using System;
 using System.Data;
 using System.Windows.Forms;
-using DradaVia.Debug;
 using System.IO;
 
 namespace DradaVia.ED.Gov.Packaging.Reports

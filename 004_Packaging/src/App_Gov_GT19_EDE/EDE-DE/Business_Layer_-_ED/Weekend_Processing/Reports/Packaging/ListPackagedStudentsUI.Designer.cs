@@ -1,4 +1,3 @@
-using GTB;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

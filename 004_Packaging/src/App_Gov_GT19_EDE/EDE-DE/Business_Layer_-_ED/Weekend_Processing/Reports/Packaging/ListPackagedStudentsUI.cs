@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using DradaVia.ED.Gov.Packaging;
 using DradaVia.ED.Gov.Packaging.Reports;
-using GTB;
 
 namespace DradaVia.ED.Gov.Packaging.Reports
 {

@@ -32,7 +32,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
       this.checkBoxAddBudget = new System.Windows.Forms.CheckBox();
       this.checkBoxPrintList = new System.Windows.Forms.CheckBox();
       this.label1 = new System.Windows.Forms.Label();
-      this.gEditBoxButtonAYP = new DradaVia.ED.Gov.Packaging.GEditBoxButton();
+      this.gEditBoxButtonAYP = new DradaVia.ED.Gov.GEditBoxButton();
       this.buttonSelectionCriteria = new System.Windows.Forms.Button();
       this.tableLayoutPanel1.SuspendLayout();
       this.SuspendLayout();
