@@ -464,7 +464,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     this.enrollmentStatus.DefaultView.Sort = "Value";
                 }
 
-                foreach (int? enrollstat in item.ENROLLSTAT)
+                foreach (int? enrollstat in Array.ConvertAll(item.ENROLLSTAT, slot => string.IsNullOrEmpty(slot) ? (int?)null : int.Parse(slot)))
                 {
                     if (enrollstat != null)
                     {

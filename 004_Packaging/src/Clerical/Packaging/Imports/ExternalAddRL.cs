@@ -111,7 +111,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
         [FieldFixedLength(1)]
         [FieldArrayLength(5)]
         [FieldConverter(typeof(DataDictionaryImportFieldConverter), "P.F.ENROLLSTATUS_IMPORT", false, "", "", true)]
-        public int?[] ENROLLSTAT;
+        public string[] ENROLLSTAT;
 
         [FieldFixedLength(1)]
         [FieldConverter(typeof(DataDictionaryImportFieldConverter), "P.F.HOUSE")]
