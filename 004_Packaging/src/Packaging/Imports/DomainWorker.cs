@@ -581,6 +581,9 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             {
                 if (this.domain.LoadStudent(item.SSNORIG, item.NAMEID, item.TRANS, false))
                 {
+                    item.LastName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEL");
+                    item.FirstName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEF");
+                    item.MiddleName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEM");
                     string[] enrollmentStatus = new string[5];
                     foreach (Tuple<string, string, object> field in item.ChangedFields)
                     {
@@ -750,6 +753,9 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             {
                 if (this.domain.LoadStudent(item.SSNORIG, item.NAMEID, item.TRANS, false))
                 {
+                    item.LastName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEL");
+                    item.FirstName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEF");
+                    item.MiddleName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEM");
                     item.Status = 2;
                     if (domain.GetTable("tbl_P_Student").Rows.Count <= 0)
                     {

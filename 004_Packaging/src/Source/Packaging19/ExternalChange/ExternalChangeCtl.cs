@@ -66,13 +66,13 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
         protected override void UpdateCounts(ImportRecordLayoutBase item, bool success)
         {
+            this.ProcessedRecords++;
             switch (item.Status)
             {
                 case 2:
                     if (success)
                         this.Accepted++;
 
-                    this.ProcessedRecords++;
                     break;
 
                 case 3:
