@@ -266,7 +266,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 result &= this.domain.SetField("Tbl_P_Student", "TI", item.Data.Field<int?>("EFC_FTI") ?? 0);
                 result &= this.domain.SetField("Tbl_P_Student", "PC", item.Data.Field<int?>("EFC_PC") ?? 0);
 
-                if (item.Data.Field<string>("VERIFFLAG").Equals("*") || string.IsNullOrWhiteSpace(item.Data.Field<string>("VERIFFLAG")))
+                if (string.Equals(item.Data.Field<string>("VERIFFLAG"), "*") || string.IsNullOrWhiteSpace(item.Data.Field<string>("VERIFFLAG")))
                 {
                     result &= this.domain.SetField("Tbl_P_Student", "VERTYPE", "N");
                 }
