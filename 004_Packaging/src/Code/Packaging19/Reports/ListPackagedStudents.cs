@@ -323,7 +323,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 					table.InsertText(rowNumber, 1, string.Format("{0}", row["NAMEID"]));
 					table.InsertText(rowNumber, 2, string.Format("{0}", row["TRANS"]));
 					table.InsertText(rowNumber, 3, string.Format("{0}", row["NAMEL"]));
-					table.InsertText(rowNumber, 4, string.Format("{0}", row["NAMEF"]));
+					table.InsertText(ExcludeFundData ? rowNumber++ : rowNumber, 4, string.Format("{0}", row["NAMEF"]));
 
 					CurrentStudentPackagingStatus = row["PKGSTAT"].ToString();
 
@@ -350,7 +350,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 					table.InsertText(rowNumber, 5, string.Format("{0}", DBNull.Value.Equals(row["CODE"]) ? string.Empty : row["CODE"]));
 					table.InsertText(rowNumber, 6, string.Format("{0}", (DBNull.Value.Equals(row["REV"]) ? 0 : Convert.ToInt64(row["REV"])).ToString("c0")));
-					table.InsertText(rowNumber, 7, string.Format("{0}", DBNull.Value.Equals(row["DEC"]) ? string.Empty : row["DEC"]));
+					table.InsertText(rowNumber++, 7, string.Format("{0}", DBNull.Value.Equals(row["DEC"]) ? string.Empty : row["DEC"]));
 				}
 			}
 

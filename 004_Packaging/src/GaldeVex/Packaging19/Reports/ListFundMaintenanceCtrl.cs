@@ -42,9 +42,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             this.Report = engine;
 
             this.table = engine.InsertTable(7);
-            this.table.SetColumnStats(0, 8, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
-            this.table.SetColumnStats(1, 30, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);
-            this.table.SetColumnStats(2, 5, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
+            this.table.SetColumnStats(0, 9, PrintingEnum.Justification.Left, 0, PrintingEnum.WrappingMode.Truncate);
+            this.table.SetColumnStats(1, 26, PrintingEnum.Justification.Left, 1, PrintingEnum.WrappingMode.Truncate);
+            this.table.SetColumnStats(2, 8, PrintingEnum.Justification.Center, 1, PrintingEnum.WrappingMode.Truncate);
             this.table.SetColumnStats(3, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
             this.table.SetColumnStats(4, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);
             this.table.SetColumnStats(5, 12, PrintingEnum.Justification.Right, 1, PrintingEnum.WrappingMode.WordWrap);

@@ -225,7 +225,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             table.InsertText(this.rowNumber, 4, $"{data["NAMEL"]}");
             table.InsertText(this.rowNumber, 5, $"{data["NAMEF"]}");
             table.InsertText(this.rowNumber, 6, $"{Convert.ToInt64(data["REV"]).ToString("c0")}");
-            table.InsertText(this.rowNumber, 7, $"{data["DEC"]}");
+            table.InsertText(this.rowNumber++, 7, $"{data["DEC"]}");
 
             if (this.RecordsPrinted == this.reportData.Rows.Count - 1)
             {
