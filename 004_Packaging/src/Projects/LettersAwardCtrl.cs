@@ -1072,8 +1072,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("UPDID", (System.Threading.Thread.CurrentPrincipal as GTSecurity.SecurityAccess)?.UserId, null));
 
 						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("SSNORIG", v["SSNORIG"].ToString(), null));
-						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("ALCT", v["NAMEID"].ToString(), null));
-						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("ALCT", v["TRANS"].ToString(), null));
+						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("NAMEID", v["NAMEID"].ToString(), null));
+						command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("TRANS", v["TRANS"].ToString(), null));
 						command.ExecuteNonQuery();
 					}
 				}

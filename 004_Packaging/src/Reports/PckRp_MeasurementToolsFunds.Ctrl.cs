@@ -69,7 +69,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports {
             Report = reportEngine;
 
             table = reportEngine.InsertTable(2);
-            table.SetColumnStats(0, 85, PrintingEnum.Justification.Left);
+            table.SetColumnStats(0, 80, PrintingEnum.Justification.Left);
             table.SetColumnStats(1, 15, PrintingEnum.Justification.Right);
 
             return true;
