@@ -266,7 +266,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 result &= this.domain.SetField("Tbl_P_Student", "TI", item.Data.Field<int?>("EFC_FTI") ?? 0);
                 result &= this.domain.SetField("Tbl_P_Student", "PC", item.Data.Field<int?>("EFC_PC") ?? 0);
 
-                if (item.Data.Field<string>("VERIFFLAG").Equals("*") || string.IsNullOrWhiteSpace(item.Data.Field<string>("VERIFFLAG")))
+                if (string.Equals(item.Data.Field<string>("VERIFFLAG"), "*") || string.IsNullOrWhiteSpace(item.Data.Field<string>("VERIFFLAG")))
                 {
                     result &= this.domain.SetField("Tbl_P_Student", "VERTYPE", "N");
                 }
@@ -464,7 +464,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     this.enrollmentStatus.DefaultView.Sort = "Value";
                 }
 
-                foreach (int? enrollstat in item.ENROLLSTAT)
+                foreach (int? enrollstat in Array.ConvertAll(item.ENROLLSTAT, slot => string.IsNullOrEmpty(slot) ? (int?)null : int.Parse(slot)))
                 {
                     if (enrollstat != null)
                     {
@@ -581,6 +581,9 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             {
                 if (this.domain.LoadStudent(item.SSNORIG, item.NAMEID, item.TRANS, false))
                 {
+                    item.LastName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEL");
+                    item.FirstName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEF");
+                    item.MiddleName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEM");
                     string[] enrollmentStatus = new string[5];
                     foreach (Tuple<string, string, object> field in item.ChangedFields)
                     {
@@ -750,6 +753,9 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             {
                 if (this.domain.LoadStudent(item.SSNORIG, item.NAMEID, item.TRANS, false))
                 {
+                    item.LastName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEL");
+                    item.FirstName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEF");
+                    item.MiddleName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEM");
                     item.Status = 2;
                     if (domain.GetTable("tbl_P_Student").Rows.Count <= 0)
                     {
