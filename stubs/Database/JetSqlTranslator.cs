@@ -117,7 +117,11 @@ namespace DradaVia.ED.Gov.Stubs
                     }
 
                     Top(tokens);
-                    if (tokens[0].Is("DELETE"))
+                    if (tokens[0].Is("SELECT"))
+                    {
+                        NameColumns(tokens);
+                    }
+                    else if (tokens[0].Is("DELETE"))
                     {
                         tokens.RemoveRange(1, Math.Max(0, Find(tokens, 1, tokens.Count, "FROM") - 1));
                     }
@@ -683,6 +687,45 @@ namespace DradaVia.ED.Gov.Stubs
             }
 
             return types;
+        }
+
+        /// <summary>
+        /// Names the result columns given as table.column the way Jet does: by the column's name, or by table.column
+        /// when two of them share that name (SQLite would name some "column:1" after a nested join)
+        /// </summary>
+        private static void NameColumns(List<Token> tokens)
+        {
+            int start = 1;
+            while (start < tokens.Count && (tokens[start].Is("DISTINCT") || tokens[start].Is("ALL")))
+            {
+                start++;
+            }
+
+            int from = Find(tokens, start, tokens.Count, "FROM");
+            List<int> ends = new List<int>();
+            for (int i = start, depth = 0; i <= (from < 0 ? tokens.Count : from); i++)
+            {
+                if (i == (from < 0 ? tokens.Count : from) || (depth == 0 && tokens[i].Is(",")))
+                {
+                    ends.Add(i);
+                }
+                else if (tokens[i].Is("("))
+                {
+                    depth++;
+                }
+                else if (tokens[i].Is(")"))
+                {
+                    depth--;
+                }
+            }
+
+            List<int> qualified = ends.Where((end, n) => end - (n == 0 ? start : ends[n - 1] + 1) == 3 && tokens[end - 2].Is(".") && tokens[end - 1].IsIdentifier && tokens[end - 3].IsIdentifier).ToList();
+            List<string> names = qualified.Select(end => qualified.Count(e => string.Equals(tokens[e - 1].Text, tokens[end - 1].Text, StringComparison.OrdinalIgnoreCase)) > 1
+                ? tokens[end - 3].Text + "." + tokens[end - 1].Text : tokens[end - 1].Text).ToList();
+            for (int n = qualified.Count - 1; n >= 0; n--)
+            {
+                tokens.InsertRange(qualified[n], new[] { new Token(Kind.Word, "AS"), new Token(Kind.Name, names[n]) });
+            }
         }
 
         /// <summary>Works out the Jet type of an expression: a column, text, @@IDENTITY, IIF, or a function Jet types; else null</summary>
