@@ -342,7 +342,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing
         }
 
         /// <summary>
-        /// Answers the requests sent to Application Processing: GetName, DisplayNSLDS, GetFISAPUI and RunFISAP...
+        /// Answers the requests sent to Application Processing: GetName, DisplayNSLDS, GetFISAPUI, GetQueryObject and RunFISAP...
         /// </summary>
         private void Application_Coordinate(Object sender, CoordinateEventArgs e)
         {
@@ -373,6 +373,11 @@ namespace DradaVia.ED.Gov.ApplicationProcessing
                 case "GetFISAPUI":
                     e.Handled = true;
                     e.Data = new FISAPOptionsUI();
+                    break;
+
+                case "GetQueryObject":
+                    e.Handled = true;
+                    e.Data = new ApplicationProcessingQuery();
                     break;
 
                 default:
