@@ -1,5 +1,3 @@
-using GenerationWeb.TablixDataDefinition;
-using GenerationWeb.TablixExtensions;
 
 namespace DradaVia.ED.Gov.Packaging.Exports
 {

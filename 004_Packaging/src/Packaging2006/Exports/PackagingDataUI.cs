@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using GenerationWeb.TablixDataDefinition;
-using GenerationWeb.TablixExtensions;
 using FileHelpers;
 
 namespace DradaVia.ED.Gov.Packaging.Exports

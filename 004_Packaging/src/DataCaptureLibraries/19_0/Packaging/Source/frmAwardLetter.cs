@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using DradaVia.ED.Gov.Common;
-using Framework;
-using Framework.ControlLibrary;
 
 namespace DradaVia.ED.Gov.Packaging.Entry
 {
