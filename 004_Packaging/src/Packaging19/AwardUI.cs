@@ -92,7 +92,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 message.Append(string.IsNullOrEmpty(caption) ? error.Error : string.Format("{0}: {1}", caption, error.Error));
             }
 
-            MessageBox.Show(message.ToString(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.None);
+            ApplicationObjects.DataDictionary.MessageBox(message.ToString(), MessageBoxButtons.OK, MessageBoxIcon.None, false);
 
             PkgError first = errors.FirstOrDefault(e => !string.IsNullOrEmpty(e.Field));
             FieldEntry entry = first == null ? null : fields.FirstOrDefault(f => string.Equals(f.Table, first.TableName, StringComparison.OrdinalIgnoreCase) && string.Equals(f.Column, first.Field, StringComparison.OrdinalIgnoreCase));
@@ -430,10 +430,10 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 RowHeadersVisible = false,
                 SelectionMode = DataGridViewSelectionMode.FullRowSelect,
                 MultiSelect = false,
-                AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
                 ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize
             };
             grid.Columns.AddRange(columns);
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             return grid;
         }
 

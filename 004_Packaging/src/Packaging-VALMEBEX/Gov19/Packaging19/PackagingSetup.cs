@@ -436,7 +436,14 @@ namespace DradaVia.ED.Gov.Packaging
             {
                 layout.RowStyles.Add(new RowStyle(SizeType.Percent, 100F / page.Specs.Count));
                 spec.Grid = CreateGrid(page, spec);
-                layout.Controls.Add(spec.Grid, 0, layout.Controls.Count);
+                spec.AddButton = new Button { Name = "buttonAdd" + spec.Table, Text = "*.L.ADDBUTTON(1)", AutoSize = true, MinimumSize = new Size(100, 28) };
+                Button delete = new Button { Name = "buttonDelete" + spec.Table, Text = "*.L.DELETEBUTTON(1)", AutoSize = true, MinimumSize = new Size(100, 28) };
+                spec.AddButton.Click += (s, e) => AddRecord(spec);
+                delete.Click += (s, e) => DeleteRecord(spec);
+                Panel panel = new Panel { Dock = DockStyle.Fill, Margin = new Padding(0) };
+                panel.Controls.Add(spec.Grid);
+                panel.Controls.Add(ButtonBar(delete, spec.AddButton));
+                layout.Controls.Add(panel, 0, layout.Controls.Count);
             }
 
             Button save = new Button { Name = "buttonSave" + page.Specs[0].Table, Text = "*.L.SAVEBUTTON", AutoSize = true, MinimumSize = new Size(100, 28) };
@@ -459,10 +466,9 @@ namespace DradaVia.ED.Gov.Packaging
                 Name = "grid" + spec.Table,
                 Dock = DockStyle.Fill,
                 AutoGenerateColumns = false,
-                AllowUserToAddRows = true,
-                AllowUserToDeleteRows = true,
+                AllowUserToAddRows = false,
+                AllowUserToDeleteRows = false,
                 SelectionMode = DataGridViewSelectionMode.CellSelect,
-                AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
                 ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize
             };
 
@@ -490,6 +496,7 @@ namespace DradaVia.ED.Gov.Packaging
                 grid.Columns.Add(gridcolumn);
             }
 
+            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells;
             grid.CellBeginEdit += (s, e) =>
             {
                 // A key is entered on a new record only
@@ -497,14 +504,6 @@ namespace DradaVia.ED.Gov.Packaging
                 if (spec.Columns.Any(c => c.Kind == ColumnKind.Key && c.Column == grid.Columns[e.ColumnIndex].Name) && record != null
                     && record.Row.RowState != DataRowState.Added && record.Row.RowState != DataRowState.Detached)
                 {
-                    e.Cancel = true;
-                }
-            };
-            grid.UserDeletingRow += (s, e) =>
-            {
-                if (e.Row.DataBoundItem is DataRowView record && IsInUse(spec, record.Row))
-                {
-                    ApplicationObjects.DataDictionary.MessageBox("P.M.SetupRecordInUse", record.Row[spec.Keys[0]], MessageBoxButtons.OK);
                     e.Cancel = true;
                 }
             };
@@ -592,18 +591,13 @@ namespace DradaVia.ED.Gov.Packaging
             foreach (TableSpec spec in page.Specs)
             {
                 BindingSource binding = new BindingSource();
-                if (spec.Parent == null)
+                binding.DataSource = new DataView(data.Tables[spec.Table], spec.Parent == null ? string.Empty : "1 = 0", spec.Columns.FirstOrDefault(c => c.Kind == ColumnKind.Counter)?.Column ?? string.Join(", ", spec.Keys), DataViewRowState.CurrentRows);
+                if (spec.Parent != null)
                 {
-                    binding.DataSource = data;
-                    binding.DataMember = spec.Table;
-                }
-                else
-                {
-                    binding.DataSource = page.Specs.First(p => p.Table == spec.Parent).Binding;
-                    binding.DataMember = spec.Parent + "To" + spec.Table;
+                    BindingSource parent = page.Specs.First(p => p.Table == spec.Parent).Binding;
+                    parent.CurrentChanged += (s, e) => ShowChildren(spec, parent);
                 }
 
-                binding.Sort = spec.Columns.FirstOrDefault(c => c.Kind == ColumnKind.Counter)?.Column ?? string.Join(", ", spec.Keys);
                 binding.ListChanged += (s, e) => Binding_ListChanged(page, spec, (BindingSource)s, e);
                 foreach (DataGridViewComboBoxColumn combo in spec.Grid.Columns.OfType<DataGridViewComboBoxColumn>())
                 {
@@ -614,6 +608,61 @@ namespace DradaVia.ED.Gov.Packaging
                 spec.Binding?.Dispose();
                 spec.Binding = binding;
                 spec.Grid.DataSource = binding;
+            }
+
+            foreach (TableSpec spec in page.Specs.Where(s => s.Parent != null))
+            {
+                ShowChildren(spec, page.Specs.First(p => p.Table == spec.Parent).Binding);
+            }
+        }
+
+        /// <summary>
+        /// Shows in a child grid the records of the parent's current record; records are added to it only when there is one
+        /// </summary>
+        private static void ShowChildren(TableSpec spec, BindingSource parent)
+        {
+            DataRowView current = parent.Current as DataRowView;
+            bool haskey = current != null && current.Row.RowState != DataRowState.Detached && spec.ParentColumns.All(c => !DBNull.Value.Equals(current[c]));
+            DataView view = (DataView)spec.Binding.DataSource;
+            view.RowFilter = haskey
+                ? string.Join(" AND ", spec.ChildColumns.Select((c, i) => string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}", c, FilterValue(current[spec.ParentColumns[i]]))))
+                : "1 = 0";
+            spec.AddButton.Enabled = haskey;
+        }
+
+        /// <summary>
+        /// Adds a record to a grid, to be entered there; a child record belongs to its parent's current record
+        /// </summary>
+        private static void AddRecord(TableSpec spec)
+        {
+            spec.Grid.EndEdit();
+            spec.Binding.EndEdit();
+            object record = spec.Binding.AddNew();
+            spec.Binding.Position = spec.Binding.IndexOf(record);
+            DataGridViewColumn first = spec.Grid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => !c.ReadOnly);
+            if (first != null && spec.Binding.Position >= 0 && spec.Binding.Position < spec.Grid.Rows.Count)
+            {
+                spec.Grid.CurrentCell = spec.Grid.Rows[spec.Binding.Position].Cells[first.Index];
+                spec.Grid.Focus();
+            }
+        }
+
+        /// <summary>
+        /// Deletes the current record of a grid, with its child records, unless it is in use
+        /// </summary>
+        private static void DeleteRecord(TableSpec spec)
+        {
+            if (spec.Binding.Current is DataRowView record)
+            {
+                if (IsInUse(spec, record.Row))
+                {
+                    ApplicationObjects.DataDictionary.MessageBox("P.M.SetupRecordInUse", record.Row[spec.Keys[0]], MessageBoxButtons.OK);
+                }
+                else
+                {
+                    spec.Grid.CancelEdit();
+                    spec.Binding.RemoveCurrent();
+                }
             }
         }
 
@@ -660,6 +709,11 @@ namespace DradaVia.ED.Gov.Packaging
             }
 
             DataRowView parent = spec.Parent == null ? null : page.Specs.First(p => p.Table == spec.Parent).Binding.Current as DataRowView;
+            for (int i = 0; parent != null && i < spec.ChildColumns.Length; i++)
+            {
+                record[spec.ChildColumns[i]] = parent[spec.ParentColumns[i]];
+            }
+
             foreach (string column in spec.Inherited ?? new string[0])
             {
                 record[column] = parent == null ? DBNull.Value : parent[column];
@@ -931,6 +985,14 @@ namespace DradaVia.ED.Gov.Packaging
             return entries;
         }
 
+        /// <summary>
+        /// A value written in a row filter
+        /// </summary>
+        private static string FilterValue(object value)
+        {
+            return value is string text ? string.Format("'{0}'", text.Replace("'", "''")) : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
         private static double Number(object value)
         {
             return value == null || DBNull.Value.Equals(value) ? 0 : Convert.ToDouble(value, CultureInfo.InvariantCulture);
@@ -1034,6 +1096,8 @@ namespace DradaVia.ED.Gov.Packaging
             public string[] Audit { get; set; }
 
             public DataGridView Grid { get; set; }
+
+            public Button AddButton { get; set; }
 
             public BindingSource Binding { get; set; }
         }
