@@ -277,7 +277,8 @@ namespace DradaVia.ED.Gov
         public bool ButtonUseDefaultRetrieve { get; set; }
 
         /// <summary>
-        /// Writes the value of the control being edited, when it differs, to the binding source and ends the edit of the current record.
+        /// Writes the value of the control being edited, when it differs, to the binding source and ends the edit of the current record;
+        /// a record being added stays pending until it is saved, so that Saving sees the records saved before it.
         /// </summary>
         public void EndEditing()
         {
@@ -310,7 +311,10 @@ namespace DradaVia.ED.Gov
                 }
             }
 
-            this.bindingSource?.EndEdit();
+            if (!this.AddMode)
+            {
+                this.bindingSource?.EndEdit();
+            }
         }
 
         /// <summary>

@@ -603,7 +603,7 @@ namespace DradaVia.ED.Gov.Packaging
                             };
                         }
 
-                        opLayout = "SELECT [Id], [Sequence], [FieldId], [RecordType] FROM tbl_A_UserLayoutFields WHERE ID IN (SELECT [ID] FROM tbl_A_UserLayout where [SYSTEM] = ?)";
+                        opLayout = "SELECT [ID] AS [ID], [Sequence] AS [Sequence], [FieldId] AS [FIELDID], [RecordType] AS [RecordType] FROM tbl_A_UserLayoutFields WHERE ID IN (SELECT [ID] FROM tbl_A_UserLayout where [SYSTEM] = ?)";
                         using (IDbCommand command = ApplicationObjects.SchoolDatabase.CreateCommand(opLayout, connection))
                         {
                             command.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("1", this.IdentityCode));
