@@ -29,7 +29,7 @@ namespace DradaVia.ED.Gov.Packaging.Exports
         {
             get
             {
-                return string.Format("{0} (*.{1})|*.{1}|All Files (*.*)|*.*", ApplicationObjects.DataDictionary.GetText("P.L.ZipArchive"), ArchiveFileExtension);
+                return string.Format("{0} (*.{1})|*.{1}|All Files (*.*)|*.*", ApplicationObjects.DataDictionary.GetText("*.L.ZipArchive"), ArchiveFileExtension);
             }
         }
 

@@ -180,7 +180,14 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         private void BindGrid(DataGridView grid, string table, string filter, string sort)
         {
             DataTable data = domain.GetTable(table);
-            grid.DataSource = data == null ? null : new BindingSource { DataSource = new DataView(data, filter, sort, DataViewRowState.CurrentRows) };
+            DataView view = data == null ? null : new DataView(data);
+            grid.DataSource = view == null ? null : new BindingSource { DataSource = view };
+            if (view != null)
+            {
+                // Set once bound: binding a view applies the binding's own (empty) filter to it
+                view.RowFilter = filter;
+                view.Sort = sort;
+            }
         }
 
         /// <summary>
@@ -395,7 +402,8 @@ namespace DradaVia.ED.Gov.Packaging.Entry
                 tableLayoutPanelStudent.RowStyles.Add(new RowStyle());
             }
 
-            input.Tag = item;
+            // A check box is captioned by its label alone
+            input.Tag = input is CheckBox ? null : item;
             input.Name = "entry" + column;
             input.Dock = DockStyle.Fill;
             input.Margin = new Padding(2);

@@ -261,7 +261,7 @@ namespace DradaVia.ED.Gov.Packaging
 
             editNumAward = new GEditBox { Name = "editNumAward", Tag = "P.F.NUMAWARD", Width = 60 };
             editMaxAward = new GEditBox { Name = "editMaxAward", Tag = "P.F.MAXAWARD", Width = 60 };
-            checkPellEfcMod = new CheckBox { Name = "checkPellEfcMod", Tag = "P.F.PELLEFCMOD", AutoSize = true };
+            checkPellEfcMod = new CheckBox { Name = "checkPellEfcMod", AutoSize = true };
             comboAwardLetterType = new GComboBox { Name = "comboAwardLetterType", Tag = "P.F.AWARDLTRTYPE", DropDownStyle = ComboBoxStyle.DropDownList, Width = 250 };
             comboResultsDefStatus = new GComboBox { Name = "comboResultsDefStatus", Tag = "P.F.RESULTSDEFSTATUS", DropDownStyle = ComboBoxStyle.DropDownList, Width = 250 };
             comboPriorityDateType = new GComboBox { Name = "comboPriorityDateType", Tag = "P.F.PRIORITY_DATETYPE", DropDownStyle = ComboBoxStyle.DropDownList, Width = 250 };
@@ -591,7 +591,12 @@ namespace DradaVia.ED.Gov.Packaging
             foreach (TableSpec spec in page.Specs)
             {
                 BindingSource binding = new BindingSource();
-                binding.DataSource = new DataView(data.Tables[spec.Table], spec.Parent == null ? string.Empty : "1 = 0", spec.Columns.FirstOrDefault(c => c.Kind == ColumnKind.Counter)?.Column ?? string.Join(", ", spec.Keys), DataViewRowState.CurrentRows);
+                DataView view = new DataView(data.Tables[spec.Table]);
+                binding.DataSource = view;
+
+                // Set once bound: binding a view applies the binding's own (empty) filter to it
+                view.RowFilter = spec.Parent == null ? string.Empty : "1 = 0";
+                view.Sort = spec.Columns.FirstOrDefault(c => c.Kind == ColumnKind.Counter)?.Column ?? string.Join(", ", spec.Keys);
                 if (spec.Parent != null)
                 {
                     BindingSource parent = page.Specs.First(p => p.Table == spec.Parent).Binding;
