@@ -300,7 +300,7 @@ namespace DradaVia.ED.Gov
             {
                 foreach (Binding binding in active.DataBindings)
                 {
-                    object item = binding.BindingManagerBase?.Current;
+                    object item = binding.BindingManagerBase?.Count > 0 && binding.BindingManagerBase.Position >= 0 ? binding.BindingManagerBase.Current : null;
                     object source = item == null ? null : TypeDescriptor.GetProperties(item).Find(binding.BindingMemberInfo.BindingField, true)?.GetValue(item);
                     object value = TypeDescriptor.GetProperties(active).Find(binding.PropertyName, true)?.GetValue(active);
 

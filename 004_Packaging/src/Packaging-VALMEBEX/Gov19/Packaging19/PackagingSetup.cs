@@ -601,6 +601,7 @@ namespace DradaVia.ED.Gov.Packaging
                 {
                     BindingSource parent = page.Specs.First(p => p.Table == spec.Parent).Binding;
                     parent.CurrentChanged += (s, e) => ShowChildren(spec, parent);
+                    parent.ListChanged += (s, e) => ShowChildren(spec, parent);
                 }
 
                 binding.ListChanged += (s, e) => Binding_ListChanged(page, spec, (BindingSource)s, e);
@@ -629,9 +630,14 @@ namespace DradaVia.ED.Gov.Packaging
             DataRowView current = parent.Current as DataRowView;
             bool haskey = current != null && current.Row.RowState != DataRowState.Detached && spec.ParentColumns.All(c => !DBNull.Value.Equals(current[c]));
             DataView view = (DataView)spec.Binding.DataSource;
-            view.RowFilter = haskey
+            string filter = haskey
                 ? string.Join(" AND ", spec.ChildColumns.Select((c, i) => string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}", c, FilterValue(current[spec.ParentColumns[i]]))))
                 : "1 = 0";
+            if (view.RowFilter != filter)
+            {
+                view.RowFilter = filter;
+            }
+
             spec.AddButton.Enabled = haskey;
         }
 
