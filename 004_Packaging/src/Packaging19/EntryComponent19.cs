@@ -270,7 +270,7 @@ namespace DradaVia.ED.Gov.Packaging
             }
 
             // Hide the delete option if no records are packaged or if records don't need packaging
-            toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem")[0].Enabled = AllowEditing().HasFlag(EditModes.Delete) &&
+            toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true)[0].Enabled = AllowEditing().HasFlag(EditModes.Delete) &&
                 !domain.IsNewAward && !ComparisonExtensions.InIgnoreCase(domain.GetField<string>("Tbl_P_Student", "PkgStat"), new string[] { "P", "H", "M" });
         }
 
@@ -279,13 +279,13 @@ namespace DradaVia.ED.Gov.Packaging
             toolbars = new PackagingToolbars();
 
             EditModes edit = AllowEditing();
-            var items = toolbars.StudentMenu.Items.FindItems("saveToolStripMenuItem");
+            var items = toolbars.StudentMenu.Items.FindItems("saveToolStripMenuItem", true);
             if (items.Length > 0)
                 items[0].Enabled = (edit.HasFlag(EditModes.Save) && !isReadOnly);
-            items = toolbars.EntryToolbar.Items.Find("saveButton", true);
+            items = toolbars.EntryToolbar.Items.FindItems("saveButton", true);
             if (items.Length > 0)
                 items[0].Enabled = (edit.HasFlag(EditModes.Save) && !isReadOnly);
-            items = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem");
+            items = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
             if (items.Length > 0)
                 items[0].Enabled = (edit.HasFlag(EditModes.Delete) && !isReadOnly);
             PackagingModule.Instance.OpenStudentBar?.AttachMenu(toolbars.StudentMenu);
@@ -298,9 +298,9 @@ namespace DradaVia.ED.Gov.Packaging
             toolbars.EntryToolbar.Items["unpackageToolStripButton"].Enabled = domain.GetField<bool>("Tbl_P_Student", "IsPackaged") && !isReadOnly;
             toolbars.EntryToolbar.Items["repackageToolStripButton"].Enabled = domain.GetField<bool>("Tbl_P_Student", "IsPackaged") && !isReadOnly;
 
-            toolbars.StudentMenu.Items.FindItems("processPackageToolStripMenuItem")[0].Enabled = toolbars.EntryToolbar.Items["packageToolStripButton"].Enabled && !isReadOnly;
-            toolbars.StudentMenu.Items.FindItems("processUnpackageToolStripMenuItem")[0].Enabled = toolbars.EntryToolbar.Items["unpackageToolStripButton"].Enabled && !isReadOnly;
-            toolbars.StudentMenu.Items.FindItems("processRepackageToolStripMenuItem")[0].Enabled = toolbars.EntryToolbar.Items["repackageToolStripButton"].Enabled && !isReadOnly;
+            toolbars.StudentMenu.Items.FindItems("processPackageToolStripMenuItem", true)[0].Enabled = toolbars.EntryToolbar.Items["packageToolStripButton"].Enabled && !isReadOnly;
+            toolbars.StudentMenu.Items.FindItems("processUnpackageToolStripMenuItem", true)[0].Enabled = toolbars.EntryToolbar.Items["unpackageToolStripButton"].Enabled && !isReadOnly;
+            toolbars.StudentMenu.Items.FindItems("processRepackageToolStripMenuItem", true)[0].Enabled = toolbars.EntryToolbar.Items["repackageToolStripButton"].Enabled && !isReadOnly;
 
             // Update Student information in title bar
             PackagingModule.Instance.ParentApplication.SetCaption
@@ -334,7 +334,7 @@ namespace DradaVia.ED.Gov.Packaging
 
                 PackagingToolbars.CurrentStudent = CurrentStudent;
                 userInterface.UpdateData(false);
-                toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem")[0].Enabled = AllowEditing().HasFlag(EditModes.Delete) &&
+                toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true)[0].Enabled = AllowEditing().HasFlag(EditModes.Delete) &&
                     !domain.IsNewAward && !ComparisonExtensions.InIgnoreCase(domain.GetField<string>("Tbl_P_Student", "PkgStat"), new string[] { "P", "H", "M" });
                 EnablePackagingControls();
             }

@@ -192,7 +192,7 @@ namespace DradaVia.ED.Gov.Global.Entry
         {
             this.toolbars = new GlobalToolbars();
 
-            var foundnodes = this.toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+            var foundnodes = this.toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
             if (foundnodes.Length > 0)
             {
                 foundnodes[0].Enabled = false;
@@ -200,13 +200,13 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             if (this.isReadOnly)
             {
-                foundnodes = this.toolbars.StudentMenu.Items.Find("saveToolStripMenuItem", true);
+                foundnodes = this.toolbars.StudentMenu.Items.FindItems("saveToolStripMenuItem", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;
                 }
 
-                foundnodes = this.toolbars.EntryToolbar.Items.Find("saveButton", true);
+                foundnodes = this.toolbars.EntryToolbar.Items.FindItems("saveButton", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;

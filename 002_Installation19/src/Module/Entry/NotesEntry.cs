@@ -158,7 +158,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 {
                     if (userInterface.Save())
                     {
-                        var deletes = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+                        var deletes = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
                         if (deletes.Length > 0)
                         {
                             deletes[0].Enabled = userInterface.GetNumNotes() != 0;
@@ -201,7 +201,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 foundnodes[0].GetCurrentParent().Items.Remove(foundnodes[0]);
             }
 
-            foundnodes = toolbars.StudentMenu.Items.Find("cODAcceptedStudentIDToolStripMenuItem", true);
+            foundnodes = toolbars.StudentMenu.Items.FindItems("cODAcceptedStudentIDToolStripMenuItem", true);
             if (foundnodes.Length > 0)
             {
                 foundnodes[0].GetCurrentParent().Items.Remove(foundnodes[0]);
@@ -209,13 +209,13 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             if (!AllowEditing() || isReadOnly)
             {
-                foundnodes = toolbars.StudentMenu.Items.Find("saveToolStripMenuItem", true);
+                foundnodes = toolbars.StudentMenu.Items.FindItems("saveToolStripMenuItem", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;
                 }
 
-                foundnodes = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+                foundnodes = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;
@@ -231,7 +231,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             if (userInterface != null)
             {
                 GlobalModule.Instance.ParentApplication.SetCaption($"[({Genlib.FormatSSN(CurrentStudent.OriginalSSN)}) {Genlib.FormatName(CurrentStudent.FirstName, CurrentStudent.MiddleName, CurrentStudent.LastName, true)}]");
-                var foundnodes = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+                var foundnodes = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
 
                 int numnotes = userInterface.LoadStudent(CurrentStudent);
                 if (foundnodes.Length > 0)

@@ -185,13 +185,13 @@ namespace DradaVia.ED.Gov.Global.Entry
                 foundnodes[0].GetCurrentParent().Items.Remove(foundnodes[0]);
             }
 
-            foundnodes = toolbars.StudentMenu.Items.Find("cODAcceptedStudentIDToolStripMenuItem", true);
+            foundnodes = toolbars.StudentMenu.Items.FindItems("cODAcceptedStudentIDToolStripMenuItem", true);
             if (foundnodes.Length > 0)
             {
                 foundnodes[0].GetCurrentParent().Items.Remove(foundnodes[0]);
             }
 
-            foundnodes = toolbars.StudentMenu.Items.Find("deleteToolStripMenuItem", true);
+            foundnodes = toolbars.StudentMenu.Items.FindItems("deleteToolStripMenuItem", true);
             if (foundnodes.Length > 0)
             {
                 foundnodes[0].Enabled = false;
@@ -199,12 +199,12 @@ namespace DradaVia.ED.Gov.Global.Entry
 
             if (isReadOnly)
             {
-                foundnodes = toolbars.StudentMenu.Items.Find("saveToolStripMenuItem", true);
+                foundnodes = toolbars.StudentMenu.Items.FindItems("saveToolStripMenuItem", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;
                 }
-                foundnodes = toolbars.EntryToolbar.Items.Find("saveButton", true);
+                foundnodes = toolbars.EntryToolbar.Items.FindItems("saveButton", true);
                 if (foundnodes.Length > 0)
                 {
                     foundnodes[0].Enabled = false;

@@ -107,7 +107,7 @@ namespace DradaVia.ED.Gov.Packaging
             ea.Hint = "Has_NSLDS";
             PackagingModule.Instance.OnRequestCoordination( ref ea );
             if ( ea.Handled )
-                StudentMenu.Items.FindItems( "nSLDSToolStripMenuItem" )[ 0 ].Enabled = (bool)ea.Data;
+                StudentMenu.Items.FindItems( "nSLDSToolStripMenuItem" , true)[ 0 ].Enabled = (bool)ea.Data;
         }
 
         protected override void Dispose( bool disposing )
