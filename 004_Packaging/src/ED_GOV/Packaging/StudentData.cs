@@ -84,9 +84,7 @@ namespace DradaVia.ED.Gov.Packaging
                 dataNavigator[(int)DataType.Demographic] = new BindingSource();
                 dataNavigator[(int)DataType.Demographic].DataSource = Data;
                 dataNavigator[(int)DataType.Demographic].DataMember = "tbl_A_demographic";
-                dataNavigator[(int)DataType.Student] = new BindingSource();
-                dataNavigator[(int)DataType.Student].DataSource = dataNavigator[(int)DataType.Demographic];
-                dataNavigator[(int)DataType.Student].DataMember = "DemoToStudent";
+                dataNavigator[(int)DataType.Student] = new RelatedBindingSource(dataNavigator[(int)DataType.Demographic], "DemoToStudent");
             }
             else
             {
@@ -96,27 +94,19 @@ namespace DradaVia.ED.Gov.Packaging
             }
             if (Data.Tables.Contains("Tbl_P_StudentBudget"))
             {
-                dataNavigator[(int)DataType.Budget] = new BindingSource();
-                dataNavigator[(int)DataType.Budget].DataSource = dataNavigator[(int)DataType.Student];
-                dataNavigator[(int)DataType.Budget].DataMember = "StudentToBudget";
+                dataNavigator[(int)DataType.Budget] = new RelatedBindingSource(dataNavigator[(int)DataType.Student], "StudentToBudget");
             }
             if (Data.Tables.Contains("tbl_P_StudentFund"))
             {
-                dataNavigator[(int)DataType.Fund] = new BindingSource();
-                dataNavigator[(int)DataType.Fund].DataSource = dataNavigator[(int)DataType.Student];
-                dataNavigator[(int)DataType.Fund].DataMember = "StudentToFunds";
+                dataNavigator[(int)DataType.Fund] = new RelatedBindingSource(dataNavigator[(int)DataType.Student], "StudentToFunds");
             }
             if (Data.Tables.Contains("tbl_P_StudentAwardTerms"))
             {
-                dataNavigator[(int)DataType.Terms] = new BindingSource();
-                dataNavigator[(int)DataType.Terms].DataSource = dataNavigator[(int)DataType.Fund];
-                dataNavigator[(int)DataType.Terms].DataMember = "FundsToTerms";
+                dataNavigator[(int)DataType.Terms] = new RelatedBindingSource(dataNavigator[(int)DataType.Fund], "FundsToTerms");
             }
             if (Data.Tables.Contains("tbl_P_StudentTermDef"))
             {
-                dataNavigator[(int)DataType.TermDefinition] = new BindingSource();
-                dataNavigator[(int)DataType.TermDefinition].DataSource = dataNavigator[(int)DataType.Student];
-                dataNavigator[(int)DataType.TermDefinition].DataMember = "StudentToTermDef";
+                dataNavigator[(int)DataType.TermDefinition] = new RelatedBindingSource(dataNavigator[(int)DataType.Student], "StudentToTermDef");
             }
         }
 
