@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using DradaVia.ED.Gov.Desktop;
+using Xunit;
+
+// The tests share the started program, its databases and ApplicationObjects: one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DradaVia.ED.Gov.Tests
 {
