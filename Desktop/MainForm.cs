@@ -29,7 +29,7 @@ namespace DradaVia.ED.Gov.Desktop
 
         private readonly DesktopStartup startup;
         private readonly MenuStrip menuBar = new MenuStrip();
-        private readonly ToolStripPanel toolPanel = new ToolStripPanel { Dock = DockStyle.Top };
+        private readonly Panel toolPanel = new Panel { Dock = DockStyle.Top, Height = 0 };
         private readonly StatusStrip statusBar = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
         private readonly Timer statusTimer = new Timer();
@@ -400,14 +400,26 @@ namespace DradaVia.ED.Gov.Desktop
             foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
                 toolPanel.Controls.Remove(bar);
+                toolPanel.Height -= bar.Height;
             }
 
             entryMenu = entry?.GetMenuBar();
             entryToolbars = entry?.GetToolBars()?.Where(t => t != null).ToArray() ?? new ToolStrip[0];
             foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
-                toolPanel.Join(bar, toolPanel.Rows.Length);
+                AddBar(bar);
             }
+        }
+
+        /// <summary>
+        /// Adds a menu or tool bar below the bars shown, on a row of its own
+        /// </summary>
+        private void AddBar(ToolStrip bar)
+        {
+            bar.Dock = DockStyle.Top;
+            toolPanel.Controls.Add(bar);
+            toolPanel.Controls.SetChildIndex(bar, 0);
+            toolPanel.Height += bar.Height;
         }
 
         /// <summary>
@@ -438,7 +450,7 @@ namespace DradaVia.ED.Gov.Desktop
                 foreach (ToolStrip bar in module.GetGlobalToolbars() ?? new ToolStrip[0])
                 {
                     moduleToolbars.Add(bar);
-                    toolPanel.Join(bar, toolPanel.Rows.Length);
+                    AddBar(bar);
                 }
 
                 foreach (IToolStripItem item in module.GetGlobalToolStripItems() ?? new IToolStripItem[0])
@@ -446,7 +458,7 @@ namespace DradaVia.ED.Gov.Desktop
                     if (moduleToolbars.Count == 0)
                     {
                         moduleToolbars.Add(new ToolStrip());
-                        toolPanel.Join(moduleToolbars[0], toolPanel.Rows.Length);
+                        AddBar(moduleToolbars[0]);
                     }
 
                     moduleToolbars[0].Items.Add(item.GetItem());
