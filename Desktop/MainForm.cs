@@ -306,6 +306,18 @@ namespace DradaVia.ED.Gov.Desktop
                 help.Click += (s, e) => activeComponent?.DisplayHelp();
                 buttons.Controls.Add(run);
                 buttons.Controls.Add(help);
+                if (components.Any(c => c is IPrint))
+                {
+                    Button criteria = new Button { Text = "&Selection Criteria", Name = "criteriaButton", AutoSize = true, Enabled = false };
+                    criteria.Click += (s, e) => (activeComponent as IPrint)?.ShowSelectionCritiera();
+                    foreach (IPrint print in components.OfType<IPrint>())
+                    {
+                        print.EnableSelectionCriteria += (s, e) => criteria.Enabled = s == activeComponent && e.Enable;
+                    }
+
+                    buttons.Controls.Add(criteria);
+                }
+
                 content.Controls.Add(buttons);
             }
 
