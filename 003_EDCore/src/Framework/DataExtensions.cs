@@ -71,13 +71,14 @@ namespace DradaVia.ED.Gov
 
         /// <summary>
         /// Gives the adapter the INSERT, UPDATE and DELETE commands of the table, on the connection.
-        /// The table is named after its database table; rows are found by its primary key.
+        /// The table is named after its database table; rows are found by the original values of its primary key,
+        /// whose columns are written like the others unless they are insert only.
         /// </summary>
         public static void InitializeDataAdapter(this DataTable table, IDbConnection connection, IDbDataAdapter adapter)
         {
             List<DataColumn> columns = table.Columns.Cast<DataColumn>().Where(c => string.IsNullOrEmpty(c.Expression)).ToList();
             List<DataColumn> inserted = columns.Where(c => !(Rule(c).Item1 && c.DataType != typeof(DateTime)) && !c.AutoIncrement).ToList();
-            List<DataColumn> updated = columns.Where(c => !Rule(c).Item2 && !c.AutoIncrement && !table.PrimaryKey.Contains(c)).ToList();
+            List<DataColumn> updated = columns.Where(c => !Rule(c).Item2 && !c.AutoIncrement).ToList();
 
             adapter.InsertCommand = connection.CreateCommand();
             adapter.InsertCommand.CommandText = string.Format("INSERT INTO [{0}] ({1}) VALUES ({2})", table.TableName, string.Join(", ", inserted.Select(c => "[" + c.ColumnName + "]")), string.Join(", ", inserted.Select(c => "?")));

@@ -334,7 +334,7 @@ namespace DradaVia.ED.Gov.Packaging
             DataTable table = new DataTable("tbl_P_UserFormulas");
             using (IDbCommand cmd = conn.CreateCommand())
             {
-                cmd.CommandText = "SELECT tbl_P_UserFormulas.INDEX, tbl_P_UserFormulas.CODE, tbl_P_UserFormulas.TABLE1, tbl_P_UserFormulas.FIELD1, tbl_P_UserFormulas.OPERAND, tbl_P_UserFormulas.TABLE2, tbl_P_UserFormulas.FIELD2 FROM tbl_P_UserFormulas;";
+                cmd.CommandText = "SELECT tbl_P_UserFormulas.INDEX, tbl_P_UserFormulas.CODE, tbl_P_UserFormulas.TABLE1, tbl_P_UserFormulas.FIELD1, tbl_P_UserFormulas.OPERAND, tbl_P_UserFormulas.TABLE2, tbl_P_UserFormulas.FIELD2 FROM tbl_P_UserFormulas ORDER BY tbl_P_UserFormulas.[INDEX];";
                 table.Load(cmd.ExecuteReader());
                 table.PrimaryKey = new DataColumn[] { table.Columns["Index"], table.Columns["Code"] };
                 table.DefaultView.Sort = "Index";
