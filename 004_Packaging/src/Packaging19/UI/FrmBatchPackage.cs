@@ -285,7 +285,8 @@ namespace DradaVia.ED.Gov.Packaging.Process
 						var sortString = new List<string>();
 						foreach (DataGridViewRow row in this.dataGridView1.Rows)
 						{
-							if (!string.IsNullOrEmpty((string)row.Cells[0].Value))
+							// a sort row left empty holds DBNull (Mono's grid keeps the rows clicked into)
+							if (!string.IsNullOrEmpty(row.Cells[0].Value as string))
 							{
 								sortString.Add((string)row.Cells[0].Value);
 							}

@@ -81,6 +81,11 @@ namespace DradaVia.ED.Gov.Packaging
                                     sqlList.Add($"DELETE * FROM tbl_P_Term");
                                     sqlList.Add($"DELETE * FROM tbl_P_SAP");
                                     sqlList.Add($"DELETE * FROM tbl_P_UserFormulas");
+                                    // the rows that belong to the funds, methodologies and terms cleared above go with them
+                                    sqlList.Add($"DELETE * FROM tbl_P_Fund_RemNeed");
+                                    sqlList.Add($"DELETE * FROM tbl_P_MethodologyFunds");
+                                    sqlList.Add($"DELETE * FROM tbl_P_Award_RemNeed");
+                                    sqlList.Add($"DELETE * FROM tbl_P_TermDefinition");
                                     break;
                                 default:
                                     break;
