@@ -356,7 +356,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 {
                     // check the types and sizes
                     DataRow metaview = childView.GetParentRow("MetaToField");
-                    if ((Int16)fieldview["FieldSize"] >= (Int16)metaview["Length"] && IsCompatibleType((string)metaview["DataType"], (Int16)metaview["Length"], (string)fieldview["PrimitiveType"]))
+                    if (Convert.ToInt16(fieldview["FieldSize"]) >= Convert.ToInt16(metaview["Length"]) && IsCompatibleType((string)metaview["DataType"], Convert.ToInt16(metaview["Length"]), (string)fieldview["PrimitiveType"]))
                     {
                         //set the querytableid
                         childView["QryID"] = fieldview["QryFieldID"];

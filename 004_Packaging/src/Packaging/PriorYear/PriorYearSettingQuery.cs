@@ -305,7 +305,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
                         writer.WriteStartElement("Field");
                         DataRow row = FindExistingField(newField);
-                        if (row == null || pos2 == -1 ||  (short)row["FieldSize"] < (short)priorFields.DefaultView[pos2]["Length"]|| !IsCompatibleType((string)priorFields.DefaultView[pos2]["DataType"], (short)priorFields.DefaultView[pos2]["Length"],  (string)row["PrimitiveType"]))
+                        if (row == null || pos2 == -1 ||  Convert.ToInt16(row["FieldSize"]) < Convert.ToInt16(priorFields.DefaultView[pos2]["Length"])|| !IsCompatibleType((string)priorFields.DefaultView[pos2]["DataType"], Convert.ToInt16(priorFields.DefaultView[pos2]["Length"]),  (string)row["PrimitiveType"]))
                         {
                             writer.WriteAttributeString("InvalidField", "1");
                         }
@@ -328,7 +328,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                             priorFields.DefaultView.Sort = "Table";
                             pos2 = priorFields.DefaultView.Find(new object[] { value.ToString().ToString().Replace("''", "'") });
                             row = FindExistingField(value.ToString());
-                            if (row == null || pos2 == -1 || (short)row["FieldSize"] < (short)priorFields.DefaultView[pos2]["Length"] || !IsCompatibleType((string)priorFields.DefaultView[pos2]["DataType"], (short)priorFields.DefaultView[pos2]["Length"], (string)row["PrimitiveType"]))
+                            if (row == null || pos2 == -1 || Convert.ToInt16(row["FieldSize"]) < Convert.ToInt16(priorFields.DefaultView[pos2]["Length"]) || !IsCompatibleType((string)priorFields.DefaultView[pos2]["DataType"], Convert.ToInt16(priorFields.DefaultView[pos2]["Length"]), (string)row["PrimitiveType"]))
                             {
                                 writer.WriteAttributeString("InvalidValue", "1");
                             }
