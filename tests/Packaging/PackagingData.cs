@@ -262,6 +262,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
                 AddStudent(Clark, "Clark", 2500, "B3", false);
                 AddStudent(Davis, "Davis", 9000, "B3", false);
                 AddStudent(Evans, "Evans", 500, "B3X", false);
+                TestProgram.Startup.GetModule("P").VerifyDatabase();
             }
             finally
             {
