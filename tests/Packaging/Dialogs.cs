@@ -54,6 +54,23 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         /// <summary>
+        /// The first control of a type in a window
+        /// </summary>
+        public static T First<T>(Control form) where T : Control
+        {
+            foreach (Control child in form.Controls)
+            {
+                T found = child as T ?? First<T>(child);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// Presses a button of a window
         /// </summary>
         public static void Press(Control form, string name)

@@ -62,6 +62,25 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         /// <summary>
+        /// Copies the tests' database as it is now into a file of its own, which is returned
+        /// </summary>
+        public string CopyTo(string name)
+        {
+            string copy = Path.Combine(TestProgram.Folder, name);
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + this.file))
+            {
+                connection.Open();
+                using (SqliteCommand command = new SqliteCommand("PRAGMA wal_checkpoint(TRUNCATE)", connection))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            File.Copy(this.file, copy, true);
+            return copy;
+        }
+
+        /// <summary>
         /// Runs statements on the school database
         /// </summary>
         public static void Execute(params string[] statements)
@@ -157,17 +176,27 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         /// <summary>
+        /// Loads a student's packaging record into the packaging domain, as the package processes do
+        /// </summary>
+        public static PkgDomain Load(string ssn)
+        {
+            DataRow record = Read(string.Format("SELECT NAMEID, TRANS FROM tbl_P_Student WHERE SSNORIG = '{0}'", ssn)).Rows[0];
+            PkgDomain domain = new PkgDomain(PkgDomain.Mode.Batch);
+            domain.LoadStudent(ssn, (string)record["NAMEID"], (string)record["TRANS"], true);
+            return domain;
+        }
+
+        /// <summary>
         /// Packages students through the packaging domain and algorithm, as the Package menu item does for each student
         /// </summary>
         public static void Package(params string[] students)
         {
             foreach (string ssn in students)
             {
-                using (PkgDomain domain = new PkgDomain(PkgDomain.Mode.Batch))
+                using (PkgDomain domain = Load(ssn))
+                using (PackageAlgorithm algorithm = new PackageAlgorithm(domain))
                 {
-                    DataRow record = Read(string.Format("SELECT NAMEID, TRANS FROM tbl_P_Student WHERE SSNORIG = '{0}'", ssn)).Rows[0];
-                    domain.LoadStudent(ssn, (string)record["NAMEID"], (string)record["TRANS"], true);
-                    new PackageAlgorithm(domain).Package();
+                    algorithm.Package();
                 }
             }
         }
