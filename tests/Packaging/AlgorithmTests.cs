@@ -22,6 +22,16 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void ANewPackagingRecordTakesTheTermsOfItsProfileAndTheItemsOfItsBudgetAndIsReadyToPackage()
+        {
+            AddStudent("300000006", "Foster", 4000, "B3", false);
+
+            Assert.Equal("1 FALL FULL TIME 2 SPRING FULL TIME", string.Join(" ", Read("SELECT TERM, TERMDESC, ENROLLDESC FROM tbl_P_StudentTermDef WHERE SSNORIG = '300000006' ORDER BY TERM").Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray))));
+            Assert.Equal("Tuition and Fees 6000 Loan Fees 0 Room and Board 3000 Books and Supplies 1000 Transportation 0 Miscellaneous 0", string.Join(" ", Read("SELECT DESCRIPTION, AMOUNT FROM tbl_P_StudentBudget WHERE SSNORIG = '300000006' AND CODE = 'B3' ORDER BY SEQNUM").Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray))));
+            Assert.Equal("10000 6000 Resident R FO 00", string.Join(" ", Read("SELECT BUDGET, UNMETAMOUNT, BUDTITLE, PKGSTAT, NAMEID, TRANS FROM tbl_P_Student WHERE SSNORIG = '300000006'").Rows[0].ItemArray));
+        }
+
+        [Fact]
         public void NeedIsTheBudgetLessTheEfcAndEachFundStopsAtItsLimitAndTheMethodologyShare()
         {
             Package(Clark);

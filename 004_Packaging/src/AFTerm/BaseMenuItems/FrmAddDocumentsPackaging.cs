@@ -28,7 +28,7 @@ namespace DradaVia.ED.Gov.Packaging
         {
             this.InitializeComponent();
             ApplicationObjects.DataDictionary.InitAllFields(this, false, false);
-            this.Text = ApplicationObjects.DataDictionary.GetText("P.L.PackagingAddDocuments");
+            this.Text = ApplicationObjects.DataDictionary.GetText("P.L.PackagingAddDocuments(1)");
 
             this.documents = LoadDocuments();
             this.comboDocument.DataSource = this.documents;
