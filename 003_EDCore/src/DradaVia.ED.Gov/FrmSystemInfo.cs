@@ -160,7 +160,7 @@ namespace DradaVia.ED.Gov
             MinimizeBox = false;
             ShowIcon = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             Text = "System Information";
             ResumeLayout(false);
             PerformLayout();

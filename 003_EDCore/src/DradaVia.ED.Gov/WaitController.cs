@@ -47,7 +47,10 @@ namespace DradaVia.ED.Gov
                 {
                     SynchronizationContext.SetSynchronizationContext(new FormSynchronizationContext(waitForm));
                     Progress = new Progress<ProgressEventArgs>();
-                    Application.Run(waitForm);
+                    // Mono raises Application.ApplicationExit when the message loop of any thread ends (Application.Run);
+                    // a modal loop doesn't. The window is disposed once closed, as under Application.Run.
+                    waitForm.ShowDialog();
+                    waitForm.Dispose();
                 });
                 thread.IsBackground = true;
                 thread.SetApartmentState(ApartmentState.STA);

@@ -1178,7 +1178,39 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
                 item.RecordError = DataDictionary.GetText("A.M.ERR_UPD_DB");
                 success = false;
             }
+            else
+            {
+                success = AddUserDatabaseRecord(item, cmd);
+            }
             return success;
+        }
+
+        /// <summary>
+        /// Adds the user database record that every student of the demographic table has, unless it is there
+        /// </summary>
+        private bool AddUserDatabaseRecord(ISIRDataRL item, IDbCommand cmd)
+        {
+            cmd.Parameters.Clear();
+            cmd.CommandText = "SELECT COUNT(*) FROM tbl_A_UserDatabase WHERE SSNORIG = ?";
+            cmd.Parameters.Add(SchoolDatabase.CreateParameter("SSNORIG", item.SSNORIG));
+            if (Convert.ToInt32(cmd.ExecuteScalar()) > 0)
+            {
+                return true;
+            }
+
+            cmd.Parameters.Clear();
+            cmd.CommandText = "INSERT INTO tbl_A_UserDatabase (SSNORIG, ADDID, ADDDATETIME, UPDID, UPDDATETIME) VALUES (?, ?, Now(), ?, Now())";
+            cmd.Parameters.Add(SchoolDatabase.CreateParameter("SSNORIG", item.SSNORIG));
+            cmd.Parameters.Add(SchoolDatabase.CreateParameter("ADDID", (System.Threading.Thread.CurrentPrincipal as SecurityAccess)?.UserId));
+            cmd.Parameters.Add(SchoolDatabase.CreateParameter("UPDID", (System.Threading.Thread.CurrentPrincipal as SecurityAccess)?.UserId));
+            if (cmd.ExecuteNonQuery() != 1)
+            {
+                item.Status = (int)ImportStatus.Error;
+                item.RecordError = DataDictionary.GetText("A.M.ERR_UPD_DB");
+                return false;
+            }
+
+            return true;
         }
 
         private bool UpdateTransData(ISIRDataRL item, IDbCommand cmd)

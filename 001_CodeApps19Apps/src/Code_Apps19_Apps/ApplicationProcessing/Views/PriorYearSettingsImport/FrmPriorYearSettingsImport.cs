@@ -284,6 +284,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 		/// </summary>
 		private void RefreshRows()
 		{
+			//a setting dropped while counting refreshes the flags in between: the rows are still being added
+			bool wasRefreshing = refreshing;
 			refreshing = true;
 			try
 			{
@@ -310,7 +312,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 			}
 			finally
 			{
-				refreshing = false;
+				refreshing = wasRefreshing;
 			}
 			EnableButtons();
 		}
@@ -320,17 +322,21 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 		/// </summary>
 		private void RefreshImportFlags()
 		{
+			bool wasRefreshing = refreshing;
 			refreshing = true;
 			try
 			{
 				foreach (DataGridViewRow row in dataGridViewSettings.Rows)
 				{
-					row.Cells[ImportColumn.Index].Value = ((IPriorYearSettingImport)row.Tag).Import;
+					if (row.Tag != null)
+					{
+						row.Cells[ImportColumn.Index].Value = ((IPriorYearSettingImport)row.Tag).Import;
+					}
 				}
 			}
 			finally
 			{
-				refreshing = false;
+				refreshing = wasRefreshing;
 			}
 		}
 

@@ -151,7 +151,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		{
 			if (!string.IsNullOrEmpty(faaMainURL))
 			{
-				System.Diagnostics.Process.Start(faaMainURL);
+				//as the FAFSA tab opens it: a relative address is a page beside the settings, and under Mono a computer without a browser throws
+				FAFSAEntryUI.OpenInBrowser(this.FindForm(), faaMainURL);
 			}
 		}
 

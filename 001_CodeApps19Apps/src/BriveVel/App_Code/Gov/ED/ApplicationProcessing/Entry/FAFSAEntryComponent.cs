@@ -63,6 +63,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 					if (toolbars != null)
 						toolbars.CurrentStudent = CurrentStudent;
 				}
+				else
+					userInterface.OriginalSSN = null;
 				userInterface.LoadAutomationDialog();
 			}
 			return retVal;

@@ -104,9 +104,11 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		}
 
 		/// <summary>
-		/// Opens an address in the system's web browser
+		/// Opens an address in the system's web browser; a computer without one gets a message
 		/// </summary>
-		private void OpenInBrowser(string url)
+		/// <param name="owner">The window asking</param>
+		/// <param name="url">The address from the settings</param>
+		internal static void OpenInBrowser(IWin32Window owner, string url)
 		{
 			try
 			{
@@ -115,18 +117,18 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			catch (Exception ex)
 			{
 				ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application);
-				MessageBox.Show(this, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(owner, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
 
 		private void ButtonOpenFAAAccess_Click(object sender, EventArgs e)
 		{
-			OpenInBrowser(faaAccessURL);
+			OpenInBrowser(this, faaAccessURL);
 		}
 
 		private void ButtonOpenFAAMain_Click(object sender, EventArgs e)
 		{
-			OpenInBrowser(faaMainURL);
+			OpenInBrowser(this, faaMainURL);
 		}
 		#endregion
 

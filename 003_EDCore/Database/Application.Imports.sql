@@ -1,0 +1,4 @@
+-- Texts of the import framework's windows.
+-- Microsoft Access (Jet) DDL: one statement per ;-terminated line group; runs after Application.sql.
+INSERT INTO DataDictionary ([ID], [Module], Category, [Caption], AltCaption, [Description], TableFieldName, FieldSize, PrimitiveType, DisplayFormat, ValidValues, DataRestrictionType, DataRestrictionValue, ValidationExpression, IsRequired, DefaultValue) VALUES ('ARCHIVEDATE', '*', 'L', 'Archived', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, False, NULL);
+INSERT INTO DataDictionary ([ID], [Module], Category, [Caption], AltCaption, [Description], TableFieldName, FieldSize, PrimitiveType, DisplayFormat, ValidValues, DataRestrictionType, DataRestrictionValue, ValidationExpression, IsRequired, DefaultValue) VALUES ('LASTIMPORTDATE', '*', 'L', 'Last Imported', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, False, NULL);
