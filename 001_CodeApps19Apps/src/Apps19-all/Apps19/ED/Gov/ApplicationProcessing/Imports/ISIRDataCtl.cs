@@ -374,7 +374,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
           ssnOrNameChanged = true;
         }
 
-        if (!(item.LicenseState == null) && !item.LicenseState.Equals(item.LICSTATE))
+        if (!(item.LicenseState == null) && !item.LicenseState.Equals(item.LICSTATE.Trim()))
         {
           reportStreamWriter.WriteLine(string.Format("{0}{1}{2}", ApplicationObjects.DataDictionary.GetText("A.F.LICSTATE(1)").PadRight(strlen1), item.LicenseState.PadRight(strlen2), item.LICSTATE));
           reportStreamWriter.Flush();
