@@ -180,7 +180,11 @@ namespace DradaVia.ED.Gov
 
             foreach (ProcessWorker worker in Workers)
             {
-                workerTasks.Add(Task.Factory.StartNew(() => worker.Start(CancelSource.Token), CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default));
+                Task task = Task.Factory.StartNew(() => worker.Start(CancelSource.Token), CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+
+                // a worker that fails leaves its records unfinished: the import ends there, reporting the failure
+                task.ContinueWith(failed => Complete(), TaskContinuationOptions.OnlyOnFaulted);
+                workerTasks.Add(task);
             }
 
             workerTasks[0].ContinueWith(task =>

@@ -431,7 +431,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
           ssnOrNameChanged = true;
         }
 
-        if (!item.NSLDSMATCH.Equals(item.CurrentNSLDSMatchFlag))
+        if (!item.NSLDSMATCH.Trim().Equals(item.CurrentNSLDSMatchFlag))
         {
           reportStreamWriter.WriteLine(string.Format("{0}{1}{2}", ApplicationObjects.DataDictionary.GetText("A.F.NSLDSMATCH").PadRight(strlen1), item.CurrentNSLDSMatchFlag.PadRight(strlen2), item.NSLDSMATCH));
           reportStreamWriter.Flush();
@@ -458,8 +458,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
 
         if (row != null)
         {
-          item.CurrentEFC = row.Field<int>("EFC");
-          item.CurrentNSLDSMatchFlag = row.Field<string>("NSLDSMATCH");
+          item.CurrentEFC = row.Field<int?>("EFC");
+          item.CurrentNSLDSMatchFlag = row.Field<string>("NSLDSMATCH") ?? string.Empty;
         }
       }
     }
