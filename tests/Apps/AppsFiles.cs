@@ -128,6 +128,15 @@ namespace DradaVia.ED.Gov.Tests.Apps
         }
 
         /// <summary>
+        /// The Application Processing component of the desktop's Imports page
+        /// </summary>
+        public static ImportComponent ImportPage()
+        {
+            Assert.True(TestProgram.Desktop.ShowPage(3));
+            return TestProgram.Desktop.Components.OfType<ImportComponent>().Single();
+        }
+
+        /// <summary>
         /// Runs an import of the import page, pressing OK on its results as the user does
         /// </summary>
         public static bool RunImport(IImportOptions import)

@@ -19,7 +19,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 AppsFiles.IsirRecord("201000002", "RI", "01", '8'));
             string report = AppsFiles.ReportFile("isir201.pdf");
 
-            ISIRDataImport import = ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
             Assert.True(import.VerifyFile(file));
             ISIRDataImportUI options = (ISIRDataImportUI)import.GetInterface();
             options.PromptForDuplicates = true;
@@ -59,7 +59,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 AppsFiles.IsirRecord("201000011", "RI", "01", '9', "EFC=00X500"),
                 AppsFiles.IsirRecord(string.Empty, "RI", "01", '9'));
             string report = AppsFiles.ReportFile("isir211.pdf");
-            ISIRDataImport import = ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
             import.FileType = ImportEnums.FileType.NewFile;
             import.ImportFile = file;
             import.OutputTo = PrintingEnum.PrinterOutputOptions.File;
@@ -84,7 +84,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
             AppsFiles.ImportIsirs("ISIR231.DAT", AppsFiles.IsirRecord("203000001", "RI", "01", '9'));
             string file = AppsFiles.IsirFile("ISIR232.DAT", AppsFiles.IsirRecord("203000001", "RI", "02", '9', "NAMEF=ANNA", "PADDRESS=9 ELM ST", "EFC=000900"));
             string report = AppsFiles.ReportFile("isir232.pdf");
-            ISIRDataImport import = ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
             ISIRDataImportUI options = (ISIRDataImportUI)import.GetInterface();
             options.CompareWithDemo = true;
             options.UpdateDemo = true;
@@ -132,12 +132,6 @@ namespace DradaVia.ED.Gov.Tests.Apps
             }
 
             Assert.Equal(imported, AppsFiles.Rows("SELECT SSNORIG FROM tbl_E_ISIR WHERE SSNORIG LIKE ? ORDER BY SSNORIG", first + "%").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
-        }
-
-        private static ImportComponent ImportPage()
-        {
-            Assert.True(TestProgram.Desktop.ShowPage(3));
-            return TestProgram.Desktop.Components.OfType<ImportComponent>().Single();
         }
 
         /// <summary>
