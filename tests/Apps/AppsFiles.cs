@@ -70,19 +70,18 @@ namespace DradaVia.ED.Gov.Tests.Apps
         /// </summary>
         public static string WriteFile(string name, params string[] lines)
         {
-            // the program runs, with its databases, before a file is made for it
-            Assert.NotNull(TestProgram.Startup);
-            string file = Path.Combine(TestProgram.Folder, "AppsFiles", name);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            string file = ReportFile(name);
             File.WriteAllText(file, string.Concat(lines.Select(line => line + "\r\n")), Encoding.ASCII);
             return file;
         }
 
         /// <summary>
-        /// A path for a report under the test program's folder
+        /// A path for a file under the test program's folder
         /// </summary>
         public static string ReportFile(string name)
         {
+            // the program runs, its modules loaded on the desktop, before a file is made for it
+            Assert.NotNull(TestProgram.Desktop);
             Directory.CreateDirectory(Path.Combine(TestProgram.Folder, "AppsFiles"));
             return Path.Combine(TestProgram.Folder, "AppsFiles", name);
         }

@@ -17,7 +17,6 @@ namespace DradaVia.ED.Gov.Tests.Apps
             AppsFiles.ImportIsirs("ISIR204.DAT",
                 AppsFiles.IsirRecord("204000001", "RI", "01", '9', AppsFiles.Nslds),
                 AppsFiles.IsirRecord("204000002", "RI", "01", '9'));
-            Assert.NotNull(TestProgram.Desktop);
             OpenStudentBar students = ApplicationProcessingModule.Instance.OpenStudentBar;
             try
             {

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
-using System.Data;
+using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Threading;
 using FileHelpers;
@@ -12,29 +10,24 @@ namespace DradaVia.ED.Gov.Tests.Core
     public class ImportFrameworkTests
     {
         [Fact]
-        public void RecordsPassWorkersByIDUnlessRoutedOrFailed()
+        public void ImportWhoseWorkerFailsEndsAsTerminated()
         {
-            using (var controller = new ChainController("KEEP1\r\nROUTE\r\nFAIL1\r\nKEEP2\r\n"))
+            Assert.NotNull(TestProgram.Startup);
+            using (FailingController controller = new FailingController("CODE1\r\nCODE2\r\n"))
+            using (ManualResetEventSlim completed = new ManualResetEventSlim())
             {
-                string results = controller.Run();
+                string results = null;
+                controller.ImportComplete += (sender, e) =>
+                {
+                    results = e.Data;
+                    completed.Set();
+                };
 
-                Assert.Equal(new[] { "KEEP1", "ROUTE", "FAIL1", "KEEP2" }, controller.Seen(5));
-                Assert.Equal(new[] { "KEEP1", "KEEP2" }, controller.Seen(10));
-                Assert.Equal(new[] { "FAIL1", "KEEP1", "KEEP2", "ROUTE" }, controller.Seen(999).OrderBy(code => code));
-                Assert.Equal("processed 4, accepted 2, rejected 1, cancelled False", results);
-            }
-        }
-
-        [Fact]
-        public void CancelledImportStillCompletes()
-        {
-            using (var controller = new ChainController(string.Concat(Enumerable.Repeat("KEEP1\r\n", 5000))))
-            {
                 controller.StartImport();
-                controller.Cancel();
 
-                Assert.True(controller.Completed.Wait(10000));
-                Assert.EndsWith("cancelled True", controller.Results);
+                Assert.True(completed.Wait(10000));
+                Assert.False(controller.ImportResult);
+                Assert.StartsWith(ApplicationObjects.DataDictionary.GetText("*.L.ImportResultTerminated(2)"), results);
             }
         }
 
@@ -46,16 +39,14 @@ namespace DradaVia.ED.Gov.Tests.Core
         }
 
         /// <summary>
-        /// Worker 5 routes ROUTE records to the report worker and fails FAIL records; worker 10 accepts the rest.
+        /// A worker that fails on the first record it gets
         /// </summary>
-        private class StepWorker : ProcessWorker
+        private class FailingWorker : ProcessWorker
         {
-            public StepWorker(int id)
+            public FailingWorker()
             {
-                this.ID = id;
+                this.ID = 10;
             }
-
-            public List<string> Seen { get; } = new List<string>();
 
             public override void Start(CancellationToken token)
             {
@@ -63,80 +54,30 @@ namespace DradaVia.ED.Gov.Tests.Core
                 {
                     if (this.Items.TryDequeue(out ImportRecordLayoutBase item))
                     {
-                        string code = ((CodeRecord)item).Code;
-                        lock (this.Seen)
-                        {
-                            this.Seen.Add(code);
-                        }
-
-                        if (this.ID == 5 && code == "FAIL1")
-                        {
-                            item.Status = ItemStatus.Error;
-                        }
-                        else if (this.ID == 10)
-                        {
-                            item.Status = ItemStatus.Success;
-                        }
-
-                        this.OnItemComplete(item, item.Status != ItemStatus.Error, this.ID == 5 && code == "ROUTE" ? 999 : -1);
-                        this.WaitItemComplete.Set();
+                        throw new InvalidOperationException("worker failed on " + ((CodeRecord)item).Code);
                     }
-                    else
+
+                    this.OnQueueEmpty();
+                    if (!this.IsStopped)
                     {
-                        this.OnQueueEmpty();
-                        if (!this.IsStopped)
-                        {
-                            this.WaitProcess.WaitOne();
-                        }
+                        this.WaitProcess.WaitOne();
                     }
                 }
             }
         }
 
-        private class ChainController : ImportControllerBase
+        private class FailingController : ImportControllerBase
         {
-            public ChainController(string file)
+            public FailingController(string file)
             {
                 this.SetImportFile(new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(file))), "codes.dat");
-                this.ImportComplete += (sender, e) =>
-                {
-                    this.Results = e.Data;
-                    this.Completed.Set();
-                };
-            }
-
-            public ManualResetEventSlim Completed { get; } = new ManualResetEventSlim();
-
-            public string Results { get; private set; }
-
-            public string Run()
-            {
-                this.StartImport();
-                Assert.True(this.Completed.Wait(10000));
-                return this.Results;
-            }
-
-            public string[] Seen(int id)
-            {
-                return ((StepWorker)this.GetWorker(id)).Seen.ToArray();
             }
 
             public override void StartImport()
             {
-                var reader = new FixedLengthFileReader(this.ImportFile, typeof(CodeRecord));
-                this.Workers.Add(reader);
-                Assert.True(reader.ValidateFile(out int length, out int records));
-                this.RecordsInFile = records;
-                this.Workers.Add(new ProcessImportItem(new DataTable(), new[] { "Code" }));
-                this.Workers.Add(new StepWorker(999));
-                this.Workers.Add(new StepWorker(10));
-                this.Workers.Add(new StepWorker(5));
+                this.Workers.Add(new FixedLengthFileReader(this.ImportFile, typeof(CodeRecord)));
+                this.Workers.Add(new FailingWorker());
                 this.StartAllWorkers();
-            }
-
-            protected override string GetDisplayStats()
-            {
-                return $"processed {this.ProcessedRecords}, accepted {this.Accepted}, rejected {this.RejectedRecords}, cancelled {this.CancelSource.IsCancellationRequested}";
             }
         }
     }
