@@ -19,16 +19,11 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 AppsFiles.IsirRecord("201000002", "RI", "01", '8'));
             string report = AppsFiles.ReportFile("isir201.pdf");
 
-            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            ISIRDataImport import = NewImport(ImportEnums.FileType.NewFile, file, report);
             Assert.True(import.VerifyFile(file));
             ISIRDataImportUI options = (ISIRDataImportUI)import.GetInterface();
             options.PromptForDuplicates = true;
             options.ImportNSLDSData = true;
-            import.FileType = ImportEnums.FileType.NewFile;
-            import.ImportFile = file;
-            import.OutputTo = PrintingEnum.PrinterOutputOptions.File;
-            import.ReportFile = report;
-            import.ReportPassword = string.Empty;
 
             Assert.True(AppsFiles.RunImport(import));
 
@@ -59,12 +54,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 AppsFiles.IsirRecord("201000011", "RI", "01", '9', "EFC=00X500"),
                 AppsFiles.IsirRecord(string.Empty, "RI", "01", '9'));
             string report = AppsFiles.ReportFile("isir211.pdf");
-            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
-            import.FileType = ImportEnums.FileType.NewFile;
-            import.ImportFile = file;
-            import.OutputTo = PrintingEnum.PrinterOutputOptions.File;
-            import.ReportFile = report;
-            import.ReportPassword = string.Empty;
+            ISIRDataImport import = NewImport(ImportEnums.FileType.NewFile, file, report);
 
             Assert.True(AppsFiles.RunImport(import));
 
@@ -84,16 +74,11 @@ namespace DradaVia.ED.Gov.Tests.Apps
             AppsFiles.ImportIsirs("ISIR231.DAT", AppsFiles.IsirRecord("203000001", "RI", "01", '9'));
             string file = AppsFiles.IsirFile("ISIR232.DAT", AppsFiles.IsirRecord("203000001", "RI", "02", '9', "NAMEF=ANNA", "PADDRESS=9 ELM ST", "EFC=000900"));
             string report = AppsFiles.ReportFile("isir232.pdf");
-            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            ISIRDataImport import = NewImport(ImportEnums.FileType.NewFile, file, report);
             ISIRDataImportUI options = (ISIRDataImportUI)import.GetInterface();
             options.CompareWithDemo = true;
             options.UpdateDemo = true;
             options.IdentifyActivatedTransactions = true;
-            import.FileType = ImportEnums.FileType.NewFile;
-            import.ImportFile = file;
-            import.OutputTo = PrintingEnum.PrinterOutputOptions.File;
-            import.ReportFile = report;
-            import.ReportPassword = string.Empty;
 
             Assert.True(AppsFiles.RunImport(import));
 
@@ -132,6 +117,35 @@ namespace DradaVia.ED.Gov.Tests.Apps
             }
 
             Assert.Equal(imported, AppsFiles.Rows("SELECT SSNORIG FROM tbl_E_ISIR WHERE SSNORIG LIKE ? ORDER BY SSNORIG", first + "%").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+        }
+
+        [Fact]
+        public void ArchivedFileIsImportedAgainFromTheArchive()
+        {
+            string file = AppsFiles.IsirFile("ISIR221.DAT", AppsFiles.IsirRecord("201000021", "RI", "01", '9'));
+            Assert.True(AppsFiles.RunImport(NewImport(ImportEnums.FileType.NewFile, file, AppsFiles.ReportFile("isir221.pdf"))));
+            string archived = Directory.GetFiles(Path.Combine(TestProgram.Folder, "Imports", "Archive", "A", "ISIR"), "*_ISIR221.DAT.gz").Single();
+            File.SetLastWriteTime(archived, new DateTime(2018, 7, 1));
+            string report = AppsFiles.ReportFile("isir221-again.pdf");
+
+            Assert.True(AppsFiles.RunImport(NewImport(ImportEnums.FileType.Archive, archived, report)));
+
+            Assert.True(File.GetLastWriteTime(archived) > new DateTime(2018, 7, 1));
+            AppsFiles.Holds(AppsFiles.PdfText(report), "- ArchiveFile", "201-00-0021 RI 01 RIVERA, ANA M. Duplicate record skipped", "Total records accepted: 0");
+        }
+
+        /// <summary>
+        /// The ISIR import of the Imports page, its report going to a file
+        /// </summary>
+        private static ISIRDataImport NewImport(ImportEnums.FileType type, string file, string report)
+        {
+            ISIRDataImport import = AppsFiles.ImportPage().GetAvailableImports().OfType<ISIRDataImport>().Single();
+            import.FileType = type;
+            import.ImportFile = file;
+            import.OutputTo = PrintingEnum.PrinterOutputOptions.File;
+            import.ReportFile = report;
+            import.ReportPassword = string.Empty;
+            return import;
         }
 
         /// <summary>
