@@ -25,6 +25,7 @@ namespace DradaVia.ED.Gov.Desktop
                 return 1;
             }
 
+            Application.ThreadException += (s, e) => ApplicationObjects.Logger.LogException(e.Exception, false, ExceptionLoggingEnum.ExceptionType.Application);
             using (startup)
             using (MainForm form = new MainForm(startup))
             {
