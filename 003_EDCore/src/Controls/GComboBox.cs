@@ -348,7 +348,7 @@ namespace DradaVia.ED.Gov
                 object item = this.Items[e.Index];
                 bool selected = (e.State & DrawItemState.Selected) == DrawItemState.Selected;
 
-                TextRenderer.DrawText(e.Graphics, this.GetItemText(item), e.Font ?? this.Font, e.Bounds, selected ? SystemColors.HighlightText : this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
+                TextRenderer.DrawText(e.Graphics, this.GetItemText(item), e.Font ?? this.Font, e.Bounds, selected ? SystemColors.HighlightText : this.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
 
                 if (selected && this.DroppedDown)
                 {

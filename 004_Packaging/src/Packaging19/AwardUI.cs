@@ -451,7 +451,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
         private static DataGridViewColumn Column(string column, string item, bool editable, bool list = false)
         {
             DataGridViewColumn gridcolumn = list
-                ? new DataGridViewComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing }
+                ? new DataGridViewGComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing }
                 : (DataGridViewColumn)new DataGridViewTextBoxColumn();
             gridcolumn.Name = column;
             gridcolumn.DataPropertyName = column;

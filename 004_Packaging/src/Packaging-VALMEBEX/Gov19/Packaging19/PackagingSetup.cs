@@ -482,7 +482,7 @@ namespace DradaVia.ED.Gov.Packaging
                         break;
                     case ColumnKind.List:
                     case ColumnKind.Query:
-                        gridcolumn = new DataGridViewComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.DropDownButton, DisplayMember = "Display", ValueMember = "Value" };
+                        gridcolumn = new DataGridViewGComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.DropDownButton, DisplayMember = "Display", ValueMember = "Value" };
                         break;
                     default:
                         gridcolumn = new DataGridViewTextBoxColumn();
@@ -496,7 +496,6 @@ namespace DradaVia.ED.Gov.Packaging
                 grid.Columns.Add(gridcolumn);
             }
 
-            grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells;
             grid.CellBeginEdit += (s, e) =>
             {
                 // A key is entered on a new record only
@@ -505,6 +504,14 @@ namespace DradaVia.ED.Gov.Packaging
                     && record.Row.RowState != DataRowState.Added && record.Row.RowState != DataRowState.Detached)
                 {
                     e.Cancel = true;
+                }
+            };
+            grid.EditingControlShowing += (s, e) =>
+            {
+                // Mono's grid leaves the width of the editing list to the cell
+                if (e.Control is ComboBox list && grid.CurrentCell?.OwningColumn is DataGridViewComboBoxColumn listcolumn)
+                {
+                    list.DropDownWidth = listcolumn.DropDownWidth;
                 }
             };
             grid.DataError += (s, e) =>
@@ -608,12 +615,23 @@ namespace DradaVia.ED.Gov.Packaging
                 foreach (DataGridViewComboBoxColumn combo in spec.Grid.Columns.OfType<DataGridViewComboBoxColumn>())
                 {
                     ColumnSpec column = spec.Columns.First(c => c.Column == combo.Name);
-                    combo.DataSource = column.Kind == ColumnKind.Query ? QueryEntries(data.Tables[spec.Table], column.Column) : ListEntries(data.Tables[spec.Table], column);
+                    DataTable entries = column.Kind == ColumnKind.Query ? QueryEntries(data.Tables[spec.Table], column.Column) : ListEntries(data.Tables[spec.Table], column);
+                    combo.DataSource = entries;
+
+                    // The list is as wide as its longest entry
+                    combo.DropDownWidth = Math.Max(combo.Width, entries.Rows.Cast<DataRow>().Select(r => TextRenderer.MeasureText(r["Display"].ToString(), spec.Grid.Font).Width + SystemInformation.VerticalScrollBarWidth + 8).DefaultIfEmpty(0).Max());
                 }
 
                 spec.Binding?.Dispose();
                 spec.Binding = binding;
                 spec.Grid.DataSource = binding;
+
+                // Sized once, so that cells don't move while they are entered; a list column is as wide as its list
+                spec.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
+                foreach (DataGridViewComboBoxColumn combo in spec.Grid.Columns.OfType<DataGridViewComboBoxColumn>())
+                {
+                    combo.Width = Math.Max(combo.Width, combo.DropDownWidth);
+                }
             }
 
             foreach (TableSpec spec in page.Specs.Where(s => s.Parent != null))
@@ -713,6 +731,22 @@ namespace DradaVia.ED.Gov.Packaging
         /// </summary>
         private void Binding_ListChanged(SetupPage page, TableSpec spec, BindingSource binding, ListChangedEventArgs e)
         {
+            if (e.ListChangedType == ListChangedType.ItemAdded && spec.Grid.Rows.Count > binding.Count)
+            {
+                // Mono's DataView tells of an added record again when it is committed, and its grid shows it twice: show the list
+                // again once the grid is done with the record
+                spec.Grid.BeginInvoke((Action)(() =>
+                {
+                    if (spec.Grid.Rows.Count != binding.Count)
+                    {
+                        object current = binding.Current;
+                        binding.ResetBindings(false);
+                        binding.Position = Math.Max(binding.IndexOf(current), 0);
+                    }
+                }));
+                return;
+            }
+
             if (e.ListChangedType != ListChangedType.ItemAdded || e.NewIndex < 0 || e.NewIndex >= binding.Count || !(binding[e.NewIndex] is DataRowView record)
                 || record.Row.RowState != DataRowState.Detached)
             {
