@@ -47,7 +47,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
             ApplicationObjects.DataDictionary.InitAllFields(this, true, false);
 
             domain.StudentChildTableUpdate += Domain_StudentChildTableUpdate;
-            EnableEntry();
+            ShowStudent();
         }
 
         /// <summary>

@@ -24,6 +24,10 @@ namespace DradaVia.ED.Gov.Packaging
         {
             if (((SecurityAccess)Thread.CurrentPrincipal).EntryIsReadOnly || (!((SecurityAccess)Thread.CurrentPrincipal).EntryIsReadOnly && !Thread.CurrentPrincipal.IsInRole("Packaging_FILE MENU_Save")))
                 isReadOnly = true;
+
+            // The tab starts on the student already open
+            if (PackagingModule.Instance.CurrentStudent != null)
+                SetStudent(new StudentChangedEventArgs(PackagingModule.Instance.CurrentStudent, StudentChangingEnum.StudentChangedAction.StudentChanged));
         }
         #endregion
 
@@ -187,7 +191,7 @@ namespace DradaVia.ED.Gov.Packaging
 
         private void Toolbars_MenuClicked(object sender, SingleTypeCancelEventArgs<string> e)
         {
-            if (string.Compare(e.Data, "saveButton", true) == 0)
+            if (ComparisonExtensions.InIgnoreCase(e.Data, new string[] { "saveButton", "saveToolStripMenuItem" }))
             {
                 if (userInterface != null)
                 {

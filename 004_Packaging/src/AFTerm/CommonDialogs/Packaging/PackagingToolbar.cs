@@ -71,7 +71,17 @@ namespace DradaVia.ED.Gov.Packaging
             ea.Data = (object)"FAAMAINURL";
             PackagingModule.Instance.OnRequestCoordination( ref ea );
             if ( ea.Handled && ea.Data != null )
-                Diagnostics.Process.Start( ea.Data.ToString() );
+            {
+                try
+                {
+                    Diagnostics.Process.Start( ea.Data.ToString() );
+                }
+                catch ( System.ComponentModel.Win32Exception ex )
+                {
+                    // No program on this computer opens the address: tell the user rather than end the program
+                    ApplicationObjects.Logger.LogException( ex, true, ExceptionLoggingEnum.ExceptionType.Application );
+                }
+            }
         }
 
         private void HelpTopicsToolStripMenuItem_Click( object sender, EventArgs e )
