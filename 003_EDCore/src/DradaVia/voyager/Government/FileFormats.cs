@@ -1348,7 +1348,7 @@ namespace DradaVia.ED.Gov
                 {
                     foreach (DataRow resequenceRow in (dataGridView1.DataSource as DataTable).Rows)
                     {
-                        if (resequenceRow["Sequence"] != DBNull.Value && Convert.ToInt32(resequenceRow["Sequence"]) > temporalsequence)
+                        if (resequenceRow["Sequence"] != DBNull.Value && Convert.ToInt32(resequenceRow["Sequence"]) > temporalsequence && Equals(resequenceRow["RecordType"], (dataGridView1.DataSource as DataTable).Rows[rowIndex]["RecordType"]))
                         {
                             resequenceRow["Sequence"] = Convert.ToInt32(resequenceRow["Sequence"]) - 1;
                         }
@@ -1377,7 +1377,7 @@ namespace DradaVia.ED.Gov
                 {
                     foreach (DataGridViewRow resequenceRow in dataGridView1.Rows)
                     {
-                        if (resequenceRow.Cells["Sequence"].Value != null && resequenceRow.Cells["Sequence"].Value != DBNull.Value && Convert.ToInt32(resequenceRow.Cells["Sequence"].Value) > temporalsequence)
+                        if (resequenceRow.Cells["Sequence"].Value != null && resequenceRow.Cells["Sequence"].Value != DBNull.Value && Convert.ToInt32(resequenceRow.Cells["Sequence"].Value) > temporalsequence && Equals(resequenceRow.Cells["RecordType"].Value, dataGridView1.Rows[rowIndex].Cells["RecordType"].Value))
                         {
                             resequenceRow.Cells["Sequence"].Value = Convert.ToInt32(resequenceRow.Cells["Sequence"].Value) - 1;
                         }
