@@ -19,10 +19,10 @@ namespace DradaVia.ED.Gov
         private readonly Label labelPosition = new Label { TextAlign = ContentAlignment.MiddleCenter, Dock = DockStyle.Fill };
         private readonly Button buttonNext = new Button { Text = ">" };
         private readonly Button buttonLast = new Button { Text = ">|" };
-        private readonly Button buttonAdd = new Button();
-        private readonly Button buttonSave = new Button();
-        private readonly Button buttonDelete = new Button();
-        private readonly Button buttonRetrieve = new Button();
+        private readonly Button buttonAdd = new Button { Name = "buttonAdd" };
+        private readonly Button buttonSave = new Button { Name = "buttonSave" };
+        private readonly Button buttonDelete = new Button { Name = "buttonDelete" };
+        private readonly Button buttonRetrieve = new Button { Name = "buttonRetrieve" };
         private BindingSource bindingSource;
         private bool addMode;
 

@@ -731,25 +731,28 @@ namespace DradaVia.ED.Gov.Packaging
         /// </summary>
         private void Binding_ListChanged(SetupPage page, TableSpec spec, BindingSource binding, ListChangedEventArgs e)
         {
-            if (e.ListChangedType == ListChangedType.ItemAdded && spec.Grid.Rows.Count > binding.Count)
+            if (e.ListChangedType != ListChangedType.ItemAdded || e.NewIndex < 0 || e.NewIndex >= binding.Count || !(binding[e.NewIndex] is DataRowView record))
             {
-                // Mono's DataView tells of an added record again when it is committed, and its grid shows it twice: show the list
-                // again once the grid is done with the record
-                spec.Grid.BeginInvoke((Action)(() =>
-                {
-                    if (spec.Grid.Rows.Count != binding.Count)
-                    {
-                        object current = binding.Current;
-                        binding.ResetBindings(false);
-                        binding.Position = Math.Max(binding.IndexOf(current), 0);
-                    }
-                }));
                 return;
             }
 
-            if (e.ListChangedType != ListChangedType.ItemAdded || e.NewIndex < 0 || e.NewIndex >= binding.Count || !(binding[e.NewIndex] is DataRowView record)
-                || record.Row.RowState != DataRowState.Detached)
+            if (record.Row.RowState != DataRowState.Detached)
             {
+                // Mono's DataView tells of an added record again when it is committed, and its grid shows it twice: show the list
+                // again once the grid is done with the record
+                if (spec.Grid.Rows.Count > binding.Count)
+                {
+                    spec.Grid.BeginInvoke((Action)(() =>
+                    {
+                        if (spec.Grid.Rows.Count != binding.Count)
+                        {
+                            object current = binding.Current;
+                            binding.ResetBindings(false);
+                            binding.Position = Math.Max(binding.IndexOf(current), 0);
+                        }
+                    }));
+                }
+
                 return;
             }
 
@@ -823,7 +826,8 @@ namespace DradaVia.ED.Gov.Packaging
 
             foreach (TableSpec spec in page.Specs)
             {
-                foreach (DataRow row in page.Data.Tables[spec.Table].Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted))
+                // Records entered or changed; those kept as they were read are left as they are
+                foreach (DataRow row in page.Data.Tables[spec.Table].Rows.Cast<DataRow>().Where(r => r.RowState == DataRowState.Added || r.RowState == DataRowState.Modified))
                 {
                     ColumnSpec missing = spec.Columns.FirstOrDefault(c => c.Required && (row.IsNull(c.Column) || string.IsNullOrWhiteSpace(row[c.Column].ToString())));
                     if (missing != null)
