@@ -184,8 +184,10 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         /// </summary>
         public static void AddStudent(string ssn, string last, string first)
         {
-            Sql("INSERT INTO tbl_A_Demographic (SSNORIG, SSNCURR, NAMEL, NAMEF, NAMEID, SOURCE) VALUES (?, ?, ?, ?, ?, 'M')", ssn, ssn, last, first, last.Substring(0, 2).ToUpperInvariant());
-            Sql("INSERT INTO tbl_A_UserDatabase (SSNORIG) VALUES (?)", ssn);
+            string user = TestProgram.Startup.User.UserId;
+            Sql("INSERT INTO tbl_A_Demographic (SSNORIG, SSNCURR, NAMEL, NAMEF, NAMEID, SOURCE, FTRANSNO, HAS_PACKAGE, HAS_NSLDS, HAS_LOAN, HAS_NOTE, HAS_DOCUTRACK, HAS_PELL, HAS_TEACH, HAS_ATB, ADDID, ADDDATETIME, UPDID, UPDDATETIME) "
+                + "VALUES (?, ?, ?, ?, ?, 'M', ?, No, No, No, No, No, No, No, No, ?, Now(), ?, Now())", ssn, ssn, last, first, last.Substring(0, 2).ToUpperInvariant(), new string('N', 100), user, user);
+            Sql("INSERT INTO tbl_A_UserDatabase (SSNORIG, ADDID, ADDDATETIME, UPDID, UPDDATETIME) VALUES (?, ?, Now(), ?, Now())", ssn, user, user);
         }
 
         /// <summary>
