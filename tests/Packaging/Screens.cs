@@ -204,5 +204,38 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Sql("INSERT INTO tbl_P_Budget ([CODE], TITLE, PRIORITY, TUITION, LOANFEE, ROOM, BOOKS, TRANSPORTATION, MISCELLANEOUS, AMOUNT, STUDENTS) VALUES (?, 'Budget', 1, ?, 0, ?, 0, 0, 0, ?, 0)", code, tuition, room, tuition + room);
             Sql("INSERT INTO tbl_P_Fund ([CODE], TITLE, AIDTYPE, BEGINBALANCE, ADJTOBALANCE, FUNDAWARD, CURRBALANCE, KEEP_FUND, STUDENTS) VALUES (?, 'Grant', 'G', ?, 0, 0, ?, False, 0)", code, fundbalance, fundbalance);
         }
+
+        /// <summary>
+        /// A packaging file format: for each record type, its type then its fields (table.column) in their sequence
+        /// </summary>
+        public static void AddLayout(string code, string[][] fields)
+        {
+            Sql("INSERT INTO tbl_A_UserLayout ([CODE], TITLE, [SYSTEM]) VALUES (?, 'Test layout', 'P')", code);
+            object id = Rows("SELECT [ID] FROM tbl_A_UserLayout WHERE [CODE] = ?", code).Rows[0][0];
+            foreach (string[] record in fields)
+            {
+                for (int sequence = 1; sequence < record.Length; sequence++)
+                {
+                    Sql("INSERT INTO tbl_A_UserLayoutFields ([ID], SEQUENCE, FIELDID, RECORDTYPE) VALUES (?, ?, ?, ?)", id, sequence, QueryField(record[sequence]), record[0]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The query field of a table.column that packaging file formats offer
+        /// </summary>
+        public static int QueryField(string tablefield)
+        {
+            using (IDbConnection connection = ApplicationObjects.ApplicationDatabase.CreateConnection())
+            {
+                connection.Open();
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT q.QryFieldID FROM Tbl_A_QueryFields q INNER JOIN DataDictionary d ON q.ID = d.ID AND q.ModuleOfField = d.Module WHERE d.Category = 'F' AND q.Module = 'P' AND d.TableFieldName = ?";
+                    command.Parameters.Add(ApplicationObjects.ApplicationDatabase.CreateParameter("1", tablefield));
+                    return Convert.ToInt32(command.ExecuteScalar());
+                }
+            }
+        }
     }
 }

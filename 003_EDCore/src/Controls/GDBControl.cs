@@ -14,11 +14,11 @@ namespace DradaVia.ED.Gov
     /// </summary>
     public class GDBControl : UserControl
     {
-        private readonly Button buttonFirst = new Button { Text = "|<" };
-        private readonly Button buttonPrevious = new Button { Text = "<" };
+        private readonly Button buttonFirst = new Button { Name = "buttonFirst", Text = "|<" };
+        private readonly Button buttonPrevious = new Button { Name = "buttonPrevious", Text = "<" };
         private readonly Label labelPosition = new Label { TextAlign = ContentAlignment.MiddleCenter, Dock = DockStyle.Fill };
-        private readonly Button buttonNext = new Button { Text = ">" };
-        private readonly Button buttonLast = new Button { Text = ">|" };
+        private readonly Button buttonNext = new Button { Name = "buttonNext", Text = ">" };
+        private readonly Button buttonLast = new Button { Name = "buttonLast", Text = ">|" };
         private readonly Button buttonAdd = new Button { Name = "buttonAdd" };
         private readonly Button buttonSave = new Button { Name = "buttonSave" };
         private readonly Button buttonDelete = new Button { Name = "buttonDelete" };
