@@ -105,16 +105,17 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
-        public void BudgetIsSavedWithTheSumOfItsItems()
+        public void BudgetIsSavedWithItsQueryAndTheSumOfItsItems()
         {
+            Sql("INSERT INTO tbl_A_DatabaseQuery ([Module], Title, Criteria, Parameterized) VALUES ('P', '4 Residents', NULL, False)");
             using (PackagingSetup setup = OpenSetup())
             using (Show(setup))
             {
-                Add(setup, "tbl_P_Budget", "CODE", "4BU", "TITLE", "Residents", "PRIORITY", "2", "TUITION", "7000", "ROOM", "4000", "USERDEFNAME1", "Laptop", "USERDEFINED1", "900");
+                Add(setup, "tbl_P_Budget", "CODE", "4BU", "TITLE", "Residents", "PRIORITY", "2", "QUERY", "4 Residents", "TUITION", "7000", "ROOM", "4000", "USERDEFNAME1", "Laptop", "USERDEFINED1", "900");
                 Click(setup, "buttonSavetbl_P_Budget");
             }
 
-            Assert.Equal("11900 Laptop " + TestProgram.Startup.User.UserId, string.Join(" ", Rows("SELECT AMOUNT, USERDEFNAME1, ADDID FROM tbl_P_Budget WHERE [CODE] = '4BU'").Rows[0].ItemArray));
+            Assert.Equal("4 Residents 11900 Laptop " + TestProgram.Startup.User.UserId, string.Join(" ", Rows("SELECT QUERY, AMOUNT, USERDEFNAME1, ADDID FROM tbl_P_Budget WHERE [CODE] = '4BU'").Rows[0].ItemArray));
         }
 
         [Fact]
