@@ -67,7 +67,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         public string CopyTo(string name)
         {
             string copy = Path.Combine(TestProgram.Folder, name);
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + this.file))
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + this.file + ";Journal Mode=WAL"))
             {
                 connection.Open();
                 using (SqliteCommand command = new SqliteCommand("PRAGMA wal_checkpoint(TRUNCATE)", connection))
@@ -250,22 +250,20 @@ namespace DradaVia.ED.Gov.Tests.Packaging
 
             IDatabase program = ApplicationObjects.SchoolDatabase;
             string template = Path.Combine(TestProgram.Folder, "Data", "Packaging3.db");
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + ((SqliteDatabase)program).Database))
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + ((SqliteDatabase)program).Database + ";Journal Mode=WAL"))
             {
                 connection.Open();
-                using (SqliteCommand command = new SqliteCommand("PRAGMA wal_checkpoint(TRUNCATE)", connection))
+                using (SqliteCommand command = new SqliteCommand("VACUUM INTO '" + template + "'", connection))
                 {
                     command.ExecuteNonQuery();
                 }
             }
-
-            File.Copy(((SqliteDatabase)program).Database, template);
             ApplicationObjects.SchoolDatabase = new SqliteDatabase(template);
             try
             {
                 Execute(
                     "DELETE FROM tbl_P_Student", "DELETE FROM tbl_A_DocTracking", "DELETE FROM tbl_A_UserDatabase", "DELETE FROM tbl_A_Demographic",
-                    "DELETE FROM tbl_E_ISIR", "DELETE FROM tbl_A_DatabaseQuery",
+                    "DELETE FROM tbl_E_ISIR", "DELETE FROM tbl_A_DatabaseQuery", "DELETE FROM tbl_A_UserLayoutFields", "DELETE FROM tbl_A_UserLayout",
                     "DELETE FROM tbl_P_Term", "DELETE FROM tbl_P_TermDefinition", "DELETE FROM tbl_P_Fund", "DELETE FROM tbl_P_Fund_RemNeed",
                     "DELETE FROM tbl_P_Methodology", "DELETE FROM tbl_P_MethodologyFunds", "DELETE FROM tbl_P_Award_RemNeed",
                     "DELETE FROM tbl_P_Budget", "DELETE FROM tbl_P_SAP", "DELETE FROM tbl_P_UserFormulas",
@@ -299,7 +297,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
                 SqliteConnection.ClearAllPools();
             }
 
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + template))
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + template + ";Journal Mode=WAL"))
             {
                 connection.Open();
                 using (SqliteCommand command = new SqliteCommand("PRAGMA wal_checkpoint(TRUNCATE)", connection))

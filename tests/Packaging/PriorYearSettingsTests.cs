@@ -27,7 +27,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         public void ThePackagingSetupOfLastYearsDatabaseIsCopiedIntoTheClearedSetup()
         {
             string prior = this.data.CopyTo("Prior3.db");
-            using (SqliteConnection connection = new SqliteConnection("Data Source=" + prior))
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + prior + ";Journal Mode=WAL"))
             {
                 connection.Open();
                 foreach (string sql in new[]

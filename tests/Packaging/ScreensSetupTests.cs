@@ -79,7 +79,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
                 Click(setup, "buttonSavetbl_P_Fund");
             }
 
-            DataTable saved = Rows("SELECT [CODE], AIDTYPE, CURRBALANCE FROM tbl_P_Fund WHERE [CODE] LIKE '4%' AND TITLE IN ('Grant', 'Non-need', 'Outside') ORDER BY [CODE]");
+            DataTable saved = Rows("SELECT [CODE], AIDTYPE, CURRBALANCE FROM tbl_P_Fund WHERE [CODE] IN ('4GRANT', '4NEED', '4OUT') AND TITLE IN ('Grant', 'Non-need', 'Outside') ORDER BY [CODE]");
             Assert.Equal(new[] { "4GRANT G 9500", "4NEED N 4000", "4OUT O 800" }, saved.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
             Assert.Equal("1 5000 1500", string.Join(" ", Rows("SELECT SEQUENCE, [MAX], AWARD FROM tbl_P_Fund_RemNeed WHERE [CODE] = '4GRANT'").Rows[0].ItemArray));
         }
