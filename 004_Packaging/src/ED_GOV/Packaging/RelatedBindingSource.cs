@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Windows.Forms;
 
@@ -13,6 +14,7 @@ namespace DradaVia.ED.Gov.Packaging
         private readonly BindingSource parent;
         private readonly string relation;
         private DataRowView parentRow;
+        private string parentKey;
 
         /// <summary>
         /// Creates the source of the rows related to the parent's current row
@@ -24,19 +26,25 @@ namespace DradaVia.ED.Gov.Packaging
             this.parent = parent;
             this.relation = relation;
             this.parent.CurrentChanged += (sender, e) => this.Follow(false);
+            this.parent.ListChanged += (sender, e) => this.Follow(false);
             this.Follow(true);
         }
 
         /// <summary>
-        /// Lists the rows related to the parent's current row; none when the parent has no current row
+        /// Lists the rows related to the parent's current row; none when the parent has no current row.
+        /// A child view holds the key values of its parent row when made, so it is made again when they change
+        /// (e.g. the transaction number set on a new student)
         /// </summary>
         private void Follow(bool always)
         {
             DataRowView current = this.parent.Current as DataRowView;
-            if (always || current != this.parentRow)
+            DataRelation related = ((DataView)this.parent.List).Table.ChildRelations[this.relation];
+            string key = current != null ? string.Join("\t", Array.ConvertAll(related.ParentColumns, column => Convert.ToString(current[column.ColumnName]))) : null;
+            if (always || current != this.parentRow || key != this.parentKey)
             {
                 this.parentRow = current;
-                DataTable child = ((DataView)this.parent.List).Table.ChildRelations[this.relation].ChildTable;
+                this.parentKey = key;
+                DataTable child = related.ChildTable;
                 this.DataSource = current != null ? current.CreateChildView(this.relation) : new DataView(child, "1 = 0", null, DataViewRowState.CurrentRows);
             }
         }

@@ -292,12 +292,16 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 		/// </summary>
 		protected virtual void HideParent()
 		{
+			// Only a dialog hosting the import screen is closed: the desktop shows it on a page of its main window
 			if (UserInterface != null)
 			{
-				UserInterface.ParentForm.DialogResult = DialogResult.OK;
-				UserInterface.ParentForm.Invoke(new Action(() => { UserInterface.ParentForm.Close(); }));
+				if (UserInterface.ParentForm != null && UserInterface.ParentForm.Modal)
+				{
+					UserInterface.ParentForm.DialogResult = DialogResult.OK;
+					UserInterface.ParentForm.Invoke(new Action(() => { UserInterface.ParentForm.Close(); }));
+				}
 			}
-			else if (System.Windows.Forms.Application.OpenForms.Count > 0)
+			else if (System.Windows.Forms.Application.OpenForms.Count > 0 && System.Windows.Forms.Application.OpenForms[System.Windows.Forms.Application.OpenForms.Count - 1].Modal)
 			{
 				System.Windows.Forms.Application.OpenForms[System.Windows.Forms.Application.OpenForms.Count - 1].DialogResult = DialogResult.OK;
 				System.Windows.Forms.Application.OpenForms[System.Windows.Forms.Application.OpenForms.Count - 1].Invoke(new Action(() => { System.Windows.Forms.Application.OpenForms[System.Windows.Forms.Application.OpenForms.Count - 1].Close(); }));
