@@ -90,6 +90,14 @@ namespace DradaVia.ED.Gov.Stubs
             StringBuilder sql = new StringBuilder();
             int parameter = 0;
 
+            // A trigger stands for a data macro of the Access database: SQLite's own statement, its body kept whole
+            if (Regex.IsMatch(jet ?? string.Empty, @"^\s*CREATE\s+TRIGGER\s", RegexOptions.IgnoreCase))
+            {
+                result.Sql = jet;
+                result.ChangesSchema = true;
+                return result;
+            }
+
             foreach (List<Token> statement in Split(Tokenize(jet ?? string.Empty), 0, -1, ";").Where(s => s.Count > 0))
             {
                 List<Token> tokens;

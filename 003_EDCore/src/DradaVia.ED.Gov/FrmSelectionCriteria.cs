@@ -173,6 +173,9 @@ namespace DradaVia.ED.Gov
                 ApplicationObjects.DataDictionary.InitAllFields(buttons, false, false);
 
                 form.CreateControl();
+
+                // Mono makes no window handles for a form not yet shown; the grid's data binding posts its layout through its handle
+                _ = grid.Handle;
                 grid.Data = records;
                 grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
                 grid.MultiSelect = true;
