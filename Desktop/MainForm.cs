@@ -306,6 +306,7 @@ namespace DradaVia.ED.Gov.Desktop
                 help.Click += (s, e) => activeComponent?.DisplayHelp();
                 buttons.Controls.Add(run);
                 buttons.Controls.Add(help);
+                AddSelectionCriteriaButton(buttons);
                 content.Controls.Add(buttons);
             }
 
@@ -315,6 +316,34 @@ namespace DradaVia.ED.Gov.Desktop
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Adds the button that shows the selection criteria of a report component's current report, enabled while
+        /// the active component's report takes them
+        /// </summary>
+        private void AddSelectionCriteriaButton(FlowLayoutPanel buttons)
+        {
+            List<IPrint> prints = components.OfType<IPrint>().ToList();
+            if (prints.Count == 0)
+            {
+                return;
+            }
+
+            Button criteria = new Button { Text = ApplicationObjects.DataDictionary.GetText("*.L.SELECTIONCRITERIABUTTON"), Name = "criteriaButton", AutoSize = true, Enabled = false };
+            Dictionary<IPrint, bool> enabled = prints.ToDictionary(p => p, p => false);
+            criteria.Click += (s, e) => (activeComponent as IPrint)?.ShowSelectionCritiera();
+            foreach (IPrint print in prints)
+            {
+                print.EnableSelectionCriteria += (s, e) =>
+                {
+                    enabled[print] = e.Enable;
+                    criteria.Enabled = activeComponent is IPrint active && enabled.TryGetValue(active, out bool on) && on;
+                };
+            }
+
+            tabs.SelectedIndexChanged += (s, e) => criteria.Enabled = activeComponent is IPrint active && enabled.TryGetValue(active, out bool on) && on;
+            buttons.Controls.Add(criteria);
         }
 
         /// <summary>

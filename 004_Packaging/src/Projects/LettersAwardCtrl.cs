@@ -830,7 +830,12 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 					fundTable.Rows.Add(tableRow);
 				}
 
-				tableRow[currRow.Field<int>("Term").ToString()] = currRow["Amount"];
+				// A fund awarded in several splits shows their sum in each term
+				string term = currRow.Field<int>("Term").ToString();
+				if (!DBNull.Value.Equals(currRow["Amount"]))
+				{
+					tableRow[term] = (DBNull.Value.Equals(tableRow[term]) ? 0 : tableRow.Field<int>(term)) + Convert.ToInt32(currRow["Amount"]);
+				}
 			}
 
 
