@@ -699,7 +699,7 @@ namespace DradaVia.ED.Gov.Stubs
 
         /// <summary>
         /// Names the result columns given as table.column the way Jet does: by the column's name, or by table.column
-        /// when two of them share that name (SQLite would name some "column:1" after a nested join)
+        /// when columns of two tables share that name (SQLite would name some "column:1" after a nested join)
         /// </summary>
         private static void NameColumns(List<Token> tokens)
         {
@@ -728,7 +728,7 @@ namespace DradaVia.ED.Gov.Stubs
             }
 
             List<int> qualified = ends.Where((end, n) => end - (n == 0 ? start : ends[n - 1] + 1) == 3 && tokens[end - 2].Is(".") && tokens[end - 1].IsIdentifier && tokens[end - 3].IsIdentifier).ToList();
-            List<string> names = qualified.Select(end => qualified.Count(e => string.Equals(tokens[e - 1].Text, tokens[end - 1].Text, StringComparison.OrdinalIgnoreCase)) > 1
+            List<string> names = qualified.Select(end => qualified.Any(e => string.Equals(tokens[e - 1].Text, tokens[end - 1].Text, StringComparison.OrdinalIgnoreCase) && !string.Equals(tokens[e - 3].Text, tokens[end - 3].Text, StringComparison.OrdinalIgnoreCase))
                 ? tokens[end - 3].Text + "." + tokens[end - 1].Text : tokens[end - 1].Text).ToList();
             for (int n = qualified.Count - 1; n >= 0; n--)
             {

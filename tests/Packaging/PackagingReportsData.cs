@@ -25,6 +25,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         public const string Budget = "R5B";
         public const string Seog = "R5SEOG";
         public const string Grant = "R5GRANT";
+        public const string Work = "R5WORK";
         public const string Sap = "R5";
 
         private static readonly Lazy<bool> SetupInstance = new Lazy<bool>(CreateSetup);
@@ -95,8 +96,8 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         {
             AddDemographic(ssn, nameid, last, first, "D", email);
             int total = funds.Sum(f => f.Item2 * 2);
-            Execute("INSERT INTO tbl_P_Student (SSNORIG, NAMEID, TRANS, PKGSTAT, PKGRSLT, AYPROFILE, BUDCODE, BUDGET, EFC, PELLEFC, TI, YRCOLL, ORIGSOURCE, REMAINNEED, PACKDATE, ADDID, ADDDATETIME, UPDID, UPDDATETIME) " +
-                "VALUES (?, ?, '01', ?, 'A', ?, ?, 20000, ?, ?, ?, 1, 'E', ?, ?, 'TEST', ?, 'TEST', ?)",
+            Execute("INSERT INTO tbl_P_Student (SSNORIG, NAMEID, TRANS, PKGSTAT, PKGRSLT, AYPROFILE, BUDCODE, BUDGET, EFC, PELLEFC, TI, YRCOLL, ORIGSOURCE, REMAINNEED, PACKDATE, ALCT, ADDID, ADDDATETIME, UPDID, UPDDATETIME) " +
+                "VALUES (?, ?, '01', ?, 'A', ?, ?, 20000, ?, ?, ?, 1, 'E', ?, ?, 0, 'TEST', ?, 'TEST', ?)",
                 ssn, nameid, pkgstat, Profile, Budget, efc, efc, income, 20000 - efc - total, DateTime.Today, DateTime.Today, DateTime.Today);
             for (int term = 1; term <= 2; term++)
             {
@@ -106,7 +107,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             int split = 1;
             foreach (Tuple<string, int> fund in funds)
             {
-                string aidtype = fund.Item1 == Seog ? "E" : "G";
+                string aidtype = fund.Item1 == Seog ? "E" : fund.Item1 == Work ? "W" : "G";
                 Execute("INSERT INTO tbl_P_StudentFund (SSNORIG, NAMEID, TRANS, CODE, SPLIT, DEC, AIDTYPE, CALC, REV) VALUES (?, ?, '01', ?, ?, 'A', ?, ?, ?)", ssn, nameid, fund.Item1, split, aidtype, fund.Item2 * 2, fund.Item2 * 2);
                 for (int term = 1; term <= 2; term++)
                 {
@@ -176,10 +177,8 @@ namespace DradaVia.ED.Gov.Tests.Packaging
                     Collect(ContentReader.ReadContent(page), text);
                 }
 
-                // Words are written apart at a hyphen: an SSN reads as 500-10-0001
-                string all = Regex.Replace(Regex.Replace(text.ToString(), @"[\s\u00a0]+", " "), @"(\d)- (\d)", "$1-$2");
-                File.AppendAllText("/tmp/wbi/pdf.txt", file + "\n" + all + "\n\n");
-                return all;
+                // Words are written apart at a hyphen: an SSN reads as 500-10-0001, Work-Study as one word
+                return Regex.Replace(Regex.Replace(text.ToString(), @"[\s\u00a0]+", " "), @"(\w)- (\w)", "$1-$2");
             }
         }
 
@@ -194,6 +193,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Execute("INSERT INTO tbl_P_Budget (CODE, TITLE, PRIORITY, AMOUNT, TUITION, ROOM, BOOKS, PELLCOA, STUDENTS) VALUES (?, 'Test budget', 1, 20000, 12000, 6000, 2000, 20000, 0)", Budget);
             Execute("INSERT INTO tbl_P_Fund (CODE, TITLE, AIDTYPE, FUNDAWARD, BEGINBALANCE, ADJTOBALANCE, CURRBALANCE, STUDENTS) VALUES (?, 'Test SEOG', 'E', 0, 1000, 0, 1000, 0)", Seog);
             Execute("INSERT INTO tbl_P_Fund (CODE, TITLE, AIDTYPE, FUNDAWARD, BEGINBALANCE, ADJTOBALANCE, CURRBALANCE, STUDENTS) VALUES (?, 'Test Grant', 'G', 0, 50000, 0, 50000, 0)", Grant);
+            Execute("INSERT INTO tbl_P_Fund (CODE, TITLE, AIDTYPE, FUNDAWARD, BEGINBALANCE, ADJTOBALANCE, CURRBALANCE, STUDENTS) VALUES (?, 'Test Work-Study', 'W', 0, 9000, 0, 9000, 0)", Work);
             Execute("INSERT INTO tbl_P_SAP (SAPCODE, DESCRIPTION, PKGFLAG) VALUES (?, 'Test SAP', No)", Sap);
             return true;
         }

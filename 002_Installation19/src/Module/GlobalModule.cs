@@ -402,7 +402,7 @@ namespace DradaVia.ED.Gov.Global
                         if (args != null && args.Length >= 2)
                         {
                             e.Handled = true;
-                            e.Data = new DradaVia.ED.Gov.Global.Reports.StudentSummaryOptions((string)args[args.Length - 2], (QueryBase)args[args.Length - 1]);
+                            e.Data = new DradaVia.ED.Gov.Global.Reports.StudentSummaryOptions((string)args[args.Length - 2], (QueryBase)args[args.Length - 1]) { DefaultSSN = args.Length > 2 ? (string)args[0] : null };
                         }
 
                         break;
@@ -414,7 +414,7 @@ namespace DradaVia.ED.Gov.Global
                             int first = args.Length - 6;
                             e.Handled = true;
                             e.Data = new DradaVia.ED.Gov.Global.Reports.UserDefinedLetterOptions(
-                                (string)args[first], (string)args[first + 1], (string)args[first + 2], (bool)args[first + 3], (bool)args[first + 4], (QueryBase)args[first + 5]);
+                                (string)args[first], (string)args[first + 1], (string)args[first + 2], (bool)args[first + 3], (bool)args[first + 4], (QueryBase)args[first + 5]) { DefaultSSN = first > 0 ? (string)args[0] : null };
                         }
 
                         break;
