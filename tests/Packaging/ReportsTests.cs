@@ -146,11 +146,12 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
-        public void PackagingRecordsOfAnSSNFileArePrintedInOneProtectedFile()
+        public void PackagingRecordsOfTheSSNFileChosenLastArePrintedInOneProtectedFile()
         {
             PackagingRecordOptions options = new PackagingRecordOptions();
             options.GetInterface();
             options.OnSingleMultipleChange(false);
+            Assert.True(options.ValidateSSNFile(SSNFile("500500003")));
             Assert.True(options.ValidateSSNFile(SSNFile("500500001", "500500002")));
 
             string text = RunReport(options, "records.pdf", "r5secret", false);

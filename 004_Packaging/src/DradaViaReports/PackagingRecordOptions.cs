@@ -272,7 +272,9 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
             if (this.Filter != null)
             {
-                this.Filter.Rows.Clear();
+                // The keys a list made before was completed with are found anew for the SSNs of the file
+                this.Filter = new DataTable();
+                this.Filter.Columns.Add(new DataColumn("SSNORIG"));
             }
             else
             {
