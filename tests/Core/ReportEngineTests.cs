@@ -45,19 +45,6 @@ namespace DradaVia.ED.Gov.Tests.Core
         }
 
         [Fact]
-        public void ReportSavedWithPasswordOpensOnlyWithIt()
-        {
-            string file = Path.Combine(this.folder, "secret.pdf");
-            using (IFixedFormatReportEngine engine = NewReportWithRows())
-            {
-                Assert.True(engine.Save(file, "s3cret"));
-            }
-
-            Assert.Throws<PdfReaderException>(() => PdfReader.Open(file, PdfDocumentOpenMode.ReadOnly));
-            Assert.Contains("PELL 12,345", ReadText(PdfReader.Open(file, "s3cret", PdfDocumentOpenMode.ReadOnly)));
-        }
-
-        [Fact]
         public void SplitReportIsSavedAsZipOfItsParts()
         {
             string file = Path.Combine(this.folder, "letters.zip");

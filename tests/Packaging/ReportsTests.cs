@@ -156,6 +156,8 @@ namespace DradaVia.ED.Gov.Tests.Packaging
 
             string text = RunReport(options, "records.pdf", "r5secret", false);
 
+            Assert.Throws<PdfSharpCore.Pdf.IO.PdfReaderException>(() => PdfText(Path.Combine(TestProgram.Folder, "Reports", "records.pdf")));
+
             Assert.Contains("Student SSN: 500-50-0001", text);
             Assert.Contains("Student SSN: 500-50-0002", text);
             Assert.DoesNotContain("500-50-0003", text);
