@@ -25,7 +25,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             string file = WriteImportFile("EXTADD.DAT",
                 ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", "23", "amy@example.edu"),
                 ExternalAddRecord("500100002", "BO", "BOYD", "BEN", "00X100", "11", string.Empty),
-                ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", "23", "amy.allen@example.edu"));
+                ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", string.Empty, "amy.allen@example.edu"));
             ExternalAdd import = new ExternalAdd();
             ((ExternalAddUI)import.GetInterface()).checkBox1.Checked = true;
 
@@ -34,6 +34,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Assert.Contains("External Add Import Report", text);
             Assert.Contains("500-10-0001 ALLEN, AMY Q. ADDED", text);
             Assert.Contains("500-10-0002 BOYD, BEN Q. Expected Family Contribution 00X100 RECORD REJECTED", text);
+            Assert.DoesNotContain("WARNING", text);
             DataTable student = Select("SELECT s.ORIGSOURCE, s.EFC, s.AYPROFILE, s.BUDCODE, d.EMAIL FROM tbl_P_Student s INNER JOIN tbl_A_Demographic d ON s.SSNORIG = d.SSNORIG WHERE s.SSNORIG = '500100001'");
             Assert.Single(student.Rows);
             Assert.Equal(new object[] { "E", 1500, Profile, Budget, "amy.allen@example.edu" }, student.Rows[0].ItemArray);

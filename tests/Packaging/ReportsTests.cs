@@ -45,9 +45,11 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             string text = RunReport(options, "letter.pdf");
 
             Assert.Contains("Dear ANN Q. ADAMS", text);
-            Assert.Contains("Test Grant [] 500 500 1,000", text.Replace("¤", string.Empty).Replace("$", string.Empty));
-            Assert.Contains("Test SEOG [] 100 100 200", text.Replace("¤", string.Empty).Replace("$", string.Empty));
-            Assert.Contains("Total Awarded Funds 1,700", text.Replace("¤", string.Empty).Replace("$", string.Empty));
+            // The grant awarded in two splits shows as one fund
+            string amounts = text.Replace("¤", string.Empty).Replace("$", string.Empty);
+            Assert.Contains("Test Grant [] 550 550 1,100", amounts);
+            Assert.Contains("Test SEOG [] 100 100 200", amounts);
+            Assert.Contains("Total Awarded Funds 1,800", amounts);
             Assert.DoesNotContain("BAKER", text);
             DataTable student = Select("SELECT ALCT, ALMAILDT FROM tbl_P_Student WHERE SSNORIG = '500500001'");
             Assert.Equal(letters + 1, student.Rows[0]["ALCT"]);
@@ -228,7 +230,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
 
         private static bool AddStudents()
         {
-            AddPackagedStudent("500500001", "AD", "ADAMS", "ANN", "P", 1500, 25000, "ann@example.edu", Tuple.Create(Grant, 500), Tuple.Create(Seog, 100), Tuple.Create(Work, 250));
+            AddPackagedStudent("500500001", "AD", "ADAMS", "ANN", "P", 1500, 25000, "ann@example.edu", Tuple.Create(Grant, 500), Tuple.Create(Seog, 100), Tuple.Create(Work, 250), Tuple.Create(Grant, 50));
             AddPackagedStudent("500500002", "BA", "BAKER", "BOB", "P", 0, 12000, null, Tuple.Create(Grant, 300));
             AddPackagedStudent("500500003", "CO", "COLE", "CAT", "R", 2000, 28000, null);
             AddPackagedStudent("500500004", "DU", "DUNN", "DAN", "P", 0, 35000, null, Tuple.Create(Grant, 100));
