@@ -29,7 +29,8 @@ namespace DradaVia.ED.Gov.Desktop
 
         private readonly DesktopStartup startup;
         private readonly MenuStrip menuBar = new MenuStrip();
-        private readonly ToolStripPanel toolPanel = new ToolStripPanel { Dock = DockStyle.Top };
+        // A plain panel of bars docked one under another: Mono's ToolStripPanel keeps emptied rows and lays a new row over the first
+        private readonly Panel toolPanel = new Panel { Dock = DockStyle.Top, Height = 0 };
         private readonly StatusStrip statusBar = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
         private readonly Timer statusTimer = new Timer();
@@ -402,12 +403,25 @@ namespace DradaVia.ED.Gov.Desktop
                 toolPanel.Controls.Remove(bar);
             }
 
+            toolPanel.Height = toolPanel.Controls.Cast<Control>().Sum(c => c.Height);
+
             entryMenu = entry?.GetMenuBar();
             entryToolbars = entry?.GetToolBars()?.Where(t => t != null).ToArray() ?? new ToolStrip[0];
             foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
-                toolPanel.Join(bar, toolPanel.Rows.Length);
+                JoinBar(bar);
             }
+        }
+
+        /// <summary>
+        /// Shows a bar under the bars shown
+        /// </summary>
+        private void JoinBar(ToolStrip bar)
+        {
+            bar.Dock = DockStyle.Top;
+            toolPanel.Controls.Add(bar);
+            toolPanel.Controls.SetChildIndex(bar, 0);
+            toolPanel.Height = toolPanel.Controls.Cast<Control>().Sum(c => c.Height);
         }
 
         /// <summary>
@@ -438,7 +452,7 @@ namespace DradaVia.ED.Gov.Desktop
                 foreach (ToolStrip bar in module.GetGlobalToolbars() ?? new ToolStrip[0])
                 {
                     moduleToolbars.Add(bar);
-                    toolPanel.Join(bar, toolPanel.Rows.Length);
+                    JoinBar(bar);
                 }
 
                 foreach (IToolStripItem item in module.GetGlobalToolStripItems() ?? new IToolStripItem[0])
@@ -446,7 +460,7 @@ namespace DradaVia.ED.Gov.Desktop
                     if (moduleToolbars.Count == 0)
                     {
                         moduleToolbars.Add(new ToolStrip());
-                        toolPanel.Join(moduleToolbars[0], toolPanel.Rows.Length);
+                        JoinBar(moduleToolbars[0]);
                     }
 
                     moduleToolbars[0].Items.Add(item.GetItem());
