@@ -16,6 +16,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.dataGridView1.AllowUserToAddRows = allowedit;
             this.dataGridView1.AllowUserToDeleteRows = allowedit;
             this.dataGridView1.ReadOnly = !allowedit;
+            this.dataGridView1.CellBeginEdit += this.DataGridView_CellBeginEdit;
         }
 
         public bool CheckForChanges()
@@ -92,6 +93,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 dataGridView1.EndEdit();
             }
             var data = dataGridView1.DataSource as DataTable;
+            this.TakeNewRows(data);
             if (data != null && ValidateData(data))
             {
                 try
@@ -130,6 +132,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 }
             }
 
+            this.ShowSaved(data);
             return data == null || !data.HasChanges();
         }
 
@@ -149,12 +152,12 @@ namespace DradaVia.ED.Gov.Global.Entry
                     conn.Open();
                     using (IDbCommand cmd = conn.CreateCommand())
                     {
-                        cmd.CommandText = "SELECT UPDID, UPDDATETIME, USERTEXT, ID, SSNORIG from TBL_A_NOTEPAD WHERE SSNORIG = ?";
+                        //the notes come in date order: Mono's grid loops when a row joins a sorted view while it edits its new row
+                        cmd.CommandText = "SELECT UPDID, UPDDATETIME, USERTEXT, ID, SSNORIG from TBL_A_NOTEPAD WHERE SSNORIG = ? ORDER BY UPDDATETIME";
                         cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("1", ssn));
                         DataTable data = new DataTable("TBL_A_NOTEPAD");
                         data.Load(cmd.ExecuteReader());
                         data.PrimaryKey = new DataColumn[] { data.Columns["ID"] };
-                        data.DefaultView.Sort = "UPDDATETIME";
                         data.Columns["ID"].AutoIncrement = true;
                         data.Columns["ID"].AutoIncrementSeed = -1;
                         data.Columns["ID"].AutoIncrementStep = -1;
@@ -162,6 +165,7 @@ namespace DradaVia.ED.Gov.Global.Entry
 
                         //save the ssn for foreign key use
                         data.Columns["SSNORIG"].DefaultValue = ssn;
+                        this.OfferNewRow(data);
                         dataGridView1.DataSource = data;
                     }
                 }
@@ -190,6 +194,74 @@ namespace DradaVia.ED.Gov.Global.Entry
                 }
             }
             return valid;
+        }
+
+        /// <summary>
+        /// Gives the grid an empty note at its end to type a new note into, in place of the grid's own new row:
+        /// Mono's grid loses what is typed into its new row, or loops on it, when it is bound to a table
+        /// </summary>
+        private void OfferNewRow(DataTable data)
+        {
+            dataGridView1.AllowUserToAddRows = false;
+            if (!dataGridView1.ReadOnly)
+            {
+                DataRow row = data.NewRow();
+                data.Rows.Add(row);
+                row.AcceptChanges();
+            }
+        }
+
+        /// <summary>
+        /// Makes the notes typed into the empty notes new rows of the table and drops the empty notes left untouched
+        /// </summary>
+        private void TakeNewRows(DataTable data)
+        {
+            foreach (DataRow row in data?.Select(string.Empty, string.Empty, DataViewRowState.Unchanged | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted) ?? new DataRow[0])
+            {
+                DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
+                if (Convert.ToInt32(row["ID", version]) >= 0)
+                {
+                    continue;
+                }
+
+                if (row.RowState == DataRowState.Modified)
+                {
+                    row.AcceptChanges();
+                    row.SetAdded();
+                }
+                else
+                {
+                    row.AcceptChanges();
+                    if (row.RowState != DataRowState.Detached)
+                    {
+                        data.Rows.Remove(row);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the notes again once they are saved, with a new empty note
+        /// </summary>
+        private void ShowSaved(DataTable data)
+        {
+            if (data != null && !data.HasChanges())
+            {
+                this.LoadStudent((string)data.Columns["SSNORIG"].DefaultValue);
+            }
+        }
+
+        /// <summary>
+        /// Offers the next empty note when the user starts typing into the last one
+        /// </summary>
+        private void DataGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+        {
+            DataTable data = dataGridView1.DataSource as DataTable;
+            DataRowView view = e.RowIndex == dataGridView1.Rows.Count - 1 ? dataGridView1.Rows[e.RowIndex].DataBoundItem as DataRowView : null;
+            if (data != null && view != null && view.Row.RowState == DataRowState.Unchanged && Convert.ToInt32(view["ID"]) < 0)
+            {
+                this.OfferNewRow(data);
+            }
         }
 
         private void NotesUI_RowUpdated(object sender, RowUpdatedEventArgs e)
