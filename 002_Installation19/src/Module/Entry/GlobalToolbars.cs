@@ -86,6 +86,14 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.MenuClicked?.Invoke(sender, args);
         }
 
+        /// <summary>
+        /// File | Save saves as the Save button does
+        /// </summary>
+        private void SaveToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            this.saveButton.PerformClick();
+        }
+
         private void CloseToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if (GlobalModule.Instance.OpenStudentBar.CloseStudent())
@@ -206,7 +214,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             this.saveToolStripMenuItem.Name = "saveToolStripMenuItem";
             this.saveToolStripMenuItem.ShortcutKeys = Keys.Control | Keys.S;
             this.saveToolStripMenuItem.Text = "*.L.FILESAVEMENU";
-            this.saveToolStripMenuItem.Click += this.UnhandledMenuItem_Clicked;
+            this.saveToolStripMenuItem.Click += this.SaveToolStripMenuItem_Click;
             this.closeToolStripMenuItem.Name = "closeToolStripMenuItem";
             this.closeToolStripMenuItem.Text = "*.L.FILECLOSEMENU";
             this.closeToolStripMenuItem.Click += this.CloseToolStripMenuItem_Click;

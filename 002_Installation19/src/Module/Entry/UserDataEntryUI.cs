@@ -245,7 +245,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 string itemid = string.Format("{0}.F.{1}", definition["Module"], definition["ID"]);
                 if (field.PrimitiveType == "System.Boolean")
                 {
-                    field.Input = new CheckBox { AutoSize = true, Name = field.Column };
+                    field.Input = new CheckBox { AutoSize = true, Name = field.Column, Anchor = AnchorStyles.Left };
                     ((CheckBox)field.Input).CheckedChanged += (s, e) => this.OnFieldChanged();
                 }
                 else
@@ -261,6 +261,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 this.fields.Add(field);
             }
 
+            this.layout.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             this.layout.RowCount = this.fields.Count + 1;
             ApplicationObjects.DataDictionary.InitAllFields(this.layout, true, false);
         }
