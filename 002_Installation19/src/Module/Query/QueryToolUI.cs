@@ -302,6 +302,7 @@ namespace DradaVia.ED.Gov
                 }
 
                 this.criteria.AcceptChanges();
+                this.OfferRow();
             }
             finally
             {
@@ -323,6 +324,7 @@ namespace DradaVia.ED.Gov
             {
                 this.criteria.Rows.Clear();
                 this.criteria.AcceptChanges();
+                this.OfferRow();
                 this.comboQuery.SelectedIndex = -1;
             }
             finally
@@ -366,7 +368,7 @@ namespace DradaVia.ED.Gov
         {
             List<QueryStatement> statements = new List<QueryStatement>();
             int depth = 0;
-            foreach (DataRow row in this.criteria.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted))
+            foreach (DataRow row in this.criteria.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && !IsEmptyRow(r)))
             {
                 DataRow field = row.IsNull("FieldID") ? null : this.fields.Select(string.Format(CultureInfo.InvariantCulture, "QryFieldID = {0}", row["FieldID"])).FirstOrDefault();
                 string op = row["Operator"] as string ?? string.Empty;
@@ -555,6 +557,108 @@ namespace DradaVia.ED.Gov
             }
         }
 
+        /// <summary>
+        /// Tells whether a row of the grid holds no statement yet
+        /// </summary>
+        private static bool IsEmptyRow(DataRow row)
+        {
+            return row.IsNull("FieldID") && string.IsNullOrWhiteSpace(row["Value"] as string);
+        }
+
+        /// <summary>
+        /// Puts an empty statement at the end of the grid to type the next statement into, in place of the grid's
+        /// own new row: Mono's grid loses or doubles the rows typed into its new row when it is bound to a table
+        /// </summary>
+        private void OfferRow()
+        {
+            bool wasloading = this.loading;
+            this.loading = true;
+            try
+            {
+                this.criteria.Rows.Add(this.criteria.NewRow());
+            }
+            finally
+            {
+                this.loading = wasloading;
+            }
+        }
+
+        /// <summary>
+        /// Offers the next empty statement when the user starts on the last one
+        /// </summary>
+        private void GridCriteria_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+        {
+            DataRowView view = e.RowIndex == this.gridCriteria.Rows.Count - 1 ? this.gridCriteria.Rows[e.RowIndex].DataBoundItem as DataRowView : null;
+            if (view != null && IsEmptyRow(view.Row))
+            {
+                this.OfferRow();
+            }
+        }
+
+        /// <summary>
+        /// A choice in a list of the grid is taken at once, ending the edit
+        /// </summary>
+        private void GridCriteria_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            if (e.Control is ComboBox combo)
+            {
+                combo.SelectionChangeCommitted -= this.Combo_SelectionChangeCommitted;
+                combo.SelectionChangeCommitted += this.Combo_SelectionChangeCommitted;
+            }
+        }
+
+        /// <summary>
+        /// Puts the value of the item chosen into the statement: Mono's list cell would store the item's text
+        /// </summary>
+        private void Combo_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            ComboBox combo = (ComboBox)sender;
+            DataGridViewComboBoxColumn column = this.gridCriteria.CurrentCell?.OwningColumn as DataGridViewComboBoxColumn;
+            DataRowView row = this.gridCriteria.CurrentRow?.DataBoundItem as DataRowView;
+            DataRowView item = column == null || string.IsNullOrEmpty(column.ValueMember) ? null : this.FindItem(column.Index, combo.Text, true);
+            if (column == null || row == null || (item == null && !string.IsNullOrEmpty(column.ValueMember)))
+            {
+                return;
+            }
+
+            //the item is found by its text: Mono's list may give the item of another position
+            object value = item == null ? combo.Text : item[column.ValueMember];
+            this.gridCriteria.CancelEdit();
+            this.gridCriteria.EndEdit();
+            row[column.DataPropertyName] = value;
+            row.EndEdit();
+            this.gridCriteria.InvalidateRow(this.gridCriteria.CurrentCell.RowIndex);
+        }
+
+        /// <summary>
+        /// The row of a list column's items that holds a value (or, by display, a text)
+        /// </summary>
+        private DataRowView FindItem(int columnindex, object value, bool bydisplay)
+        {
+            DataGridViewComboBoxColumn column = this.gridCriteria.Columns[columnindex] as DataGridViewComboBoxColumn;
+            DataView items = column?.DataSource as DataView ?? (column?.DataSource as DataTable)?.DefaultView;
+            if (items == null || value == null || value is DBNull)
+            {
+                return null;
+            }
+
+            string member = bydisplay ? column.DisplayMember : column.ValueMember;
+            return items.Cast<DataRowView>().FirstOrDefault(r => string.Equals(Convert.ToString(r[member], CultureInfo.InvariantCulture), Convert.ToString(value, CultureInfo.InvariantCulture), StringComparison.Ordinal));
+        }
+
+        /// <summary>
+        /// A list column shows the text of its value: Mono's list cell would show the value
+        /// </summary>
+        private void GridCriteria_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            DataRowView item = e.RowIndex < 0 ? null : this.FindItem(e.ColumnIndex, e.Value, false);
+            if (item != null)
+            {
+                e.Value = item[((DataGridViewComboBoxColumn)this.gridCriteria.Columns[e.ColumnIndex]).DisplayMember];
+                e.FormattingApplied = true;
+            }
+        }
+
         private void Criteria_Changed(object sender, EventArgs e)
         {
             if (!this.loading)
@@ -590,7 +694,7 @@ namespace DradaVia.ED.Gov
             this.buttonOpen = new Button { AutoSize = true, Name = "buttonOpen", Text = "B.L.QueryOpenStudents", Enabled = false };
             this.buttonDesktop = new Button { AutoSize = true, Name = "buttonDesktop", Text = "B.L.QueryAddToDesktop", Enabled = false };
             this.labelCount = new Label { AutoSize = true, Anchor = AnchorStyles.Left, Name = "labelCount" };
-            this.gridCriteria = new DataGridView { Dock = DockStyle.Fill, Name = "gridCriteria", AutoGenerateColumns = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
+            this.gridCriteria = new DataGridView { Dock = DockStyle.Fill, Name = "gridCriteria", AutoGenerateColumns = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, AllowUserToAddRows = false };
             this.gridResults = new GDBGrid { Dock = DockStyle.Fill, Name = "gridResults", ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false };
 
             DataGridViewComboBoxColumn join = new DataGridViewComboBoxColumn { Name = "Join", DataPropertyName = "Join", HeaderText = "B.L.QueryJoin", FillWeight = 40 };
@@ -621,6 +725,9 @@ namespace DradaVia.ED.Gov
             });
             this.gridCriteria.DataSource = this.criteria;
             this.gridCriteria.DataError += this.GridCriteria_DataError;
+            this.gridCriteria.CellBeginEdit += this.GridCriteria_CellBeginEdit;
+            this.gridCriteria.EditingControlShowing += this.GridCriteria_EditingControlShowing;
+            this.gridCriteria.CellFormatting += this.GridCriteria_CellFormatting;
 
             FlowLayoutPanel top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true, WrapContents = true, Padding = new Padding(4) };
             top.Controls.AddRange(new Control[]
