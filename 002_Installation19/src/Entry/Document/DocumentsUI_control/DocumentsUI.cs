@@ -18,6 +18,7 @@ namespace DradaVia.ED.Gov.Global.Entry
         {
             InitializeComponent();
             ApplicationObjects.DataDictionary.InitAllFields(this);
+            dataGridViewDocuments.CellValueChanged += this.DataGridViewDocuments_NewRowChanged;
         }
 
         public void DisplayHelp()
@@ -51,6 +52,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                     dataGridViewDocuments.EndEdit();
                 }
 
+                this.EndRowEdits();
                 var table = dataGridViewDocuments.DataSource as DataTable;
                 if (table != null)
                 {
@@ -69,6 +71,8 @@ namespace DradaVia.ED.Gov.Global.Entry
                 Validate();
                 dataGridViewDocuments.EndEdit();
             }
+
+            this.TakeNewRows();
 
             // Save any pending modifications
             if ((documentTrackingData != null) && documentTrackingData.Tables["Tbl_A_DocTracking"].HasChanges())
@@ -415,6 +419,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                         // Disable AutoGenerateColumns when not using a BindingSource
                         dataGridViewDocuments.AutoGenerateColumns = false;
                         dataGridViewDocuments.TopLeftHeaderCell.Value = "#";
+                        this.OfferNewRow();
                         dataGridViewDocuments.DataSource = documentTrackingData.Tables["Tbl_A_DocTracking"];
                         DocAddDate.ReadOnly = true;
 
@@ -737,7 +742,8 @@ namespace DradaVia.ED.Gov.Global.Entry
                 {
                     BeginInvoke(new Action(() =>
                     {
-                        dataGridViewDocuments.AllowUserToAddRows = true;
+                        //an empty document is offered in place of the grid's new row (see OfferNewRow)
+                        this.OfferNewRow();
                     }));
                 }
             }
@@ -751,6 +757,106 @@ namespace DradaVia.ED.Gov.Global.Entry
         private void DataGridViewDocuments_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
             e.Cancel = true;
+        }
+
+        #endregion
+
+        #region New document row
+
+        /// <summary>
+        /// The document code of the empty document the grid offers (the blank code of the document list)
+        /// </summary>
+        private const string NoDocument = " ";
+
+        /// <summary>
+        /// Gives the grid an empty document at its end to pick the next document code in, in place of the grid's own
+        /// new row: Mono's grid adds its new row to the table twice, which a document without a code can't be
+        /// </summary>
+        private void OfferNewRow()
+        {
+            DataTable documents = documentTrackingData.Tables["Tbl_A_Document"];
+            DataTable tracking = documentTrackingData.Tables["Tbl_A_DocTracking"];
+            dataGridViewDocuments.AllowUserToAddRows = false;
+            if (documents.Rows.Find(NoDocument) == null)
+            {
+                DataRow blank = documents.NewRow();
+                blank["CODE"] = NoDocument;
+                blank["Title"] = string.Empty;
+                blank["REQPACKAGE"] = false;
+                blank["REQVERIFY"] = false;
+                documents.Rows.Add(blank);
+                blank.AcceptChanges();
+            }
+
+            if (!dataGridViewDocuments.ReadOnly && tracking.Rows.Find(new object[] { NoDocument, studentSSN }) == null
+                && tracking.Rows.Count < documents.Rows.Count - 1)
+            {
+                DataRow row = tracking.NewRow();
+                row["DOCCODE"] = NoDocument;
+                row["DOCVERREQ"] = false;
+                row["DOCPKGREQ"] = false;
+                tracking.Rows.Add(row);
+                row.AcceptChanges();
+            }
+        }
+
+        /// <summary>
+        /// Makes the documents picked in the empty documents new rows of the table and drops the empty documents left
+        /// </summary>
+        private void TakeNewRows()
+        {
+            this.EndRowEdits();
+            DataTable tracking = documentTrackingData?.Tables["Tbl_A_DocTracking"];
+            foreach (DataRow row in tracking?.Select(string.Empty, string.Empty, DataViewRowState.Unchanged | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted) ?? new DataRow[0])
+            {
+                if (!NoDocument.Equals(row["DOCCODE", DataRowVersion.Original]))
+                {
+                    continue;
+                }
+
+                if (row.RowState == DataRowState.Modified && !string.IsNullOrWhiteSpace(row["DOCCODE"] as string))
+                {
+                    row.AcceptChanges();
+                    row.SetAdded();
+                }
+                else
+                {
+                    row.AcceptChanges();
+                    if (row.RowState != DataRowState.Detached)
+                    {
+                        tracking.Rows.Remove(row);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Ends the edits of the rows that the grid began: Mono's ContainerControl.Validate, which ends them when the
+        /// focus leaves the grid, is not implemented
+        /// </summary>
+        private void EndRowEdits()
+        {
+            List<DataRowView> editing = new List<DataRowView>();
+            foreach (DataGridViewRow row in dataGridViewDocuments.Rows)
+            {
+                if (row.DataBoundItem is DataRowView view && view.IsEdit)
+                {
+                    editing.Add(view);
+                }
+            }
+
+            editing.ForEach(view => view.EndEdit());
+        }
+
+        /// <summary>
+        /// Offers the next empty document once a code is picked in the empty one
+        /// </summary>
+        private void DataGridViewDocuments_NewRowChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.ColumnIndex == 0 && e.RowIndex > -1 && documentTrackingData != null && IsHandleCreated)
+            {
+                BeginInvoke(new Action(this.OfferNewRow));
+            }
         }
 
         #endregion
