@@ -736,7 +736,7 @@ namespace DradaVia.ED.Gov.Global.Entry
         /// <param name="e">DataGridViewRowsRemovedEventArgs parameters</param>
         private void DataGridViewDocuments_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            if (!dataGridViewDocuments.AllowUserToAddRows)
+            if (!dataGridViewDocuments.AllowUserToAddRows && IsHandleCreated)
             {
                 if (dataGridViewDocuments.Rows.Count < documentTrackingData.Tables["Tbl_A_Document"].Rows.Count)
                 {
