@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.Global.Entry
@@ -216,6 +217,12 @@ namespace DradaVia.ED.Gov.Global.Entry
         /// </summary>
         private void TakeNewRows(DataTable data)
         {
+            foreach (DataRow row in data?.Rows.Cast<DataRow>().Where(r => r.HasVersion(DataRowVersion.Proposed)).ToArray() ?? new DataRow[0])
+            {
+                //the edit of the row typed in last is ended here: Mono's ContainerControl.Validate, which ends it, is not implemented
+                row.EndEdit();
+            }
+
             foreach (DataRow row in data?.Select(string.Empty, string.Empty, DataViewRowState.Unchanged | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted) ?? new DataRow[0])
             {
                 DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
