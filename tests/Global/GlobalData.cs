@@ -117,8 +117,23 @@ namespace DradaVia.ED.Gov.Tests.Global
         public static void Click(IEntry tab, string item)
         {
             ToolStripItem found = tab.GetToolBars().Concat(new ToolStrip[] { tab.GetMenuBar() })
-                .SelectMany(bar => bar.Items.Find(item, true)).First();
+                .SelectMany(bar => Items(bar.Items)).First(i => i.Name == item);
             found.PerformClick();
+        }
+
+        private static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)
+        {
+            foreach (ToolStripItem item in items)
+            {
+                yield return item;
+                if (item is ToolStripDropDownItem menu)
+                {
+                    foreach (ToolStripItem inner in Items(menu.DropDownItems))
+                    {
+                        yield return inner;
+                    }
+                }
+            }
         }
 
         /// <summary>

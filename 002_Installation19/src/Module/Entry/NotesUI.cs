@@ -31,6 +31,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             }
 
             var data = dataGridView1.DataSource as DataTable;
+            EndRowEdits(data);
             if (data?.HasChanges() == true)
             {
                 switch (ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_UPDATES_PENDING", MessageBoxButtons.YesNoCancel))
@@ -217,12 +218,7 @@ namespace DradaVia.ED.Gov.Global.Entry
         /// </summary>
         private void TakeNewRows(DataTable data)
         {
-            foreach (DataRow row in data?.Rows.Cast<DataRow>().Where(r => r.HasVersion(DataRowVersion.Proposed)).ToArray() ?? new DataRow[0])
-            {
-                //the edit of the row typed in last is ended here: Mono's ContainerControl.Validate, which ends it, is not implemented
-                row.EndEdit();
-            }
-
+            EndRowEdits(data);
             foreach (DataRow row in data?.Select(string.Empty, string.Empty, DataViewRowState.Unchanged | DataViewRowState.ModifiedCurrent | DataViewRowState.Deleted) ?? new DataRow[0])
             {
                 DataRowVersion version = row.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current;
@@ -244,6 +240,17 @@ namespace DradaVia.ED.Gov.Global.Entry
                         data.Rows.Remove(row);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Ends the edit of the note typed in last: Mono's ContainerControl.Validate, which ends it, is not implemented
+        /// </summary>
+        private static void EndRowEdits(DataTable data)
+        {
+            foreach (DataRow row in data?.Rows.Cast<DataRow>().Where(r => r.HasVersion(DataRowVersion.Proposed)).ToArray() ?? new DataRow[0])
+            {
+                row.EndEdit();
             }
         }
 
