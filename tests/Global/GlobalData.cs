@@ -181,7 +181,8 @@ namespace DradaVia.ED.Gov.Tests.Global
                 Collect(ContentReader.ReadContent(page), text);
             }
 
-            return Regex.Replace(text.ToString(), @"[\s\u00a0]+", " ");
+            // the renderer breaks words after their hyphens into pieces of their own
+            return Regex.Replace(text.ToString(), @"[\s\u00a0]+", " ").Replace("- ", "-");
         }
 
         private static void Collect(CObject item, StringBuilder text)
