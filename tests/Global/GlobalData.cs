@@ -121,6 +121,16 @@ namespace DradaVia.ED.Gov.Tests.Global
             found.PerformClick();
         }
 
+        /// <summary>
+        /// Clicks a button of a window that is not shown (PerformClick clicks shown buttons only)
+        /// </summary>
+        public static void Press(Control root, string button)
+        {
+            Button found = (Button)root.Controls.Find(button, true)[0];
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(found, new object[] { EventArgs.Empty });
+        }
+
         private static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)
         {
             foreach (ToolStripItem item in items)
