@@ -114,7 +114,15 @@ namespace DradaVia.ED.Gov.Global.Entry
                         data.Columns["ID"].SetInsertUpdateValue(true, true);
                         data.InitializeDataAdapter(conn, notepaddataAdapter);
                         ApplicationObjects.SchoolDatabase.RowUpdated += NotesUI_RowUpdated;
-                        ApplicationObjects.SchoolDatabase.DataTableUpdate(notepaddataAdapter, data, false);
+                        try
+                        {
+                            ApplicationObjects.SchoolDatabase.DataTableUpdate(notepaddataAdapter, data, false);
+                        }
+                        finally
+                        {
+                            // the database raises RowUpdated for every table saved: the notes' handler is only for their save
+                            ApplicationObjects.SchoolDatabase.RowUpdated -= NotesUI_RowUpdated;
+                        }
                         GlobalModule.Instance.ParentApplication.SetStatusMessage(ApplicationObjects.DataDictionary.GetText("*.M.RECORD_SAVED(2)"), 5);
                         if ((olddatarows == 0 && originalrows > 0) || (olddatarows > 0 && originalrows == 0))
                         {
