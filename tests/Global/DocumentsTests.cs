@@ -38,5 +38,25 @@ namespace DradaVia.ED.Gov.Tests.Global
             Assert.Equal(1, Convert.ToInt32(GlobalData.Scalar("SELECT COUNT(*) FROM tbl_A_DocTracking WHERE SSNORIG = '100040001'")));
             GlobalModule.Instance.OpenStudentBar.CloseStudent();
         }
+
+        [Fact]
+        public void DocumentIsSavedAfterANoteOfTheStudentIsSaved()
+        {
+            GlobalData.Student("100040002", "Crane", "Cy");
+            GlobalData.Open("100040002");
+            NotesEntryComponent notes = GlobalData.Tab<NotesEntryComponent>();
+            DataGridView grid = GlobalData.Find<DataGridView>(notes.GetInterface()).Single();
+            grid.Rows[grid.Rows.Count - 1].Cells[0].Value = "Asked for the worksheet";
+            GlobalData.Click(notes, "saveButton");
+
+            DocumentsEntryComponent documents = GlobalData.Tab<DocumentsEntryComponent>();
+            grid = GlobalData.Find<DataGridView>(documents.GetInterface()).Single();
+            grid.CurrentCell = grid.Rows[grid.Rows.Count - 1].Cells[0];
+            grid.CurrentCell.Value = "VWS";
+            GlobalData.Click(documents, "saveButton");
+
+            Assert.Equal("N", GlobalData.Scalar("SELECT DOCSTATUS FROM tbl_A_DocTracking WHERE SSNORIG = '100040002' AND DOCCODE = 'VWS'"));
+            GlobalModule.Instance.OpenStudentBar.CloseStudent();
+        }
     }
 }
