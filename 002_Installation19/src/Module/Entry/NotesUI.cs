@@ -270,6 +270,9 @@ namespace DradaVia.ED.Gov.Global.Entry
             if (data != null && !data.HasChanges())
             {
                 this.LoadStudent((string)data.Columns["SSNORIG"].DefaultValue);
+
+                // no note is current: Mono's grid would begin an edit of it on the release of the S of Ctrl+S
+                dataGridView1.CurrentCell = null;
             }
         }
 
@@ -278,6 +281,14 @@ namespace DradaVia.ED.Gov.Global.Entry
         /// </summary>
         private void DataGridView_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
+            // Mono's grid begins an edit of its current cell on the key of a shortcut (the S of Ctrl+S) and, when the
+            // edit ends, stamps the note as changed: a key stroke with Ctrl (not AltGr, Ctrl+Alt) doesn't edit a note
+            if ((Control.ModifierKeys & (Keys.Control | Keys.Alt)) == Keys.Control)
+            {
+                e.Cancel = true;
+                return;
+            }
+
             DataTable data = dataGridView1.DataSource as DataTable;
             DataRowView view = e.RowIndex == dataGridView1.Rows.Count - 1 ? dataGridView1.Rows[e.RowIndex].DataBoundItem as DataRowView : null;
             if (data != null && view != null && view.Row.RowState == DataRowState.Unchanged && Convert.ToInt32(view["ID"]) < 0)
