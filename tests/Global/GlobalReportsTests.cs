@@ -183,6 +183,8 @@ namespace DradaVia.ED.Gov.Tests.Global
             Assert.Contains("Mia Moss", text);
             Assert.Contains("Dear Mia,", text);
             Assert.Contains("Please visit the aid office this week.", text);
+            // no address line is printed for a student without an address
+            Assert.Contains("Mia Moss Dear Mia,", text);
         }
 
         private static IReportOptions[] Reports()

@@ -121,7 +121,8 @@ namespace DradaVia.ED.Gov.Global.Reports
             table.InsertText(i++, 0, string.Empty);
             table.InsertText(i++, 0, name);
             table.InsertText(i++, 0, student[prefix + "ADDRESS"].ToString());
-            table.InsertText(i++, 0, string.Format("{0}, {1} {2}", student[prefix + "CITY"], student[prefix + "STATE"], student[prefix + "ZIP"]));
+            string place = string.Format("{0}, {1} {2}", student[prefix + "CITY"], student[prefix + "STATE"], student[prefix + "ZIP"]);
+            table.InsertText(i++, 0, place.Trim() == "," ? string.Empty : place);
             table.InsertText(i++, 0, string.Empty);
             table.InsertText(i++, 0, string.Empty);
             table.WriteToReport();
