@@ -29,6 +29,7 @@ namespace DradaVia.ED.Gov.Desktop
 
         private readonly DesktopStartup startup;
         private readonly MenuStrip menuBar = new MenuStrip();
+        // A plain panel of bars docked one under another: Mono's ToolStripPanel keeps emptied rows and lays a new row over the first
         private readonly Panel toolPanel = new Panel { Dock = DockStyle.Top, Height = 0 };
         private readonly StatusStrip statusBar = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
@@ -429,26 +430,27 @@ namespace DradaVia.ED.Gov.Desktop
             foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
                 toolPanel.Controls.Remove(bar);
-                toolPanel.Height -= bar.Height;
             }
+
+            toolPanel.Height = toolPanel.Controls.Cast<Control>().Sum(c => c.Height);
 
             entryMenu = entry?.GetMenuBar();
             entryToolbars = entry?.GetToolBars()?.Where(t => t != null).ToArray() ?? new ToolStrip[0];
             foreach (ToolStrip bar in new ToolStrip[] { entryMenu }.Concat(entryToolbars).Where(b => b != null))
             {
-                AddBar(bar);
+                JoinBar(bar);
             }
         }
 
         /// <summary>
-        /// Adds a menu or tool bar below the bars shown, on a row of its own
+        /// Shows a bar under the bars shown
         /// </summary>
-        private void AddBar(ToolStrip bar)
+        private void JoinBar(ToolStrip bar)
         {
             bar.Dock = DockStyle.Top;
             toolPanel.Controls.Add(bar);
             toolPanel.Controls.SetChildIndex(bar, 0);
-            toolPanel.Height += bar.Height;
+            toolPanel.Height = toolPanel.Controls.Cast<Control>().Sum(c => c.Height);
         }
 
         /// <summary>
@@ -479,7 +481,7 @@ namespace DradaVia.ED.Gov.Desktop
                 foreach (ToolStrip bar in module.GetGlobalToolbars() ?? new ToolStrip[0])
                 {
                     moduleToolbars.Add(bar);
-                    AddBar(bar);
+                    JoinBar(bar);
                 }
 
                 foreach (IToolStripItem item in module.GetGlobalToolStripItems() ?? new IToolStripItem[0])
@@ -487,7 +489,7 @@ namespace DradaVia.ED.Gov.Desktop
                     if (moduleToolbars.Count == 0)
                     {
                         moduleToolbars.Add(new ToolStrip());
-                        AddBar(moduleToolbars[0]);
+                        JoinBar(moduleToolbars[0]);
                     }
 
                     moduleToolbars[0].Items.Add(item.GetItem());
