@@ -203,6 +203,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Execute("INSERT INTO tbl_E_ISIR (SSNORIG, NAMEID, TRANS, PACKAGEPULLED, EFC, EFC_FTI, EFC_PC, PELLFLAG, PROCDATE) VALUES (?, ?, ?, No, ?, 30000, 0, 'Y', ?)", ssn, nameid, trans, efc, new DateTime(2019, 1, 10));
             Execute("INSERT INTO tbl_E_Student (SSNORIG, NAMEID, TRANS, YRCOLL, DEGREE, MALE, STUDWORKLOAN) VALUES (?, ?, ?, '1', '2', '2', '1')", ssn, nameid, trans);
             Execute("INSERT INTO tbl_E_Parent (SSNORIG, NAMEID, TRANS, PARSTLEGAL) VALUES (?, ?, ?, 'TX')", ssn, nameid, trans);
+            Execute("INSERT INTO tbl_E_Vendor (SSNORIG, NAMEID, TRANS, VENDOR, HOUSINGCODE) VALUES (?, ?, ?, '001234', '1')", ssn, nameid, trans);
             Execute("INSERT INTO tbl_E_EntryISIR (SSNORIG, NAMEID, TRANS, ENTRYDATE) VALUES (?, ?, ?, ?)", ssn, nameid, trans, new DateTime(2019, 1, 12));
             Execute("INSERT INTO tbl_E_Demo_History (SSNORIG, NAMEID, TRANS, NAMEL, NAMEF) VALUES (?, ?, ?, ?, ?)", ssn, nameid, trans, last, first);
         }

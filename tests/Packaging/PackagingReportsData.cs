@@ -87,6 +87,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Execute("INSERT INTO tbl_A_Demographic (SSNORIG, NAMEID, ACTIVETRANS, NAMEL, NAMEF, NAMEM, PADDRESS, PCITY, PSTATE, PZIP, EMAIL, DEPENDENCYSTATUS, SOURCE, FTRANSNO, ADDID, ADDDATETIME, UPDID, UPDDATETIME) " +
                 "VALUES (?, ?, '01', ?, ?, 'Q', '12 Elm St', 'Austin', 'TX', '78701', ?, ?, 'P', ?, 'TEST', ?, 'TEST', ?)",
                 ssn, nameid, last, first, (object)email ?? DBNull.Value, dependency, new string('N', 100), DateTime.Today, DateTime.Today);
+            Execute("INSERT INTO tbl_A_UserDatabase (SSNORIG, ADDID, ADDDATETIME, UPDID, UPDDATETIME) VALUES (?, 'TEST', ?, 'TEST', ?)", ssn, DateTime.Today, DateTime.Today);
         }
 
         /// <summary>
