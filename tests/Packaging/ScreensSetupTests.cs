@@ -107,7 +107,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         [Fact]
         public void BudgetIsSavedWithItsQueryAndTheSumOfItsItems()
         {
-            Sql("INSERT INTO tbl_A_DatabaseQuery ([Module], Title, Criteria, Parameterized) VALUES ('P', '4 Residents', NULL, False)");
+            Sql("INSERT INTO tbl_A_DatabaseQuery ([Module], Title, Criteria, Parameterized) VALUES ('P', '4 Residents', '<Query></Query>', False)");
             using (PackagingSetup setup = OpenSetup())
             using (Show(setup))
             {
