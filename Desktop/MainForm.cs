@@ -214,10 +214,27 @@ namespace DradaVia.ED.Gov.Desktop
         /// </summary>
         public bool SetStudent(IStudent student, StudentChangingEnum.StudentChangedAction operation)
         {
+            // closing the student leaves the active entry tab first, as leaving the page does
+            IVisualComponent entry = operation == StudentChangingEnum.StudentChangedAction.StudentClosed ? activeComponent as IEntry : null;
+            if (entry != null)
+            {
+                if (!entry.ActiveStateChanged(VisualComponentEnum.ActivationState.Inactive))
+                {
+                    return false;
+                }
+
+                activeComponent = null;
+            }
+
             StudentChangingEventArgs changing = new StudentChangingEventArgs { Student = student };
             StudentChanging?.Invoke(this, changing);
             if (changing.Cancel)
             {
+                if (entry != null)
+                {
+                    Activate(entry);
+                }
+
                 return false;
             }
 
@@ -225,13 +242,6 @@ namespace DradaVia.ED.Gov.Desktop
             if (CurrentStudent != null)
             {
                 SetDisplayMode(ApplicationEnum.DisplayMode.StudentDatabase);
-            }
-
-            IVisualComponent entry = CurrentStudent == null ? activeComponent as IEntry : null;
-            if (entry != null)
-            {
-                entry.ActiveStateChanged(VisualComponentEnum.ActivationState.Inactive);
-                activeComponent = null;
             }
 
             deleteItem.Enabled = CurrentStudent != null;

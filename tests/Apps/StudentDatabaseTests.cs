@@ -33,6 +33,10 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 Assert.Contains("You are leaving FAA Access to CPS Online. Do you want to continue?", TestProgram.Messages.Skip(asked));
                 Assert.Equal("204-00-0002", site.Controls.Find("textBoxSSN", true)[0].Text);
                 Assert.False(NsldsMenu(ShowFafsaTab()).Enabled);
+
+                asked = TestProgram.Messages.Count;
+                Assert.True(students.CloseStudent());
+                Assert.Single(TestProgram.Messages.Skip(asked));
             }
             finally
             {

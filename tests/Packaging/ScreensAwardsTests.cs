@@ -37,6 +37,11 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             DataRow saved = Rows("SELECT AYPROFILE, BUDCODE, BUDGET, UNMETAMOUNT, EFC, PKGSTAT FROM tbl_P_Student WHERE SSNORIG = '400000101'").Rows[0];
             Assert.Equal("4A1 4A1 12000 9500 2500 R", string.Join(" ", saved.ItemArray));
             Assert.Equal(2, Rows("SELECT * FROM tbl_P_StudentTermDef WHERE SSNORIG = '400000101'").Rows.Count);
+
+            // the saved student closes from the tab without a question
+            int asked = TestProgram.Messages.Count;
+            Assert.True(TestProgram.Desktop.SetStudent(null, StudentChangingEnum.StudentChangedAction.StudentClosed));
+            Assert.Equal(asked, TestProgram.Messages.Count);
         }
 
         [Fact]
