@@ -55,6 +55,20 @@ namespace DradaVia.ED.Gov.Tests
         }
 
         [Fact]
+        public void TextBoxStopsTypingAtItsFieldSize()
+        {
+            var box = new GEditBox { MaxLength = 1 };
+            box.CreateControl();
+            var wndProc = typeof(GEditBox).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (char key in "Zed")
+            {
+                wndProc.Invoke(box, new object[] { Message.Create(box.Handle, 0x0102, (IntPtr)key, IntPtr.Zero) });
+            }
+
+            Assert.Equal("Z", box.Text);
+        }
+
+        [Fact]
         public void FindInFieldSelectsTheMatchingCellOfTheGrid()
         {
             var table = new DataTable();

@@ -41,6 +41,40 @@ namespace DradaVia.ED.Gov
             }
         }
 
+        private int maxLength = 32767;
+
+        /// <summary>
+        /// Gets or sets the most characters typed into a box without a mask (Mono's MaskedTextBox drops the value set).
+        /// </summary>
+        public override int MaxLength
+        {
+            get
+            {
+                return this.maxLength;
+            }
+
+            set
+            {
+                this.maxLength = value;
+                base.MaxLength = value;
+            }
+        }
+
+        /// <summary>
+        /// Stops typing at MaxLength in a box without a mask, as the edit control of Windows does (Mono's MaskedTextBox types on).
+        /// </summary>
+        /// <param name="m">The window message.</param>
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_CHAR = 0x0102;
+            if (m.Msg == WM_CHAR && string.IsNullOrEmpty(this.Mask) && !char.IsControl((char)m.WParam.ToInt64()) && this.TextLength - this.SelectionLength >= this.MaxLength)
+            {
+                return;
+            }
+
+            base.WndProc(ref m);
+        }
+
         /// <summary>
         /// Parses the text, without prompts, through the static Parse method of the validating type.
         /// </summary>
