@@ -15,7 +15,6 @@ namespace DradaVia.ED.Gov
     public class FrmSSNFile : Form
     {
         private string fieldId;
-        private DataTable entries;
         private DataGridView grid;
         private Button buttonOpen;
         private Button buttonSave;
@@ -40,9 +39,8 @@ namespace DradaVia.ED.Gov
                 Text = ApplicationObjects.DataDictionary.GetText(captionid);
             }
 
-            entries = new DataTable("SSNFile");
-            entries.Columns.Add(new DataColumn("SSNORIG", typeof(string)) { Caption = ApplicationObjects.DataDictionary.GetText(fieldid) });
-            grid.DataSource = entries;
+            // an unbound list: Mono's grid bound to a table puts what is typed on a new row into the row after it
+            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "SSNORIG", HeaderText = ApplicationObjects.DataDictionary.GetText(fieldid), MaxInputLength = 11 });
         }
 
         /// <summary>
@@ -73,7 +71,7 @@ namespace DradaVia.ED.Gov
         {
             foreach (string ssn in ReadSSNFile(filename))
             {
-                entries.Rows.Add(ssn);
+                grid.Rows.Add(ssn);
             }
 
             FileName = filename;
@@ -88,17 +86,18 @@ namespace DradaVia.ED.Gov
             grid.EndEdit();
 
             Regex expression = ApplicationObjects.DataDictionary.GetItemPart(fieldId, DataDictionaryEnum.DataPart.ValidationExpression) as Regex;
-            DataTable values = entries.Clone();
+            DataTable values = new DataTable("SSNFile");
+            values.Columns.Add("SSNORIG", typeof(string));
             values.PrimaryKey = new[] { values.Columns["SSNORIG"] };
 
-            foreach (DataRow row in entries.Rows)
+            foreach (DataGridViewRow row in grid.Rows)
             {
-                if (row.RowState == DataRowState.Deleted || row.IsNull("SSNORIG") || string.IsNullOrWhiteSpace(row["SSNORIG"].ToString()))
+                string ssn = Convert.ToString(row.Cells["SSNORIG"].Value).Trim();
+                if (row.IsNewRow || ssn.Length == 0)
                 {
                     continue;
                 }
 
-                string ssn = row["SSNORIG"].ToString().Trim();
                 if (!(expression?.IsMatch(ssn) ?? Genlib.IsValidSSN(ssn)))
                 {
                     ApplicationObjects.DataDictionary.MessageBox("*.M.INVALID_SSN_FILE", MessageBoxButtons.OK);
@@ -118,13 +117,9 @@ namespace DradaVia.ED.Gov
             return true;
         }
 
-        private void SelectEntry(DataRow row)
+        private void SelectEntry(DataGridViewRow row)
         {
-            int index = entries.Rows.IndexOf(row);
-            if (index > -1 && index < grid.Rows.Count)
-            {
-                grid.CurrentCell = grid.Rows[index].Cells[0];
-            }
+            grid.CurrentCell = row.Cells[0];
         }
 
         private void ButtonOpen_Click(object sender, EventArgs e)
@@ -193,17 +188,6 @@ namespace DradaVia.ED.Gov
             grid.Dock = DockStyle.Fill;
             grid.Name = "grid";
             grid.RowHeadersWidth = 30;
-            grid.DataBindingComplete += (s, e) =>
-            {
-                foreach (DataGridViewColumn column in grid.Columns)
-                {
-                    column.HeaderText = entries.Columns[column.DataPropertyName].Caption;
-                    if (column is DataGridViewTextBoxColumn text)
-                    {
-                        text.MaxInputLength = 11;
-                    }
-                }
-            };
             // 
             // buttons
             // 
