@@ -27,6 +27,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
                 ExternalAddRecord("500100002", "BO", "BOYD", "BEN", "00X100", "11", string.Empty),
                 ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", string.Empty, "amy.allen@example.edu"));
             ExternalAdd import = new ExternalAdd();
+            Assert.Equal(Path.Combine("Imports", "*.*"), import.DefaultFileName);
             ((ExternalAddUI)import.GetInterface()).checkBox1.Checked = true;
 
             string text = PdfText(RunImport(import, file, "extadd.pdf"));
@@ -118,7 +119,11 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Assert.False(new ExternalAdd().VerifyFile(shorter));
             Assert.False(new ExternalChange().VerifyFile(good));
             Assert.False(new AddFundAmounts().VerifyFile(good));
-            Assert.True(new AddFundAmounts().VerifyFile(WriteImportFile("FUND.DAT", AddFundRecord("500900001", "ZZ", 1))));
+            string fund = WriteImportFile("FUND.DAT", AddFundRecord("500900001", "ZZ", 1));
+            Assert.True(new AddFundAmounts().VerifyFile(fund));
+
+            // not left in the import folder, where the desktop would offer them as pending imports
+            Array.ForEach(new[] { good, shorter, fund }, File.Delete);
         }
 
         [Fact]
