@@ -25,7 +25,8 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             string file = WriteImportFile("EXTADD.DAT",
                 ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", "23", "amy@example.edu"),
                 ExternalAddRecord("500100002", "BO", "BOYD", "BEN", "00X100", "11", string.Empty),
-                ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", string.Empty, "amy.allen@example.edu"));
+                ExternalAddRecord("500100001", "AL", "ALLEN", "AMY", "001500", string.Empty, "amy.allen@example.edu"),
+                ExternalAddRecord("500100003", "CY", "CYR", "CY", "001500", "11", string.Empty).Remove(196, 4).Insert(196, "    "));
             ExternalAdd import = new ExternalAdd();
             Assert.Equal(Path.Combine("Imports", "*.*"), import.DefaultFileName);
             ((ExternalAddUI)import.GetInterface()).checkBox1.Checked = true;
@@ -35,12 +36,15 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Assert.Contains("External Add Import Report", text);
             Assert.Contains("500-10-0001 ALLEN, AMY Q. ADDED", text);
             Assert.Contains("500-10-0002 BOYD, BEN Q. Expected Family Contribution 00X100 RECORD REJECTED", text);
-            Assert.DoesNotContain("WARNING", text);
+            Assert.DoesNotContain("WARNING", text.Substring(0, text.IndexOf("500-10-0003")));
             DataTable student = Select("SELECT s.ORIGSOURCE, s.EFC, s.AYPROFILE, s.BUDCODE, d.EMAIL FROM tbl_P_Student s INNER JOIN tbl_A_Demographic d ON s.SSNORIG = d.SSNORIG WHERE s.SSNORIG = '500100001'");
             Assert.Single(student.Rows);
             Assert.Equal(new object[] { "E", 1500, Profile, Budget, "amy.allen@example.edu" }, student.Rows[0].ItemArray);
             Assert.Equal(new[] { "3/4 TIME", "1/2 TIME" }, Select("SELECT ENROLLDESC FROM tbl_P_StudentTermDef WHERE SSNORIG = '500100001' ORDER BY TERM").AsEnumerable().Select(r => r.Field<string>(0)));
             Assert.Empty(Select("SELECT SSNORIG FROM tbl_A_Demographic WHERE SSNORIG = '500100002'").Rows);
+            Assert.Contains("500-10-0003 CYR, CY Q. Academic Year Profile WARNING - An entry is required.", text);
+            Assert.Contains("500-10-0003 CYR, CY Q. ADDED", text);
+            Assert.Single(Select("SELECT SSNORIG FROM tbl_P_Student WHERE SSNORIG = '500100003' AND AYPROFILE IS NULL").Rows);
             Assert.False(File.Exists(file));
         }
 

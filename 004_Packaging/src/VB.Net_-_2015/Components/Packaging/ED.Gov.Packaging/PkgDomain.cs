@@ -655,7 +655,7 @@ namespace DradaVia.ED.Gov.Packaging
 
                 do
                 {
-                    DataRow terms = GetTable("Tbl_P_TermDefinition").Rows.Find(new object[] { ayProfile["Code"], GetField<int>("Tbl_P_StudentTermDef", "Term") });
+                    DataRow terms = GetTable("Tbl_P_TermDefinition").Rows.Find(new object[] { ayProfile?["Code"], GetField<int>("Tbl_P_StudentTermDef", "Term") });
                     double pellPercent = 0;
 
                     if (terms != null)
