@@ -13,6 +13,8 @@ namespace DradaVia.ED.Gov
     /// </summary>
     public class TypeValidatingMaskedTextBox : MaskedTextBox
     {
+        private int maxLength = 32767;
+
         /// <summary>
         /// Occurs when the text has been parsed by the validating type.
         /// </summary>
@@ -40,8 +42,6 @@ namespace DradaVia.ED.Gov
                 this.PerformTypeValidation(e);
             }
         }
-
-        private int maxLength = 32767;
 
         /// <summary>
         /// Gets or sets the most characters typed into a box without a mask (Mono's MaskedTextBox drops the value set).
