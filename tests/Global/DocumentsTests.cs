@@ -28,6 +28,8 @@ namespace DradaVia.ED.Gov.Tests.Global
             Assert.Equal("N", GlobalData.Scalar("SELECT DOCSTATUS FROM tbl_A_DocTracking WHERE SSNORIG = '100040001' AND DOCCODE = 'VWS'"));
             Assert.True(Convert.ToBoolean(GlobalData.Scalar("SELECT DOCPKGREQ FROM tbl_A_DocTracking WHERE SSNORIG = '100040001'")));
             Assert.Equal("N", GlobalData.Scalar("SELECT PKGSTAT FROM tbl_P_Student WHERE SSNORIG = '100040001'"));
+            // as List Doc Tracking by Student picks its students
+            Assert.Equal(1, Convert.ToInt32(GlobalData.Scalar("SELECT COUNT(*) FROM tbl_A_Demographic WHERE SSNORIG = '100040001' AND HAS_DOCUTRACK = -1")));
 
             grid = GlobalData.Find<DataGridView>(documents.GetInterface()).Single();
             grid.Rows[0].Cells["DOCSTATUS"].Value = "R";

@@ -238,6 +238,33 @@ namespace DradaVia.ED.Gov
         }
 
         /// <summary>
+        /// Opens an address or a file in the program the computer has for it (xdg-open on Unix).
+        /// A relative path is taken from the current folder, the folder of the settings.
+        /// </summary>
+        /// <param name="address">The address or file.</param>
+        public static void OpenInShell(string address)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
+            {
+                address = Path.GetFullPath(address);
+            }
+            else if (uri.IsFile)
+            {
+                address = uri.LocalPath;
+            }
+
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + address + "\"") { UseShellExecute = false });
+            }
+            else
+            {
+                System.Diagnostics.Process.Start(address);
+            }
+        }
+
+        /// <summary>
         /// Formats the SSN.
         /// </summary>
         /// <param name="ssn">The SSN.</param>
@@ -679,6 +706,12 @@ namespace DradaVia.ED.Gov
                 cmd.ExecuteNonQuery();
                 success = true;
             }
+
+            cmd.Parameters.Clear();
+            cmd.CommandText = "UPDATE tbl_A_Demographic set HAS_DOCUTRACK = ? WHERE SSNORIG = ?";
+            cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("HAS_DOCUTRACK", tracking.Rows.Count > 0));
+            cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("SSNORIG", ssn));
+            cmd.ExecuteNonQuery();
 
             return success;
         }
