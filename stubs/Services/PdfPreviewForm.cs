@@ -1,7 +1,6 @@
 // Stand-in for the print preview's PDF renderer, which can't be had here: the window names
 // the PDF the report engine wrote, shows its size and pages, and opens it in the system's viewer.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -31,7 +30,7 @@ namespace DradaVia.ED.Gov.Stubs
                 Text = file.Exists ? string.Format("{0}\n{1:N0} bytes, {2} page(s)", file.FullName, file.Length, pages) : pdffile + " was not written.",
             };
             Button open = new Button { Text = "&Open", Dock = DockStyle.Bottom, Enabled = file.Exists };
-            open.Click += (s, e) => Process.Start(new ProcessStartInfo(file.FullName) { UseShellExecute = true });
+            open.Click += (s, e) => Genlib.OpenInShell(file.FullName);
             Controls.Add(label);
             Controls.Add(open);
         }

@@ -124,7 +124,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             ea.Data = "FAAURL";
             if (GlobalModule.Instance.OnRequestCoordination(ref ea) && !string.IsNullOrEmpty(ea.Data as string))
             {
-                Diagnostics.Process.Start(ea.Data.ToString());
+                Genlib.OpenInShell(ea.Data.ToString());
             }
         }
 

@@ -74,7 +74,7 @@ namespace DradaVia.ED.Gov.Packaging
             {
                 try
                 {
-                    Diagnostics.Process.Start( ea.Data.ToString() );
+                    Genlib.OpenInShell( ea.Data.ToString() );
                 }
                 catch ( System.ComponentModel.Win32Exception ex )
                 {

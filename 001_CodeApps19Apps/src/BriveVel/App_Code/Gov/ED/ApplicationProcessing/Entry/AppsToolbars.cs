@@ -152,7 +152,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			if (!string.IsNullOrEmpty(faaMainURL))
 			{
 				//as the FAFSA tab opens it: a relative address is a page beside the settings, and under Mono a computer without a browser throws
-				FAFSAEntryUI.OpenInBrowser(this.FindForm(), faaMainURL);
+				FAFSAEntryUI.OpenInBrowser(faaMainURL);
 			}
 		}
 

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
@@ -89,46 +87,29 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 		}
 
 		/// <summary>
-		/// The address a browser opens: an absolute address as it is, a file relative to the program's folder as a full path
-		/// </summary>
-		/// <param name="url">The address from the settings</param>
-		/// <returns>The address to open</returns>
-		public static string ResolveAddress(string url)
-		{
-			Uri uri;
-			if (Uri.TryCreate(url, UriKind.Absolute, out uri))
-			{
-				return uri.IsFile ? uri.LocalPath : url;
-			}
-			return Path.GetFullPath(url);
-		}
-
-		/// <summary>
 		/// Opens an address in the system's web browser; a computer without one gets a message
 		/// </summary>
-		/// <param name="owner">The window asking</param>
 		/// <param name="url">The address from the settings</param>
-		internal static void OpenInBrowser(IWin32Window owner, string url)
+		internal static void OpenInBrowser(string url)
 		{
 			try
 			{
-				Process.Start(ResolveAddress(url));
+				Genlib.OpenInShell(url);
 			}
 			catch (Exception ex)
 			{
 				ApplicationObjects.Logger.LogException(ex, false, ExceptionLoggingEnum.ExceptionType.Application);
-				MessageBox.Show(owner, ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
 
 		private void ButtonOpenFAAAccess_Click(object sender, EventArgs e)
 		{
-			OpenInBrowser(this, faaAccessURL);
+			OpenInBrowser(faaAccessURL);
 		}
 
 		private void ButtonOpenFAAMain_Click(object sender, EventArgs e)
 		{
-			OpenInBrowser(this, faaMainURL);
+			OpenInBrowser(faaMainURL);
 		}
 		#endregion
 
