@@ -83,6 +83,20 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void APellFundOfTheMethodologyAddsNothingAfterPellSoTheLoanAndRemainingNeedCountOnlyWhatWasAwarded()
+        {
+            Execute("UPDATE tbl_P_Budget SET TUITION = 13700, PELLCOA = 17700 WHERE CODE = 'B3'", "DELETE FROM tbl_P_MethodologyFunds",
+                "INSERT INTO tbl_P_Fund ([CODE], TITLE, AIDTYPE, FUNDAWARD, BEGINBALANCE, ADJTOBALANCE, CURRBALANCE, STUDENTS, KEEP_FUND, IMPORTEDDATA) VALUES ('LOAN3', 'Subsidized Loan', 'S', 0, 90000, 0, 90000, 0, No, No)",
+                "INSERT INTO tbl_P_MethodologyFunds ([CODE], [SEQUENCE], FUNDCODE, FUNDPRIORITY, FUNDAWARDMIN, FUNDAWARDMAX, FUNDEFCMIN, FUNDEFCMAX) VALUES ('M3', 1, 'PELL3', 1, 0, 6195, 0, 99999)",
+                "INSERT INTO tbl_P_MethodologyFunds ([CODE], [SEQUENCE], FUNDCODE, FUNDPRIORITY, FUNDAWARDMIN, FUNDAWARDMAX, FUNDEFCMIN, FUNDEFCMAX) VALUES ('M3', 2, 'LOAN3', 2, 0, 3500, 0, 99999)");
+            AddStudent("300000006", "Foster", 1500, "B3", true);
+
+            Package("300000006");
+
+            Assert.Equal(new[] { 4645, 3500, 17700 - 1500 - 4645 - 3500 }, new[] { Award("300000006", "PELL3"), Award("300000006", "LOAN3"), Convert.ToInt32(Student("300000006", "REMAINNEED")) });
+        }
+
+        [Fact]
         public void UnpackageGivesBackTheBalancesOfTheFundsNotKeptAndRepackageAwardsAgain()
         {
             Execute("UPDATE tbl_P_Fund SET KEEP_FUND = Yes WHERE CODE = 'WORK3'");

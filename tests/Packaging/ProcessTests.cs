@@ -120,6 +120,18 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void AddBudgetsWithAllRecordsGivesEveryStudentTheFirstBudgetWhoseQueryTakesThem()
+        {
+            Execute("UPDATE tbl_P_Student SET BUDCODE = NULL WHERE SSNORIG = '300000004'");
+            Dialogs.Answer<FrmSelectionCriteria>(form => Dialogs.Press(form, "buttonOK"));
+
+            Dialogs.Click(new ProcessAddBudget());
+
+            Assert.Equal(new object[] { "B3", "B3", "B3", "B3X", "B3" }, Read("SELECT BUDCODE FROM tbl_P_Student ORDER BY SSNORIG").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+            Assert.Equal("5 records were saved.", TestProgram.Messages.Last());
+        }
+
+        [Fact]
         public void CalculateUserFormulasRecomputesTheFormulasOfEveryStudentInIndexOrder()
         {
             Package(Baker);

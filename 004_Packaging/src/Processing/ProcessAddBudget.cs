@@ -240,12 +240,16 @@ namespace DradaVia.ED.Gov.Packaging
 
                             using (IDbCommand sqlcmd = conn.CreateCommand())
                             {
-                                sqlcmd.CommandText = "SELECT SSNORIG, NAMEID, TRANS from Tbl_P_Student Where BUDCODE IS NULL";
+                                sqlcmd.CommandText = "SELECT SSNORIG, NAMEID, TRANS from Tbl_P_Student" + (records == null ? "" : " Where BUDCODE IS NULL");
                                 DataTable defaultSet = new DataTable();
                                 defaultSet.Load(sqlcmd.ExecuteReader());
                                 if (records != null)
                                 {
                                     records = query.Merge(records, defaultSet);
+                                }
+                                else
+                                {
+                                    records = defaultSet;
                                 }
                             }
                         }//end using connection

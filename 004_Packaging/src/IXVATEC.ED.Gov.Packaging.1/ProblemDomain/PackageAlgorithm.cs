@@ -527,7 +527,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
             {
                 if (award >= methodfund.Field<int>("FUNDAWARDMIN"))
                 {
-                    this.domain.AddFund(fund.Field<string>("Code"), award, "");
+                    award = this.domain.AddFund(fund.Field<string>("Code"), award, "");
                     if (fund.Field<string>("AidType").InIgnoreCase("G", "E", "R"))
                     {
                         totalGiftAidAwardedSoFar += award;
