@@ -45,6 +45,27 @@ namespace DradaVia.ED.Gov.Tests.Core
         }
 
         [Fact]
+        public void TablesInsertedIntoOneCellAreAllPrintedInOrder()
+        {
+            string file = Path.Combine(this.folder, "record.pdf");
+            using (IFixedFormatReportEngine engine = ReportFactory.Create(ReportFactory.EngineType.FixedFormat))
+            {
+                engine.NewReport(1);
+                IFixedFormatReportTable table = engine.InsertTable(1);
+                foreach (string section in new[] { "AWARDED FUNDS", "BUDGET" })
+                {
+                    IFixedFormatReportTable inner = table.InsertTable(0, 0, 1);
+                    inner.InsertText(0, 0, section);
+                    inner.WriteToReport();
+                }
+                table.WriteToReport();
+                Assert.True(engine.Save(file));
+            }
+
+            Assert.Contains("AWARDED FUNDS BUDGET", ReadText(PdfReader.Open(file, PdfDocumentOpenMode.ReadOnly)));
+        }
+
+        [Fact]
         public void SplitReportIsSavedAsZipOfItsParts()
         {
             string file = Path.Combine(this.folder, "letters.zip");

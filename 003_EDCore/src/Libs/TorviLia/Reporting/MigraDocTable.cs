@@ -45,7 +45,7 @@ namespace DradaVia.ED.Gov
 		private class CellData
 		{
 			public object Text;
-			public Table Table;
+			public List<Table> Tables = new List<Table>();
 			public int MergeRight;
 			public PrintingEnum.Justification? Justification;
 		}
@@ -155,7 +155,7 @@ namespace DradaVia.ED.Gov
 			CellData cell = this.GetCell(row, column);
 			this.rowCount = Math.Max(this.rowCount, row + 1);
 			MigraDocTable table = new MigraDocTable(this.characterSize, this.GetSpanWidth(column, cell.MergeRight), columncount, TableMode.Table);
-			table.Commit += (sender, e) => cell.Table = e.Data;
+			table.Commit += (sender, e) => cell.Tables.Add(e.Data);
 			return table;
 		}
 
@@ -288,9 +288,9 @@ namespace DradaVia.ED.Gov
 					{
 						cell.Format.Alignment = ToAlignment(data.Justification.Value);
 					}
-					if (data != null && data.Table != null)
+					if (data != null && data.Tables.Count > 0)
 					{
-						cell.Elements.Add(data.Table);
+						data.Tables.ForEach(t => cell.Elements.Add(t));
 					}
 					else
 					{
