@@ -64,6 +64,25 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void FieldAddedToAJustCreatedFormatIsSavedWithTheOthers()
+        {
+            FileFormats screen = Open();
+            using (Show(screen))
+            {
+                Click(screen, "buttonAdd");
+                Type(screen, "gEditBoxFormatCode", "4FF5");
+                Type(screen, "gEditBoxFormatDescription", "Grown layout");
+                Pick(screen, "EFC");
+                Click(screen, "buttonSave");
+                Pick(screen, "Budget Title");
+                Click(screen, "buttonSave");
+                Leave(screen);
+            }
+
+            Assert.Equal(new[] { "P 1 " + QueryField("tbl_P_Student.EFC"), "P 2 " + QueryField("tbl_P_Student.BUDTITLE") }, LayoutFields("4FF5"));
+        }
+
+        [Fact]
         public void DeletedFormatLosesItsFields()
         {
             AddLayout("4FF3", Fields);

@@ -154,6 +154,25 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void DuplicateFundCodeAndEmptySapRowAreRefusedWithTheSetupsMessages()
+        {
+            Sql("INSERT INTO tbl_P_Fund ([CODE], TITLE, AIDTYPE, BEGINBALANCE, ADJTOBALANCE, FUNDAWARD, CURRBALANCE, STUDENTS) VALUES ('4DUP', 'First', 'G', 0, 0, 0, 0, 0)");
+            using (PackagingSetup setup = OpenSetup())
+            using (Show(setup))
+            {
+                Add(setup, "tbl_P_Fund", "CODE", "4DUP", "TITLE", "Second", "AIDTYPE", "Grant", "BEGINBALANCE", "100");
+                Click(setup, "buttonSavetbl_P_Fund");
+                Assert.Equal("The record already exists", TestProgram.Messages.Last());
+
+                Add(setup, "tbl_P_SAP");
+                Add(setup, "tbl_P_SAP");
+                Assert.Equal("SAP Code: an entry is required.", TestProgram.Messages.Last());
+            }
+
+            Assert.Equal("First", Rows("SELECT TITLE FROM tbl_P_Fund WHERE [CODE] = '4DUP'").Rows[0][0]);
+        }
+
+        [Fact]
         public void OnlyOneFundOfAFederalAidTypeIsSetUp()
         {
             using (PackagingSetup setup = OpenSetup())

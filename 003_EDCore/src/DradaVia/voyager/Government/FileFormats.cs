@@ -1066,15 +1066,11 @@ namespace DradaVia.ED.Gov
                             (gdbControl1.BindingSource.DataSource as DataTable).AcceptChanges();
                         }
 
-                        DataTable inserts = (dataGridView1.DataSource as DataTable).GetChanges();
                         foreach (DataRow userLayoutFieldRow in (dataGridView1.DataSource as DataTable).Rows)
                         {
-                            foreach (DataRow blankUserLayoutFieldRow in inserts.Rows)
+                            if (userLayoutFieldRow["ID"] == DBNull.Value && id != -1)
                             {
-                                if (Convert.ToInt32(userLayoutFieldRow["FieldId"]) == Convert.ToInt32(blankUserLayoutFieldRow["FieldId"]) && userLayoutFieldRow["ID"] == DBNull.Value && id != -1)
-                                {
-                                    userLayoutFieldRow["ID"] = id;
-                                }
+                                userLayoutFieldRow["ID"] = id;
                             }
 
                             if (userLayoutFieldRow["sequence", DataRowVersion.Original] == DBNull.Value && userLayoutFieldRow["sequence"] != DBNull.Value)

@@ -664,8 +664,11 @@ namespace DradaVia.ED.Gov.Packaging
         /// </summary>
         private static void AddRecord(TableSpec spec)
         {
-            spec.Grid.EndEdit();
-            spec.Binding.EndEdit();
+            if (!EndEdit(spec))
+            {
+                return;
+            }
+
             object record = spec.Binding.AddNew();
             spec.Binding.Position = spec.Binding.IndexOf(record);
             DataGridViewColumn first = spec.Grid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => !c.ReadOnly);
@@ -674,6 +677,31 @@ namespace DradaVia.ED.Gov.Packaging
                 spec.Grid.CurrentCell = spec.Grid.Rows[spec.Binding.Position].Cells[first.Index];
                 spec.Grid.Focus();
             }
+        }
+
+        /// <summary>
+        /// Ends the entry of a grid's current record, telling the user when its table refuses the record
+        /// </summary>
+        /// <returns>True if the record was taken</returns>
+        private static bool EndEdit(TableSpec spec)
+        {
+            spec.Grid.EndEdit();
+            try
+            {
+                spec.Binding.EndEdit();
+                return true;
+            }
+            catch (ConstraintException)
+            {
+                ApplicationObjects.DataDictionary.MessageBox("*.L.RECORD_EXISTS", MessageBoxButtons.OK);
+            }
+            catch (NoNullAllowedException)
+            {
+                DataRow row = ((DataRowView)spec.Binding.Current).Row;
+                ApplicationObjects.DataDictionary.MessageBox("P.M.SetupEntryRequired", (object)ApplicationObjects.DataDictionary.GetText(spec.Columns.First(c => c.Required && row.IsNull(c.Column)).Item), MessageBoxButtons.OK);
+            }
+
+            return false;
         }
 
         /// <summary>
@@ -820,8 +848,10 @@ namespace DradaVia.ED.Gov.Packaging
         {
             foreach (TableSpec spec in page.Specs)
             {
-                spec.Grid.EndEdit();
-                spec.Binding.EndEdit();
+                if (!EndEdit(spec))
+                {
+                    return false;
+                }
             }
 
             foreach (TableSpec spec in page.Specs)
