@@ -66,6 +66,21 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void ISIRDataPullsALaterISIROfAStudentAddedByExternalAdd()
+        {
+            RunImport(new ExternalAdd(), WriteImportFile("EXTADD2.DAT", ExternalAddRecord("500100004", "DI", "DIAZ", "DAN", "001000", "11", string.Empty)), "extadd2.pdf");
+            Assert.Single(Select("SELECT SSNORIG FROM tbl_A_UserDatabase WHERE SSNORIG = '500100004'").Rows);
+            AddISIR("500100004", "DI", "02", "DIAZ", "DAN", 2000);
+            ISIRData import = new ISIRData();
+            ISIRDataUI view = (ISIRDataUI)import.GetInterface();
+            view.gEditBoxButtonAYP.Data = Profile;
+            view.QueryData = Select("SELECT SSNORIG, NAMEID, TRANS FROM tbl_E_ISIR WHERE SSNORIG = '500100004'");
+            RunImport(import, null, "isirdata2.pdf");
+
+            Assert.Equal(new object[] { "02", 2000 }, Select("SELECT TRANS, EFC FROM tbl_P_Student WHERE SSNORIG = '500100004'").Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void AddFundAmountsAwardsFundsWithinBalanceAndListsThemPerSSN()
         {
             AddPackagedStudent("500300001", "DA", "DALE", "DORA", "R", 0, 15000, null);

@@ -180,8 +180,12 @@ namespace DradaVia.ED.Gov.Packaging
                             student.Data.Tables["Tbl_P_StudentFailedFunds"].InitializeDataAdapter(conn, da);
                             Gen.SchoolDatabase.DataTableUpdate(da, student.Data.Tables["Tbl_P_StudentFailedFunds"]);
                         }
+                        if (student.Data.Tables.Contains("Tbl_A_UserDatabase"))
+                        {
+                            student.Data.Tables["Tbl_A_UserDatabase"].InitializeDataAdapter(conn, da);
+                            Gen.SchoolDatabase.DataTableUpdate(da, student.Data.Tables["Tbl_A_UserDatabase"]);
+                        }
                     }
-                    if (student.Data.Tables.Contains("Tbl_A_UserDatabase")) student.Data.Tables["tbl_A_UserDatabase"].AcceptChanges();//don't save until the student packaging data is in sucessfully, then everything will save at once!
                     retval = !student.Data.HasChanges();
                 }
                 catch (Exception ex)
