@@ -36,6 +36,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             Assert.Contains("External Add Import Report", text);
             Assert.Contains("500-10-0001 ALLEN, AMY Q. ADDED", text);
             Assert.Contains("500-10-0002 BOYD, BEN Q. Expected Family Contribution 00X100 RECORD REJECTED", text);
+            Assert.Contains("Total Records In Error: 1", text);
             Assert.DoesNotContain("WARNING", text.Substring(0, text.IndexOf("500-10-0003")));
             DataTable student = Select("SELECT s.ORIGSOURCE, s.EFC, s.AYPROFILE, s.BUDCODE, d.EMAIL FROM tbl_P_Student s INNER JOIN tbl_A_Demographic d ON s.SSNORIG = d.SSNORIG WHERE s.SSNORIG = '500100001'");
             Assert.Single(student.Rows);
@@ -63,6 +64,17 @@ namespace DradaVia.ED.Gov.Tests.Packaging
             DataTable student = Select("SELECT d.NAMEL, d.EMAIL, s.EFC, s.EXPEXTERNAL FROM tbl_P_Student s INNER JOIN tbl_A_Demographic d ON s.SSNORIG = d.SSNORIG WHERE s.SSNORIG = '500200001'");
             Assert.Equal(new object[] { "CARR-LEE", DBNull.Value, 2500, true }, student.Rows[0].ItemArray);
             Assert.Equal("3/4 TIME", Select("SELECT ENROLLDESC FROM tbl_P_StudentTermDef WHERE SSNORIG = '500200001' AND TERM = 1").Rows[0][0]);
+        }
+
+        [Fact]
+        public void ExternalChangeOfTheSecondTermsEnrollmentLeavesTheFirstTerm()
+        {
+            AddPackagedStudent("500200003", "DE", "DEAN", "DOT", "R", 1000, 30000, null);
+            string file = WriteImportFile("EXTCHG2.DAT", ExternalChangeRecord("500200003", "DE", 1, string.Empty, Tuple.Create(30, "2")));
+
+            RunImport(new ExternalChange(), file, "extchg2.pdf");
+
+            Assert.Equal(new[] { "FULL TIME", "3/4 TIME" }, Select("SELECT ENROLLDESC FROM tbl_P_StudentTermDef WHERE SSNORIG = '500200003' ORDER BY TERM").AsEnumerable().Select(r => r.Field<string>(0)));
         }
 
         [Fact]

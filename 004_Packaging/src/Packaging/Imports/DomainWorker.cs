@@ -685,7 +685,6 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                             if (termDefs > 0)
                             {
                                 this.domain.SetField("tbl_P_StudentTermDef", "ENROLLDESC", value);
-                                this.domain.MoveNext("tbl_P_StudentTermDef");
                             }
                             else
                             {
@@ -698,6 +697,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                             }
                         }
 
+                        this.domain.MoveNext("tbl_P_StudentTermDef");
                         termDefs--;
                     }
 

@@ -62,7 +62,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             columns.SetText(3, 0, "Total Records Warned:");
             columns.SetText(4, 0, "Total Records In Batch:");
             columns.SetText(0, 1, controller.Accepted);
-            columns.SetText(1, 1, rejects + controller.RejectedRecords);
+            columns.SetText(1, 1, controller.RejectedRecords);
             columns.SetText(2, 1, controller.SkippedRecords);
             columns.SetText(3, 1, warnings);
             columns.SetText(4, 1, controller.RecordsInFile);
