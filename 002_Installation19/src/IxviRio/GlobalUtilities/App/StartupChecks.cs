@@ -59,7 +59,7 @@ namespace DradaVia.ED.Gov.Global
                     }
                     else if (task.ID.Equals("SoftwareUpgrade"))
                     {
-                        Process.Start("https://downloads.example/software.htm");
+                        Genlib.OpenInShell("https://downloads.example/software.htm");
                     }
                     else if (task.ID.StartsWith("Missing") && task.ID.EndsWith("Path") || task.ID.StartsWith("Invalid") && task.ID.EndsWith("Path"))
                     {
