@@ -254,7 +254,14 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
                             } 
                         }
 
-                        transaction.Commit();
+                        if (success)
+                        {
+                            transaction.Commit();
+                        }
+                        else
+                        {
+                            transaction.Rollback();
+                        }
                     }
                 }
             }
@@ -1323,7 +1330,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
                                 continue;
                             }
 
-                            if (obj.GetType() == oldValue.GetType())
+                            if (oldValue.Equals(System.DBNull.Value) || obj.GetType() == oldValue.GetType())
                             {
                                 if (!(obj.Equals(oldValue)))
                                 {
