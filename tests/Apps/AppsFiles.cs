@@ -99,7 +99,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
         }
 
         /// <summary>
-        /// Runs an import controller on a file and waits for it to complete
+        /// Runs an import controller on a file, skipping each duplicate it asks about, and waits for it to complete
         /// </summary>
         /// <returns>The results it displays</returns>
         public static string RunController(ImportControllerBase controller, StreamReader file, string name)
@@ -119,8 +119,15 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 };
                 controller.SetImportFile(file, name);
                 controller.Progress = new Progress<ProgressEventArgs>();
-                controller.StartImport();
-                Assert.True(completed.Wait(30000), "the import did not complete");
+                using (CancellationTokenSource stop = new CancellationTokenSource())
+                {
+                    Task user = Task.Run(() => PressResultsOk(stop.Token));
+                    controller.StartImport();
+                    bool done = completed.Wait(30000);
+                    stop.Cancel();
+                    user.Wait();
+                    Assert.True(done, "the import did not complete");
+                }
             }
 
             return results;
@@ -136,7 +143,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
         }
 
         /// <summary>
-        /// Runs an import of the import page, pressing OK on its results as the user does
+        /// Runs an import of the import page, skipping each duplicate it asks about and pressing OK on its results as the user does
         /// </summary>
         public static bool RunImport(IImportOptions import)
         {
@@ -258,10 +265,10 @@ namespace DradaVia.ED.Gov.Tests.Apps
         {
             while (!stop.IsCancellationRequested)
             {
-                FrmProgressBar window;
+                Form window;
                 try
                 {
-                    window = Application.OpenForms.OfType<FrmProgressBar>().FirstOrDefault(f => f.IsHandleCreated && !f.IsDisposed);
+                    window = Application.OpenForms.Cast<Form>().LastOrDefault(f => (f is FrmProgressBar || f is FrmCustomButtonMessage) && f.IsHandleCreated && !f.IsDisposed);
                 }
                 catch (InvalidOperationException)
                 {
@@ -272,7 +279,13 @@ namespace DradaVia.ED.Gov.Tests.Apps
                 {
                     window?.Invoke(new Action(() =>
                     {
-                        if (window.Controls.Find("textBoxResults", true)[0].Visible)
+                        if (window is FrmCustomButtonMessage)
+                        {
+                            // a duplicate record is skipped
+                            TestProgram.Messages.Add(window.Controls.Find("labelMessage", true)[0].Text);
+                            ((Button)window.Controls.Find("flowLayoutPanelButtons", true)[0].Controls[0]).PerformClick();
+                        }
+                        else if (window.Controls.Find("textBoxResults", true)[0].Visible)
                         {
                             ((Button)window.Controls.Find("buttonCancel", true)[0]).PerformClick();
                         }

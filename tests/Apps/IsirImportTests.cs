@@ -27,6 +27,7 @@ namespace DradaVia.ED.Gov.Tests.Apps
 
             Assert.True(AppsFiles.RunImport(import));
 
+            Assert.Contains("SSN:201-00-0001  NAMEID:RI", TestProgram.Messages);
             DataRow demo = AppsFiles.Rows("SELECT * FROM tbl_A_Demographic WHERE SSNORIG = ?", "201000001").Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "RIVERA", "I", "01", "W", "04", "A", true }, new[] { demo["NAMEL"], demo["SOURCE"], demo["ACTIVETRANS"], demo["PELLSTAT"], demo["ATBCODE"], demo["ISIRDLMPN"], demo["HAS_NSLDS"] });
             foreach (string table in new[] { "tbl_A_UserDatabase", "tbl_E_Student", "tbl_E_Parent", "tbl_E_Demo_History", "tbl_E_ISIR", "tbl_E_Vendor", "tbl_E_NSLDS", "tbl_E_NSLDSLoan", "tbl_E_NSLDSPell", "tbl_E_NSLDSTEACH" })

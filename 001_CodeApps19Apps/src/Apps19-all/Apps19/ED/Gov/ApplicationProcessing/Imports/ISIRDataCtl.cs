@@ -841,9 +841,9 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
     {
       string ssnNameID = string.Format("SSN:{0}-{1}-{2}  NAMEID:{3}", ((ISIRDataRL)args.Item).SSNORIG.Substring(0, 3), ((ISIRDataRL)args.Item).SSNORIG.Substring(3, 2), ((ISIRDataRL)args.Item).SSNORIG.Substring(5), ((ISIRDataRL)args.Item).NAMEID);
 
-      if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
+      Form owner = Form.ActiveForm ?? (Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null);
       {
-        Form.ActiveForm.Invoke(new Action(() =>
+        Action showPrompt = new Action(() =>
         {
           string[] promptOptions = new string[] { ApplicationObjects.DataDictionary.GetText("*.L.SKIPBUTTON"), ApplicationObjects.DataDictionary.GetText("*.L.SKIPALLBUTTON"), ApplicationObjects.DataDictionary.GetText("*.L.DISCONTINUEBUTTON") };
 
@@ -868,7 +868,16 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports
               Discontinue = true;
             }
           }
-        }));
+        });
+
+        if (owner != null && owner.InvokeRequired)
+        {
+          owner.Invoke(showPrompt);
+        }
+        else
+        {
+          showPrompt();
+        }
       }
     }
   }
