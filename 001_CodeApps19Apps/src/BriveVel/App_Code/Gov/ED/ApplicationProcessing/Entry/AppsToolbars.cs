@@ -156,6 +156,14 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			}
 		}
 
+		private void FAAAccessToCPSOnlineToolStripMenuItem_Click(object sender, EventArgs e)
+		{
+			if (!string.IsNullOrEmpty(faaAccessURL))
+			{
+				FAFSAEntryUI.OpenInBrowser(faaAccessURL);
+			}
+		}
+
 		private void AboutToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			ApplicationProcessingModule.Instance.ParentApplication.About();
@@ -342,6 +350,7 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
 			this.fAAAccessToCPSOnlineToolStripMenuItem.Name = "fAAAccessToCPSOnlineToolStripMenuItem";
 			this.fAAAccessToCPSOnlineToolStripMenuItem.Size = new System.Drawing.Size(245, 22);
 			this.fAAAccessToCPSOnlineToolStripMenuItem.Text = "*.L.ViewFAAAccessToCPSOnline";
+			this.fAAAccessToCPSOnlineToolStripMenuItem.Click += new System.EventHandler(this.FAAAccessToCPSOnlineToolStripMenuItem_Click);
 			// 
 			// ListChangesToolStripMenuItem
 			// 
