@@ -48,8 +48,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Imports {
 						}
 
 						if (size == 0) {
-							firstLine = errorMessage.Substring(0, 50);
-							secondLine = errorMessage.Substring(50);
+							firstLine = errorMessage.Substring(0, 43);
+							secondLine = errorMessage.Substring(43);
 						}
 						Report.WriteLine($"{Genlib.FormatSSN(appErrorsRL.SSN).PadRight(16, ' ')}{appErrorsRL.NameID.PadRight(7, ' ')}{appErrorsRL.TransactionNumber.PadRight(6, ' ')}{appErrorsRL.SARItemNumber.PadRight(6, ' ')}{firstLine}");
 						Report.WriteLine($"{string.Empty.PadRight(35, ' ')}{secondLine}");
