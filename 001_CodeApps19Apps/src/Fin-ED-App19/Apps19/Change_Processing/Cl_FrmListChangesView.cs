@@ -74,8 +74,8 @@ namespace DradaVia.ED.Gov.ApplicationProcessing.Entry
             textBoxCorrected2.Text = ApplicationObjects.DataDictionary.GetText("A.L.Corrected(1)");
             textBoxCorrected3.Text = ApplicationObjects.DataDictionary.GetText("A.L.Corrected(2)");
 
-            correctedFlags = listChangesDataSets.Tables["AssumedValsCorrectionHighlightFlags"].Rows[0].Field<string>("CORRFLAGS");
-            highlightedFlags = listChangesDataSets.Tables["AssumedValsCorrectionHighlightFlags"].Rows[0].Field<string>("HIGHFLAGS");
+            correctedFlags = listChangesDataSets.Tables["AssumedValsCorrectionHighlightFlags"].Rows[0].Field<string>("CORRFLAGS") ?? string.Empty;
+            highlightedFlags = listChangesDataSets.Tables["AssumedValsCorrectionHighlightFlags"].Rows[0].Field<string>("HIGHFLAGS") ?? string.Empty;
 
             dataGridViewListChanges.Rows.Clear();
             int rowIdx = -1;
