@@ -629,7 +629,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             else if ((e.ColumnIndex == 4) && (e.RowIndex > -1))
             {
                 // If the received date was cleared and status is R or D, set to 'Not Verified'; if a date was set and status is N, I or W, set to R
-                if (dataGridViewDocuments.CurrentCell.Value.Equals(DBNull.Value))
+                if (dataGridViewDocuments.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.Equals(DBNull.Value))
                 {
                     if ("RD".Contains(dataGridViewDocuments.Rows[e.RowIndex].Cells[3].Value.ToString()))
                     {
