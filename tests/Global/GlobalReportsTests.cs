@@ -23,6 +23,8 @@ namespace DradaVia.ED.Gov.Tests.Global
             GlobalData.Execute("INSERT INTO tbl_A_DocTracking (SSNORIG, DOCCODE, DOCSTATUS, DOCDTADD) VALUES ('100060001', 'TAXTRN', 'N', Now())");
             GlobalData.Execute("INSERT INTO tbl_A_DocTracking (SSNORIG, DOCCODE, DOCSTATUS, DOCDTADD) VALUES ('100060001', 'VWS', 'R', Now())");
             string file = GlobalData.NewFile("letter.pdf");
+            // two copies of the letter count as one letter sent
+            GlobalData.Execute("UPDATE tbl_A_ParmGeneral SET LETTERSTOPRINT = 2");
 
             using (DocumentTrackingLetterOptions letter = Report<DocumentTrackingLetterOptions>())
             {
@@ -30,7 +32,14 @@ namespace DradaVia.ED.Gov.Tests.Global
                 letter.OnSingleMultipleChange(true);
                 letter.OutputTo = PrintingEnum.PrinterOutputOptions.File;
                 letter.ReportFile = file;
-                Assert.True(letter.Run());
+                try
+                {
+                    Assert.True(letter.Run());
+                }
+                finally
+                {
+                    GlobalData.Execute("UPDATE tbl_A_ParmGeneral SET LETTERSTOPRINT = 1");
+                }
             }
 
             string text = GlobalData.PdfText(file);

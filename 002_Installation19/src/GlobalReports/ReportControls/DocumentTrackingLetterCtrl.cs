@@ -491,7 +491,10 @@ namespace DradaVia.ED.Gov.Global.Reports
                 }
                 engine.NextLine(lines);
 
-                UpdateDB(row["SSNORIG"].ToString());
+                if (x == 2)
+                {
+                    UpdateDB(row["SSNORIG"].ToString());
+                }
 
                 if (EmailDestination)
                 {
