@@ -88,8 +88,8 @@ namespace DradaVia.ED.Gov.Global.Reports
                     conn.Open();
                     using (IDbCommand cmd = conn.CreateCommand())
                     {
-                        cmd.CommandText = "select [SSNCURR] from tbl_A_Demographic Where [SSNCURR] = ?";
-                        cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("SSNCURR", gEditBoxButtonSSN.Data, null, -1, null));
+                        cmd.CommandText = "select [SSNORIG] from tbl_A_Demographic Where [SSNORIG] = ?";
+                        cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("SSNORIG", gEditBoxButtonSSN.Data, null, -1, null));
                         object objResult = cmd.ExecuteScalar();
                         if (objResult == null || (objResult != null && System.DBNull.Value.Equals(objResult)))
                         {
