@@ -459,7 +459,7 @@ namespace DradaVia.ED.Gov.Global
                     continue;
                 }
 
-                bool parameterized = Convert.ToBoolean(existingQueries.DefaultView[existingIndex]["Parameterized"]);
+                bool parameterized = existingQueries.DefaultView[existingIndex]["Parameterized"].Equals(true);
                 if (parameterized != (query.Parameters != null && query.Parameters.Count > 0))
                 {
                     settings.RemoveQuery(x);

@@ -94,7 +94,7 @@ namespace DradaVia.ED.Gov.Global.Reports
             int rowNum = table.RowCount;
             table.InsertText(rowNum, 0, dataRow.Row["Title"].ToString());
             table.InsertText(rowNum, 1, string.Empty);
-            table.InsertText(rowNum, 2, dataRow.Row["Parameterized"] != null && ((bool)dataRow.Row["Parameterized"]) ? "X" : string.Empty);
+            table.InsertText(rowNum, 2, dataRow.Row["Parameterized"] != DBNull.Value && ((bool)dataRow.Row["Parameterized"]) ? "X" : string.Empty);
             table.InsertText(rowNum, 3, ((bool)dataRow.Row["isPreDefined"]) ? "X" : string.Empty);
             rowNum++;
 

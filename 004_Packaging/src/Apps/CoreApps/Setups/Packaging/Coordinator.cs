@@ -339,8 +339,8 @@ namespace DradaVia.ED.Gov.Packaging
                                     continue;
                                 }
 
-                                if (((bool)existingQueries.DefaultView[existingIndex]["Parameterized"] && (query.Parameters == null || query.Parameters.Count == 0)) ||
-                                    (!(bool)existingQueries.DefaultView[existingIndex]["Parameterized"] && query.Parameters != null && query.Parameters.Count > 0))
+                                if ((existingQueries.DefaultView[existingIndex]["Parameterized"].Equals(true) && (query.Parameters == null || query.Parameters.Count == 0)) ||
+                                    (!existingQueries.DefaultView[existingIndex]["Parameterized"].Equals(true) && query.Parameters != null && query.Parameters.Count > 0))
                                 {
                                     settings.RemoveQuery(x); //it has changed somw since, remove it
                                     continue;
