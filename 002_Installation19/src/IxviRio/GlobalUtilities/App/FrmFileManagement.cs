@@ -130,7 +130,7 @@ namespace DradaVia.ED.Gov.Global
             this.gridFiles.Name = "gridFiles";
             this.gridFiles.CellDoubleClick += (s, e) =>
             {
-                if (e.RowIndex >= 0 && this.gridFiles.Columns[e.ColumnIndex].DataPropertyName == "FILEDIR")
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && this.gridFiles.Columns[e.ColumnIndex].DataPropertyName == "FILEDIR")
                 {
                     this.ButtonBrowse_Click(s, e);
                 }
