@@ -266,7 +266,9 @@ namespace DradaVia.ED.Gov.Global
                 foreach (FileInfo file in di.GetFiles("*.dll"))
                 {
                     FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(file.FullName);
-                    tupleList.Add(new Tuple<string, Version>(file.Name, new Version(fvi.FileVersion)));
+                    Version dllVersion;
+                    if (Version.TryParse(fvi.FileVersion, out dllVersion))
+                        tupleList.Add(new Tuple<string, Version>(file.Name, dllVersion));
                 }
                 //Version data is stored in the dataset using the Tbl_A_Version table.   
                 string xmlver = string.Empty;
