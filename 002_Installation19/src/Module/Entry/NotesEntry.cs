@@ -59,6 +59,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                     {
                         allowinactive = !userInterface.CheckForChanges();
                     }
+                    isActive = !allowinactive;
                     break;
             }
             return allowinactive;
@@ -179,7 +180,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             }
             else if (string.Compare(e.Data, "printToolStripMenuItem", true) == 0 || string.Compare(e.Data, "printButton", true) == 0)
             {
-                if (userInterface != null)
+                if (userInterface != null && CurrentStudent != null)
                 {
                     IVisualComponent notepadpages = new ReportComponentFromEntry(ReportComponentFromEntry.EntryScreenType.Notepad);
                     ((ReportComponentFromEntry)notepadpages).SSN = CurrentStudent.OriginalSSN;
@@ -236,7 +237,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                 int numnotes = userInterface.LoadStudent(CurrentStudent);
                 if (foundnodes.Length > 0)
                 {
-                    foundnodes[0].Enabled = AllowEditing() && numnotes != 0;
+                    foundnodes[0].Enabled = AllowEditing() && !isReadOnly && numnotes != 0;
                 }
             }
         }
