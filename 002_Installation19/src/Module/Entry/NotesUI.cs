@@ -182,6 +182,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             }
             catch (Exception e)
             {
+                dataGridView1.DataSource = null;
                 ApplicationObjects.Logger.LogException(e, true, ExceptionLoggingEnum.ExceptionType.Silent, ExceptionLoggingEnum.LoggingVerbosity.Basic);
             }
 
