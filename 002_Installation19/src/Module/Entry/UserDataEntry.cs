@@ -56,6 +56,7 @@ namespace DradaVia.ED.Gov.Global.Entry
                     {
                         allowinactive = !userInterface.CheckForChanges();
                     }
+                    isActive = !allowinactive;
                     break;
             }
             return allowinactive;
@@ -163,7 +164,7 @@ namespace DradaVia.ED.Gov.Global.Entry
             }
             else if (string.Compare(e.Data, "printToolStripMenuItem", true) == 0 || string.Compare(e.Data, "printButton", true) == 0)
             {
-                if (userInterface != null)
+                if (userInterface != null && CurrentStudent != null)
                 {
                     IVisualComponent notepadpages = new ReportComponentFromEntry(ReportComponentFromEntry.EntryScreenType.UserData);
                     ((ReportComponentFromEntry)notepadpages).SSN = CurrentStudent.OriginalSSN;
