@@ -259,6 +259,7 @@ namespace DradaVia.ED.Gov
                 return;
             }
 
+            this.LoadQueryList(title);
             this.OpenQuery(title);
         }
 
