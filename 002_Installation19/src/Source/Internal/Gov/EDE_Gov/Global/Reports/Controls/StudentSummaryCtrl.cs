@@ -730,11 +730,11 @@ namespace DradaVia.ED.Gov.Global.Reports
 
               foreach(var act in actual)
               {
-                if (actual.First().SubmittedAmount != 0)
+                if (act.SubmittedAmount != 0)
                 {
                   actDisb += act.SubmittedAmount;
                 }
-                else if (actual.First().AcceptedAmount != 0)
+                else if (act.AcceptedAmount != 0)
                 {
                   actDisb += act.AcceptedAmount;
                 }
@@ -748,11 +748,11 @@ namespace DradaVia.ED.Gov.Global.Reports
 
               foreach (var ant in antic)
               {
-                if (antic.First().SubmittedAmount != 0)
+                if (ant.SubmittedAmount != 0)
                 {
                   antDis += ant.SubmittedAmount;
                 }
-                else if (antic.First().AcceptedAmount != 0)
+                else if (ant.AcceptedAmount != 0)
                 {
                   antDis += ant.AcceptedAmount;
                 }
@@ -857,11 +857,11 @@ namespace DradaVia.ED.Gov.Global.Reports
 
               foreach (var act in actual)
               {
-                if (actual.First().SubmittedAmount != 0)
+                if (act.SubmittedAmount != 0)
                 {
                   actDisb += act.SubmittedAmount;
                 }
-                else if (actual.First().AcceptedAmount != 0)
+                else if (act.AcceptedAmount != 0)
                 {
                   actDisb += act.AcceptedAmount;
                 }
@@ -875,11 +875,11 @@ namespace DradaVia.ED.Gov.Global.Reports
 
               foreach (var ant in antic)
               {
-                if (antic.First().SubmittedAmount != 0)
+                if (ant.SubmittedAmount != 0)
                 {
                   antDis += ant.SubmittedAmount;
                 }
-                else if (antic.First().AcceptedAmount != 0)
+                else if (ant.AcceptedAmount != 0)
                 {
                   antDis += ant.AcceptedAmount;
                 }
