@@ -931,7 +931,7 @@ namespace DradaVia.ED.Gov
                 {
                     output = this.FormatForDisplay(data.ToString());
                 }
-                else if (this.DateEdit && data != null)
+                else if (this.DateEdit && data is DateTime)
                 {
                     switch (this.DateFormat)
                     {
@@ -985,6 +985,7 @@ namespace DradaVia.ED.Gov
                 this.Changed = geditboxCell.Changed;
                 this.RequiredColor = geditboxCell.RequiredColor;
                 this.ChangedColor = geditboxCell.ChangedColor;
+                this.ForceUpper = geditboxCell.ForceUpper;
                 this.Mask = geditboxCell.Mask;
                 this.DateFormat = geditboxCell.DateFormat;
                 this.StartDate = geditboxCell.StartDate;
@@ -994,7 +995,6 @@ namespace DradaVia.ED.Gov
                 this.MinimumValue = geditboxCell.MinimumValue;
                 this.NumberFormat = geditboxCell.NumberFormat;
                 this.ShowCommas = geditboxCell.ShowCommas;
-                this.ForceUpper = geditboxCell.ForceUpper;
                 this.MaxLength = geditboxCell.MaxInputLength;
                 this.AccessibleName = geditboxCell.AccessibilityObject.Name;
                 this.AccessibleDescription = geditboxCell.AccessibilityObject.Description;
@@ -1014,6 +1014,7 @@ namespace DradaVia.ED.Gov
                     this.Changed = meeditCell.Changed;
                     this.RequiredColor = meeditCell.RequiredColor;
                     this.ChangedColor = meeditCell.ChangedColor;
+                    this.ForceUpper = meeditCell.ForceUpper;
                     this.Mask = meeditCell.Mask;
                     this.DateFormat = meeditCell.DateFormat;
                     this.StartDate = meeditCell.StartDate;
@@ -1023,7 +1024,6 @@ namespace DradaVia.ED.Gov
                     this.MinimumValue = meeditCell.MinimumValue;
                     this.NumberFormat = meeditCell.NumberFormat;
                     this.ShowCommas = meeditCell.ShowCommas;
-                    this.ForceUpper = meeditCell.ForceUpper;
                     this.MaxLength = meeditCell.MaxInputLength;
                     this.AccessibleName = meeditCell.AccessibilityObject.Name;
                     this.AccessibleDescription = meeditCell.AccessibilityObject.Description;
@@ -1173,6 +1173,9 @@ namespace DradaVia.ED.Gov
 
                 this.SelectionStart = iClose;
                 this.SelectionLength = iStart - iClose;
+
+                this.hasTextChanged |= !this.ReadOnly;
+                this.NotifyGrid();
 
                 // Do not let the base class handle the paste because it will
                 // take what is in the clipboard.
@@ -2045,6 +2048,10 @@ namespace DradaVia.ED.Gov
                 if (PATTERN.Contains(c))
                 {
                     sb.Append(c);
+                }
+                else if (c == '(')
+                {
+                    sb.Append('-');
                 }
             }
 
