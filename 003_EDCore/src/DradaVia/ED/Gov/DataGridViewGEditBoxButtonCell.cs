@@ -247,7 +247,7 @@ namespace DradaVia.ED.Gov
 
                 //If the datasource null value is null
                 //and the data is null, stop the data NULL
-                if ((editBox.Button == GEditBoxButton.ButtonTypes.Calendar && !((DateTime?)data).HasValue) || (editBox.Button == GEditBoxButton.ButtonTypes.Calculator && !((double?)data).HasValue))
+                if ((editBox.Button == GEditBoxButton.ButtonTypes.Calendar && (data == DBNull.Value || !((DateTime?)data).HasValue)) || (editBox.Button == GEditBoxButton.ButtonTypes.Calculator && (data == DBNull.Value || !((double?)data).HasValue)))
                 {
                     editBox.EditingControlDataGridView.CurrentCell.Value = Style.DataSourceNullValue;
                 }
