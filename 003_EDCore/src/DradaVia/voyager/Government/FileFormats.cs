@@ -29,6 +29,7 @@ namespace DradaVia.ED.Gov
     private TableLayoutPanel tableLayoutPanel2;
     private bool moving;
     private string recordLocked = string.Empty;
+    private bool saveCancelled;
     private DataSet data;
     private string system = string.Empty;
     private int checkedItems;
@@ -625,7 +626,7 @@ namespace DradaVia.ED.Gov
 
     private void GDBControl1_Saving(object sender, CancelEventArgs e)
     {
-        e.Cancel = !ValidateFields();
+        e.Cancel = saveCancelled = !ValidateFields();
     }
 
     private void GDBControl1_Saved(object sender, EventArgs e)
@@ -913,7 +914,9 @@ namespace DradaVia.ED.Gov
             DialogResult dr = ApplicationObjects.DataDictionary.MessageBox("*.M.RECORD_UPDATES_PENDING", MessageBoxButtons.YesNoCancel, MessageBoxIcon.None);
             if (dr == DialogResult.Yes)
             {
+                saveCancelled = false;
                 gdbControl1.PerformClickSave();
+                result = saveCancelled;
             }
             else if (dr == DialogResult.No)
             {
