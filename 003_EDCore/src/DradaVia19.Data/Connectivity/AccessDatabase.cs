@@ -62,7 +62,7 @@ namespace DradaVia.ED.Gov
         {
             get
             {
-                return exclusiveMode.WaitOne(0);
+                return !exclusiveMode.WaitOne(0);
             }
             private set
             {
@@ -142,6 +142,8 @@ namespace DradaVia.ED.Gov
         /// <param name="dbversion">mdb or accdb version of the database</param>
         public void ChangeDB(string database, string password, DatabaseVersion dbversion = DatabaseVersion.ACCDB)
         {
+            Database = database;
+            Password = password;
             connectionString = BuildConnectionStrings(database, password, dbversion);
         }
 
@@ -465,7 +467,7 @@ namespace DradaVia.ED.Gov
 
                 result = true;
             }
-            catch (OleDbException oex)
+            catch (Exception oex) when (oex is OleDbException || oex is InvalidOperationException)
             {
                 if (displaymessage)
                 {
