@@ -305,7 +305,7 @@ namespace DradaVia.ED.Gov
             {
                 for (int index = 0; index < Queries.Count; index++)
                 {
-                    if (Queries[index].ID == item.ID)
+                    if (string.Equals(Queries[index].ID, item.ID, StringComparison.OrdinalIgnoreCase) && string.Equals(Queries[index].Module, item.Module, StringComparison.OrdinalIgnoreCase))
                     {
                         Queries[index] = item;
                         result = true;
