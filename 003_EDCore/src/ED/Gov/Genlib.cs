@@ -588,7 +588,7 @@ namespace DradaVia.ED.Gov
                     DataTable requiredpkgdocs = new DataTable("tbl_A_DocTracking");
 
                     cmd.Parameters.Clear();
-                    cmd.CommandText = "SELECT [SSNORIG], [DOCCODE], [DOCPKGREQ], [DOCSTATUS] FROM tbl_A_DocTracking WHERE [SSNORIG] = ? AND DOCPKGREQ = -1 AND DOCSTATUS in ('I','N','D', null)";
+                    cmd.CommandText = "SELECT [SSNORIG], [DOCCODE], [DOCPKGREQ], [DOCSTATUS] FROM tbl_A_DocTracking WHERE [SSNORIG] = ? AND DOCPKGREQ = -1 AND (DOCSTATUS in ('I','N','D') OR DOCSTATUS IS NULL)";
                     cmd.Parameters.Add(ApplicationObjects.SchoolDatabase.CreateParameter("SSNORIG", ssn));
 
                     requiredpkgdocs.Load(cmd.ExecuteReader());
