@@ -131,7 +131,7 @@ namespace DradaVia.ED.Gov
                 view = new DataView(data);
 
                 // Copy over the view from the datatable sort...
-                view.Sort = data.DefaultView.Sort;
+                if (data != null) view.Sort = data.DefaultView.Sort;
 
                 SelectionMode = DataGridViewSelectionMode.CellSelect;
                 this.SuspendLayout();
@@ -141,7 +141,7 @@ namespace DradaVia.ED.Gov
                 hasCustomSizes = false;
                 MethodInfo mi = null;
                 Dictionary<Type, MethodInfo> miDict = new Dictionary<Type, MethodInfo>();
-                foreach (DataColumn col in view.Table.Columns)
+                foreach (DataColumn col in data?.Columns ?? new DataTable().Columns)
                 {
                     DataGridViewColumn gridcol = null;
                     if (col.ExtendedProperties.ContainsKey("CustomColumnType"))
@@ -590,7 +590,7 @@ namespace DradaVia.ED.Gov
         protected virtual void GDBGrid_KeyDown(object sender, KeyEventArgs e)
         {
             // Check the key...
-            if (e.KeyCode == Keys.Apps)
+            if (e.KeyCode == Keys.Apps && CurrentCell != null)
             {
                 if ((sender as DataGridView).SelectionMode == DataGridViewSelectionMode.FullRowSelect)
                 {
@@ -1039,8 +1039,13 @@ namespace DradaVia.ED.Gov
             }
             else if (string.Compare(item.Text, ApplicationObjects.DataDictionary.GetText("*.L.PrintGrid"), true) == 0)
             {
-                PaintEventArgs p = new PaintEventArgs(this.CreateGraphics(), new Rectangle(new Point(0, 0), this.Size));
-                this.InvokePaint(this, p);
+                this.BeginInvoke(new Action(() =>
+                {
+                    var gridReportEngine = ReportFactory.Create(ReportFactory.EngineType.Grid) as IGridReportEngine;
+                    gridReportEngine.NewReport(1);
+                    gridReportEngine.WriteGrid(this);
+                    gridReportEngine.Print(null);
+                }));
             }
             else if (string.Compare(item.Text, ApplicationObjects.DataDictionary.GetText("*.L.ExportGrid"), true) == 0)
             {
