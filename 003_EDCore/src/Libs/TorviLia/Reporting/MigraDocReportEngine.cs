@@ -914,7 +914,14 @@ namespace DradaVia.ED.Gov
 		{
 			foreach (DocumentObject dob in e.Data)
 			{
-				Report.LastSection.Elements.Add(dob);
+				if (ListHeaderOn)
+				{
+					listHeader.AddRow().Cells[0].Elements.Add(dob);
+				}
+				else
+				{
+					body.Elements.Add(dob);
+				}
 			}
 		}
 
