@@ -267,7 +267,7 @@ namespace DradaVia.ED.Gov
                 return resultset;
             });
 
-            Task.WaitAll(query);
+            try { Task.WaitAll(query); } catch (AggregateException) { }
             if (query[0].Exception == null && query[1].Exception == null)
             {
                 query[0].Result.Merge(query[1].Result, false);
@@ -418,7 +418,7 @@ namespace DradaVia.ED.Gov
                 return FindQuery(ApplicationObjects.ApplicationDatabase, title);
             });
 
-            Task.WaitAll(query);
+            try { Task.WaitAll(query); } catch (AggregateException) { }
             if (query[0].Exception == null && query[1].Exception == null)
             {
                 string jsontext = string.Empty;
