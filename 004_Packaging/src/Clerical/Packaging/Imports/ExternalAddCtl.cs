@@ -96,7 +96,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             {
                 if (disposing)
                 {
-                    lookupData.Dispose();
+                    lookupData?.Dispose();
                     foreach (ProcessWorker worker in Workers)
                     {
                         if (worker is IDisposable disposable)
