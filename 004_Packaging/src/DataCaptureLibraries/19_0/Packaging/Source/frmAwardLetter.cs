@@ -62,7 +62,7 @@ namespace DradaVia.ED.Gov.Packaging.Entry
 
 		private void Received_Click(object sender, EventArgs e)
 		{
-			editBoxButtonDateReceived.ReadOnly = 	!checkBoxReceived.Checked;
+			editBoxButtonDateReceived.ReadOnly = 	!checkBoxReceived.Checked || !checkBoxReceived.Enabled;
 			editBoxButtonDateReceived.Data     = 	checkBoxReceived.Checked 
               ?	(object)Genlib.Now 
               :	null;
