@@ -30,12 +30,12 @@ namespace DradaVia.ED.Gov.Packaging
                     }
                     if (loadsupporttables)
                     {
-                        retval.Data.Tables.Add(LoadTermDefinitions(conn));
-                        retval.Data.Tables.Add(LoadBudgets(conn));
-                        retval.Data.Tables.Add(LoadSAP(conn));
-                        retval.Data.Tables.Add(LoadSettings(conn));
-                        retval.Data.Tables.Add(LoadFunds(conn));
-                        retval.Data.Tables.Add(LoadUserFormulas(conn));
+                        AddOrMerge(retval.Data, LoadTermDefinitions(conn));
+                        AddOrMerge(retval.Data, LoadBudgets(conn));
+                        AddOrMerge(retval.Data, LoadSAP(conn));
+                        AddOrMerge(retval.Data, LoadSettings(conn));
+                        AddOrMerge(retval.Data, LoadFunds(conn));
+                        AddOrMerge(retval.Data, LoadUserFormulas(conn));
                     }
                 }
             }
@@ -542,8 +542,8 @@ namespace DradaVia.ED.Gov.Packaging
                     temp.Rows.Add(rw);
                 }
                 userdb.Clear();
-                userdb.Merge(temp);
                 userdb.AcceptChanges();
+                userdb.Merge(temp);
             }
         }
 
