@@ -210,7 +210,7 @@ namespace DradaVia.ED.Gov.Packaging
             {
                 DataType? parent = GetParent(table);
                 DataRowView parentRow = null;
-                if (parent != null)
+                if (parent != null && dataNavigator[(int)parent] != null)
                 {
                     parentRow = dataNavigator[(int)parent].Current as DataRowView;
                     if (parentRow != null && parentRow.Row.RowState == DataRowState.Detached)
@@ -1520,7 +1520,7 @@ namespace DradaVia.ED.Gov.Packaging
             if (string.Equals(e.Column.ColumnName, "DEC", StringComparison.OrdinalIgnoreCase) && changingResult != WhosSettingResult.Student)
             {
                 DataRow student = e.Row.GetParentRow("StudentToFunds");
-                if (string.Equals((string)e.ProposedValue, "D", StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(e.ProposedValue as string, "D", StringComparison.OrdinalIgnoreCase))
                 {
                     e.Row.Table.ColumnChanged -= this.StudentFund_ColumnChanged;
                     RestoreFundAmount(e.Row);
