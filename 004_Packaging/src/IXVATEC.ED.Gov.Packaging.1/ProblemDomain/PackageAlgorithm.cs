@@ -45,7 +45,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
             {
                 do
                 {
-                    issuccess = this.PackageStudent();
+                    issuccess = this.ValidateSetup() && this.PackageStudent();
                 } while (issuccess && this.domain.MoveNext("tbl_P_Student"));
             }
 
@@ -355,6 +355,11 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
                 fundrow["Query"] = DBNull.Value;
             }
 
+            if (fundrow == null)
+            {
+                return false;
+            }
+
             if (!DBNull.Value.Equals(fundrow["Query"]) && this.methdologies.Tables["FundStudents"].Rows.Find(new object[] {
                     methodfund["Sequential_Index"],this.domain.GetField<string>("Tbl_P_Student", "SSNORIG"),
                     this.domain.GetField<string>("Tbl_P_Student", "NAMEID"),
@@ -654,7 +659,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
                         calcawardmax = totalFundsAwarded - domain.GetField<int>("Tbl_P_Student", "Budget");
                         if (calcawardmax < 0)
                         {
-                            calcawardmax += award;
+                            calcawardmax = -calcawardmax;
                         }
                         else
                         {
