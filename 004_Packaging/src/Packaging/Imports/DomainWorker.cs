@@ -840,7 +840,11 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     }
                     else
                     {
-                        this.domain.Save();
+                        if (!this.domain.Save())
+                        {
+                            item.Status = 3;
+                            result = false;
+                        }
                     }
                 }
                 else
