@@ -182,7 +182,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 
 
                         dbCommand.CommandText = "SELECT tbl_P_Student.SSNORIG, tbl_P_StudentFund.CALC, tbl_P_StudentFund.REV, " +
-                            "tbl_P_StudentFund.PREVTOTAL, tbl_P_StudentFund.CODE " +
+                            "tbl_P_StudentFund.PREVTOTAL, tbl_P_StudentFund.CODE, tbl_P_StudentFund.SPLIT " +
                             "FROM tbl_P_Student INNER JOIN tbl_P_StudentFund ON tbl_P_Student.SSNORIG = tbl_P_StudentFund.SSNORIG and tbl_P_Student.NAMEID = tbl_P_StudentFund.NAMEID and tbl_P_Student.TRANS = tbl_P_StudentFund.TRANS ";
 
 					    DataTable dtStudentAndFund = new DataTable("studFundAndStudentData");
@@ -732,7 +732,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 						termFiveTotal += dataAmount;
 					}
 				}
-				reportData.Tables["studFundAndStudentData"].DefaultView.RowFilter = string.Format("SSNORIG = '{0}' and CODE = '{1}'", tSSNORIG, prevName);
+				reportData.Tables["studFundAndStudentData"].DefaultView.RowFilter = string.Format("SSNORIG = '{0}' and CODE = '{1}' and SPLIT = {2}", tSSNORIG, prevName, termRow["Split"]);
 				foreach (DataRowView r2 in reportData.Tables["studFundAndStudentData"].DefaultView)
 				{
 					newGroupTotal += r2["PREVTOTAL"] == DBNull.Value ? 0 : Convert.ToInt32(r2["PREVTOTAL"]);
