@@ -218,7 +218,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
             table.SetCellJustification(this.rowNumber, 5, PrintingEnum.Justification.Left);
             table.SetCellJustification(this.rowNumber, 6, PrintingEnum.Justification.Right);
             table.SetCellJustification(this.rowNumber, 7, PrintingEnum.Justification.Center);
-            var packagedIndicator = "PHM".Contains(data["PKGSTAT"].ToString() ?? "") ? string.Empty : "*";
+            var packagedIndicator = !string.IsNullOrEmpty(data["PKGSTAT"].ToString()) && "PHM".Contains(data["PKGSTAT"].ToString()) ? string.Empty : "*";
             table.InsertText(this.rowNumber, 1, $"{packagedIndicator}{Genlib.FormatSSN((string)data["SSNORIG"])}");
             table.InsertText(this.rowNumber, 2, $"{data["NAMEID"]}");
             table.InsertText(this.rowNumber, 3, $"{data["TRANS"]}");
