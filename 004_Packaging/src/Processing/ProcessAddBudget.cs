@@ -132,7 +132,7 @@ namespace DradaVia.ED.Gov.Packaging
                                     }
 
                                     domain.SetField("Tbl_P_Student", "CHANGEDFIELDS", new String('0', 30));
-                                    if (domain.Save())
+                                    if (domain.Save() && result >= 0)
                                     {
                                         result++;
                                     }
