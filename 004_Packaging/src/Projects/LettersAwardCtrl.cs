@@ -510,7 +510,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 							systemEmailTo = emailAccountsTable.Rows[0]["Value"].ToString();
 						}
 
-						if ((Email == systemEmailTo && row.Row["Email"] != null) || (Email != systemEmailTo && row.Row["Email2"] == null))
+						if ((Email == systemEmailTo && !string.IsNullOrWhiteSpace(row.Row["Email"].ToString())) || (Email != systemEmailTo && string.IsNullOrWhiteSpace(row.Row["Email2"].ToString())))
 						{
 							emailSendTo = row.Row["Email"].ToString();
 						}
@@ -528,7 +528,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 					}
 					else
 					{
-						if (currAwardRow < numAwards)
+						if (currAwardRow <= numAwards)
 						{
 							engine.NextPage(true, true);
 						}
@@ -1068,7 +1068,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 					connection.Open();
 					using (IDbCommand command = connection.CreateCommand())
 					{
-						newALCT = (Convert.ToInt32(v["ALCT"]) + 1);
+						newALCT = ((v["ALCT"] == DBNull.Value ? 0 : Convert.ToInt32(v["ALCT"])) + 1);
 						command.Parameters.Clear();
 
 						command.CommandText = "UPDATE tbl_P_Student set ALCT = ?, NEXTBATCH = ?, ALMAILDT = Now(), UPDID = ?, UPDDATETIME = Now() WHERE SSNORIG = ? AND NAMEID = ? AND TRANS = ?";
@@ -1131,6 +1131,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 			else
 			{
 				int alct = row["ALCT"] == DBNull.Value ? 0 : Convert.ToInt32(row["ALCT"]);
+				nextBatch = false;
 
 				if (IsSingle)
 				{
