@@ -88,7 +88,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
       footer.SetText(0, 1, controller.Accepted);
       footer.SetText(1, 1, controller.RejectedRecords);
       footer.SetText(2, 1, controller.SkippedRecords);
-      footer.SetText(3, 1, 0);
+      footer.SetText(3, 1, this.warnings);
       footer.SetText(4, 1, controller.RecordsInFile);
       footer.MarkGroup(0);
       footer.WriteToReport();
