@@ -41,7 +41,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                                         converterError = false;
                                         var changeFieldValue = ConvertValue(changeField.Field, changeField.Value);
 
-                                        if (!converterError)
+                                        if (!converterError && changeFieldToDBField.ContainsKey(changeField.Field))
                                             record.AddFieldChange(changeFieldToDBField[changeField.Field].Item1, changeFieldToDBField[changeField.Field].Item2, changeFieldValue ?? DBNull.Value);
                                     }
                                     else if (!string.IsNullOrWhiteSpace(changeField.Value))
@@ -347,7 +347,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 }
             }
 
-            if (!string.IsNullOrEmpty(from) && converters[changefield] != null)
+            if (!string.IsNullOrEmpty(from) && converters.ContainsKey(changefield) && converters[changefield] != null)
                 returnValue = converters[changefield].StringToField(from);
 
             return returnValue;
