@@ -135,7 +135,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 }
             }
 
-            if (!string.IsNullOrEmpty(this.RecordError))
+            if (!string.IsNullOrEmpty(this.RecordError) && this.Status != 3 && this.Status != 1)
             {
                 result.Add($"{Genlib.FormatSSN(this.SSNORIG)}   {Genlib.FormatName(this.FirstName, this.MiddleName, this.LastName, string.IsNullOrWhiteSpace(this.LastName))}");
                 result.Add($"{ApplicationObjects.DataDictionary.GetText("*.L.RECORD_REJECTED")} - {this.RecordError}");
