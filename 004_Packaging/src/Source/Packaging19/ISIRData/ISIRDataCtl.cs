@@ -163,8 +163,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
                     if (this.QueryData.MaxRecords > 0)
                     {
-                        cmd.Parameters.Clear();
-                        commandText = $"Select TOP {this.QueryData.MaxRecords} SSNORIG, AYRSTART FROM TBL_P_STUDENT";
+                        commandText = $"Select TOP {this.QueryData.MaxRecords} " + commandText.Substring("Select ".Length);
                     }
 
                     cmd.CommandText = commandText;
