@@ -29,7 +29,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     var accepted = true;
                     if (lookupRow != null)
                     {
-                        if ("PHM".Contains(lookupRow.Field<string>(3)))
+                        if (!string.IsNullOrEmpty(lookupRow.Field<string>(3)) && "PHM".Contains(lookupRow.Field<string>(3)))
                         {
                             /*errored*/
                             accepted = false;
