@@ -109,6 +109,7 @@ namespace DradaVia.ED.Gov.Packaging
 
             student.CommitTable(StudentData.DataType.Student);
             //get rid of supporting tables on the new student and add them to the package
+            ReleaseSupportingTables();
             SetSupportingTables();
         }
 
@@ -830,7 +831,7 @@ namespace DradaVia.ED.Gov.Packaging
 
                         do
                         {
-                            DataRow terms = GetTable("Tbl_P_TermDefinition").Rows.Find(new object[] { ayProfile["Code"], GetField<int>("Tbl_P_StudentTermDef", "Term") });
+                            DataRow terms = GetTable("Tbl_P_TermDefinition").Rows.Find(new object[] { ayProfile?["Code"], GetField<int>("Tbl_P_StudentTermDef", "Term") });
                             double pellPercent = 0;
 
                             if (terms != null)
@@ -981,13 +982,13 @@ namespace DradaVia.ED.Gov.Packaging
                     if (resid > 0)
                     {
                         //add it to the first
-                        var firstterm = amountByTerm.Keys.Where(x => amountByTerm[x].Item2 != 0).Min();
+                        var firstterm = amountByTerm.Keys.Where(x => amountByTerm[x].Item2 != 0).DefaultIfEmpty(amountByTerm.Keys.Min()).Min();
                         amountByTerm[firstterm] = new Tuple<double, double>(amountByTerm[firstterm].Item1 + resid, amountByTerm[firstterm].Item2);
                     }
                     else if (resid < 0)
                     {
                         //subtract it from the last
-                        var lastterm = amountByTerm.Keys.Where(x => amountByTerm[x].Item2 != 0).Max();
+                        var lastterm = amountByTerm.Keys.Where(x => amountByTerm[x].Item2 != 0).DefaultIfEmpty(amountByTerm.Keys.Max()).Max();
                         amountByTerm[lastterm] = new Tuple<double, double>(amountByTerm[lastterm].Item1 + resid, amountByTerm[lastterm].Item2);
                     }
 
@@ -1406,7 +1407,7 @@ namespace DradaVia.ED.Gov.Packaging
 
         private void ReleaseSupportingTables()
         {
-            if (student != null && ProcessingMode == Mode.Batch)
+            if (student != null && IsBatchMode)
             {
                 if (supportingTables != null)
                 {
