@@ -1,9 +1,9 @@
 using System.IO;
-using System68 = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {
-    public class ExternalChange : PackagingImportBase<ExternalChangeCtl, System68.UserControl>, IImportOptions, IVisualComponent
+    public class ExternalChange : PackagingImportBase<ExternalChangeCtl, WinForms.UserControl>, IImportOptions, IVisualComponent
     {
         #region IImportOptions Members
 
@@ -37,7 +37,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
         /// <summary>
         /// This import has no user interface, so no instance is returned.
         /// </summary>
-        public System68.UserControl GetInterface()
+        public WinForms.UserControl GetInterface()
         {
             return null;
         }

@@ -1,5 +1,5 @@
 using System;
-using System68 = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace DradaVia.ED.Gov.Packaging.Imports
 {
@@ -41,7 +41,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
             }
         }
 
-        public System68.UserControl GetInterface()
+        public WinForms.UserControl GetInterface()
         {
             if (this.UserInterface == null)
                 this.UserInterface = new ISIRDataUI();
