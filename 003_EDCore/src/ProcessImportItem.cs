@@ -49,7 +49,7 @@ namespace DradaVia.ED.Gov
                         {
                             if (duplicateResponse == ImportEnums.PromptForDuplicate.IgnoreAll)
                             {
-                                item.Status = 0;
+                                item.Status = ItemStatus.Duplicate;
                                 OnItemComplete(item, false, -1);
                             }
                             else
@@ -65,7 +65,7 @@ namespace DradaVia.ED.Gov
                                 }
                                 else
                                 {
-                                    item.Status = 0;
+                                    item.Status = ItemStatus.Duplicate;
                                     OnItemComplete(item, false, -1);
                                 }
                             }

@@ -21,7 +21,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports {
 				if (base.Items.Count > 0) {
 					ImportRecordLayoutBase item = null;
 					Items.TryDequeue(out item);
-					if (item.Status == 999) {
+					if (item.Status == ItemStatus.Waiting) {
 						AddFundAmountsRL src = item as AddFundAmountsRL;
 						DataDictionaryImportFieldConverter dd = new DataDictionaryImportFieldConverter("P.F.CODE", true);
 						DataDictionaryImportFieldConverter dd2 = new DataDictionaryImportFieldConverter("P.F.AWARDEDFUNDSAMOUNT", true);

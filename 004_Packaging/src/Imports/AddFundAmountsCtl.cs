@@ -54,7 +54,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports {
 		protected override void UpdateCounts(ImportRecordLayoutBase item, bool success) {
 			var src = item as AddFundAmountsRL;
 
-			if (src.Status == 2) {
+			if (src.Status == ItemStatus.Success) {
 				var rejected = src.FieldErrors.Where(o => o.IsWarning == false).Count();
 				var warned = src.FieldErrors.Where(o => o.IsWarning).Count();
 

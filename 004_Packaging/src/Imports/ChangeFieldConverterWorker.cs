@@ -26,7 +26,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 {
                     ImportRecordLayoutBase item;
                     Items.TryDequeue(out item);
-                    if (item.Status == 999)
+                    if (item.Status == ItemStatus.Waiting)
                     {
                         if (item is ExternalChangeRL record)
                         {

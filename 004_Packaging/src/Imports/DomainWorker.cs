@@ -41,7 +41,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     this.Items.TryDequeue(out item);
 
                     // Update only those records that have been marked for update
-                    if (item.Status == 999)
+                    if (item.Status == ItemStatus.Waiting)
                     {
                         try
                         {
@@ -66,7 +66,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                         {
                             ApplicationObjects.Logger.LogException(ex);
                             item.RecordError = ex.Message;
-                            item.Status = 3;
+                            item.Status = ItemStatus.Error;
                         }
                     }
 
@@ -346,11 +346,11 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                             string.Format("{0}", item.Data.Field<string>("TRANS")));
                     }
 
-                    item.Status = 2;
+                    item.Status = ItemStatus.Success;
                 }
                 else
                 {
-                    item.Status = 3;
+                    item.Status = ItemStatus.Error;
                 }
             }
             catch (Exception ex)
@@ -556,11 +556,11 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
                 if (result)
                 {
-                    item.Status = 2;
+                    item.Status = ItemStatus.Success;
                 }
                 else
                 {
-                    item.Status = 3;
+                    item.Status = ItemStatus.Error;
                 }
             }
             catch (Exception ex)
@@ -724,16 +724,16 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
                     if (result)
                     {
-                        item.Status = 2;
+                        item.Status = ItemStatus.Success;
                     }
                     else
                     {
-                        item.Status = 3;
+                        item.Status = ItemStatus.Error;
                     }
                 }
                 else
                 {
-                    item.Status = 0;
+                    item.Status = ItemStatus.Duplicate;
                 }
             }
             catch (Exception ex)
@@ -756,18 +756,18 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     item.LastName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEL");
                     item.FirstName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEF");
                     item.MiddleName = this.domain.GetField<string>("tbl_A_Demographic", "NAMEM");
-                    item.Status = 2;
+                    item.Status = ItemStatus.Success;
                     if (domain.GetTable("tbl_P_Student").Rows.Count <= 0)
                     {
                         item.RecordError = $"{ApplicationObjects.DataDictionary.GetText("P.M.RecordRejected")} - {ApplicationObjects.DataDictionary.GetText("P.M.RecordNotExist")}";
-                        item.Status = 3;
+                        item.Status = ItemStatus.Error;
                         result = false;
                     }
                     else if (this.domain.GetField<string>("tbl_P_Student", "PKGSTAT")
                         .Equals("N", StringComparison.OrdinalIgnoreCase))
                     {
                         item.RecordError = $"{ApplicationObjects.DataDictionary.GetText("P.M.RecordRejected")} - {ApplicationObjects.DataDictionary.GetText("P.M.AddFundsNStatusError")}";
-                        item.Status = 3;
+                        item.Status = ItemStatus.Error;
                         result = false;
                     }
                     else
@@ -842,7 +842,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     {
                         if (!this.domain.Save())
                         {
-                            item.Status = 3;
+                            item.Status = ItemStatus.Error;
                             result = false;
                         }
                     }
@@ -850,7 +850,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 else
                 {
                     item.RecordError = $"{ApplicationObjects.DataDictionary.GetText("P.M.RecordRejected")} - {ApplicationObjects.DataDictionary.GetText("P.M.RecordNotExist")}";
-                    item.Status = 3;
+                    item.Status = ItemStatus.Error;
                     result = false;
                 }
             }

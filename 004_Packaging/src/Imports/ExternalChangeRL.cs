@@ -135,7 +135,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                 }
             }
 
-            if (!string.IsNullOrEmpty(this.RecordError) && this.Status != 3 && this.Status != 1)
+            if (!string.IsNullOrEmpty(this.RecordError) && this.Status != ItemStatus.Error && this.Status != ItemStatus.Warning)
             {
                 result.Add($"{Genlib.FormatSSN(this.SSNORIG)}   {Genlib.FormatName(this.FirstName, this.MiddleName, this.LastName, string.IsNullOrWhiteSpace(this.LastName))}");
                 result.Add($"{ApplicationObjects.DataDictionary.GetText("*.L.RECORD_REJECTED")} - {this.RecordError}");
@@ -143,7 +143,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
             switch (this.Status)
             {
-                case 3:
+                case ItemStatus.Error:
                     if (!string.IsNullOrEmpty(this.RecordError))
                     {
                         result.Add($"{Genlib.FormatSSN(this.SSNORIG)}   {Genlib.FormatName(this.FirstName, this.MiddleName, this.LastName, string.IsNullOrWhiteSpace(this.LastName))}");
@@ -151,7 +151,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                     }
 
                     break;
-                case 1:
+                case ItemStatus.Warning:
                     if (!string.IsNullOrEmpty(this.RecordError))
                     {
                         result.Add($"{Genlib.FormatSSN(this.SSNORIG)}   {Genlib.FormatName(this.FirstName, this.MiddleName, this.LastName, string.IsNullOrWhiteSpace(this.LastName))}");
@@ -160,7 +160,7 @@ namespace DradaVia.ED.Gov.Packaging.Imports
 
                     break;
 
-                case 0:
+                case ItemStatus.Duplicate:
                     result.Add($"{Genlib.FormatSSN(this.SSNORIG)}   {Genlib.FormatName(this.FirstName, this.MiddleName, this.LastName, string.IsNullOrWhiteSpace(this.LastName))}");
                     result.Add($"{ApplicationObjects.DataDictionary.GetText("*.L.RECORD_REJECTED")} - {ApplicationObjects.DataDictionary.GetText("*.M.RECORD_NOT_FOUND")}");
                     break;

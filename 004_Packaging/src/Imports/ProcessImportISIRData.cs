@@ -33,19 +33,19 @@ namespace DradaVia.ED.Gov.Packaging.Imports
                         {
                             /*errored*/
                             accepted = false;
-                            layout.Status = 0;
+                            layout.Status = ItemStatus.Duplicate;
                             isirRecord.IsPackaged = true;
                         }
                         else if (Convert.ToInt16((string)isirRecord.Data["TRANS"]) < Convert.ToInt16(lookupRow.Field<string>(2)))
                         {
                             //errors
                             accepted = false;
-                            layout.Status = 0;
+                            layout.Status = ItemStatus.Duplicate;
                             isirRecord.HighertransactionExists = true;
                         }
                         else if (Convert.ToInt16((string)isirRecord.Data["TRANS"]) == Convert.ToInt16(lookupRow.Field<string>(2)))
                         {
-                            layout.Status = 0;
+                            layout.Status = ItemStatus.Duplicate;
                             accepted = false;
                         }
                         else//overlay
