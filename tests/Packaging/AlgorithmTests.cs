@@ -56,6 +56,18 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void AMethodologyOrFundWhoseQueryCannotRunIsNotApplied()
+        {
+            Execute("UPDATE tbl_P_Fund SET QUERY = 'Deleted query' WHERE CODE = 'WORK3'");
+            Package(Baker);
+            Execute("UPDATE tbl_P_Methodology SET QUERY = 'Deleted query' WHERE CODE = 'M3'");
+            Package(Clark);
+
+            Assert.Equal(new[] { 4000, 0, 0, 0 }, new[] { Award(Baker, "GRANT3"), Award(Baker, "WORK3"), Award(Clark, "GRANT3"), Award(Clark, "WORK3") });
+            Assert.Null(Student(Clark, "METHODCODE") as string);
+        }
+
+        [Fact]
         public void AFundAwardsWhatIsLeftOfItsBalanceThenNothing()
         {
             Execute("UPDATE tbl_P_Fund SET CURRBALANCE = 5000 WHERE CODE = 'GRANT3'");

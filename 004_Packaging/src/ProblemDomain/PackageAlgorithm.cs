@@ -226,7 +226,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
                 if (!DBNull.Value.Equals(method["QUERY"]) && method.Row.GetChildRows("MethodToQuery").Length == 0 &&
                     !this.LoadQueryStudents("MethodStudents", new string[] { "Code" }, (string)method["Query"], method.Row))
                 {
-                    method["Query"] = DBNull.Value;
+                    continue;
                 }
 
                 int awarded = this.domain.TotalFundsAwarded();
@@ -352,7 +352,7 @@ namespace DradaVia.ED.Gov.Packaging.ProblemDomain
             if (fundrow != null && !DBNull.Value.Equals(fundrow["QUERY"]) && methodfund.GetChildRows("FundToQuery").Length == 0 &&
                 !this.LoadQueryStudents("FundStudents", new string[] { "Sequential_Index" }, (string)fundrow["Query"], methodfund))
             {
-                fundrow["Query"] = DBNull.Value;
+                return false;
             }
 
             if (fundrow == null)
