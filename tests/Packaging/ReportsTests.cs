@@ -108,6 +108,20 @@ namespace DradaVia.ED.Gov.Tests.Packaging
         }
 
         [Fact]
+        public void PackagedStudentsWithoutFundsAreMarkedWithoutASummary()
+        {
+            ListPackagedStudentsOptions options = new ListPackagedStudentsOptions();
+            ((CheckBox)options.GetInterface().Controls.Find("checkBoxIDStudentsWOFunds", true).Single()).Checked = true;
+
+            string text = RunReport(options, "packagednofunds.pdf");
+
+            Assert.Contains("500-50-0000# AB 01 ABBOTT AL", text);
+            string abbott = text.Substring(text.IndexOf("ABBOTT"), text.IndexOf("500-50-0001") - text.IndexOf("ABBOTT"));
+            Assert.DoesNotContain("Total funds awarded", abbott);
+            Assert.Contains("Total funds awarded", text.Substring(text.IndexOf("ADAMS")));
+        }
+
+        [Fact]
         public void UnpackagedStudentsListsStudentsNotYetPackaged()
         {
             string text = RunReport(new ListUnpackagedStudentsOptions(), "unpackaged.pdf");
@@ -230,6 +244,7 @@ namespace DradaVia.ED.Gov.Tests.Packaging
 
         private static bool AddStudents()
         {
+            AddPackagedStudent("500500000", "AB", "ABBOTT", "AL", "P", 0, 20000, null);
             AddPackagedStudent("500500001", "AD", "ADAMS", "ANN", "P", 1500, 25000, "ann@example.edu", Tuple.Create(Grant, 500), Tuple.Create(Seog, 100), Tuple.Create(Work, 250), Tuple.Create(Grant, 50));
             AddPackagedStudent("500500002", "BA", "BAKER", "BOB", "P", 0, 12000, null, Tuple.Create(Grant, 300));
             AddPackagedStudent("500500003", "CO", "COLE", "CAT", "R", 2000, 28000, null);

@@ -13,6 +13,7 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 	{
 		DataTable reportData = new DataTable();
 		string ssnOrig = string.Empty;
+		string zeroFunds = string.Empty;
 
 		IFixedFormatReportTable table;
 		int rowNumber;
@@ -238,7 +239,6 @@ namespace DradaVia.ED.Gov.Packaging.Reports
 		protected override bool PrintRecord()
 		{
 			DataRowView row = reportData.DefaultView[(int)RecordsPrinted];
-			string zeroFunds = string.Empty;
 
 			// Check for new student
 			if (!ssnOrig.Equals(row["SSNORIG"].ToString()))
