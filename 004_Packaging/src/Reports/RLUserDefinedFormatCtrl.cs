@@ -29,8 +29,8 @@ namespace DradaVia.ED.Gov.Packaging.Reports
                         PackagingModule.Instance.IdentityCode));
 
                     DataTable data = new DataTable("QueryFields");
-                    data.PrimaryKey = new DataColumn[] {data.Columns["QryFieldID"]};
                     data.Load(cmd.ExecuteReader());
+                    data.PrimaryKey = new DataColumn[] {data.Columns["QryFieldID"]};
 
                     reportData.Tables.Add(data);
                 }
