@@ -73,7 +73,16 @@ namespace DradaVia.ED.Gov.Packaging.Exports
         protected virtual bool ValidateScreen()
         {
             bool ret = false;
-            string folder = string.IsNullOrWhiteSpace(textBoxExportTo.Text) ? null : Path.GetDirectoryName(Path.GetFullPath(textBoxExportTo.Text));
+            string folder = null;
+            try
+            {
+                folder = string.IsNullOrWhiteSpace(textBoxExportTo.Text) ? null : Path.GetDirectoryName(Path.GetFullPath(textBoxExportTo.Text));
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is PathTooLongException)
+            {
+                // Not a path: the folder stays unknown and the message below is shown
+            }
+
             if (gComboBox1.SelectedItem == null)
             {
                 ApplicationObjects.DataDictionary.MessageBox("*.M.InvalidExportType", MessageBoxButtons.OK);

@@ -66,7 +66,16 @@ namespace DradaVia.ED.Gov.Packaging.Reports
         /// <param name="e">The <see cref="EventArgs" /> instance containing the event data.</param>
         private void ButtonOK_Click(object sender, EventArgs e)
         {
-            string folder = string.IsNullOrEmpty(this.Filename) ? null : Path.GetDirectoryName(Path.GetFullPath(this.Filename));
+            string folder = null;
+            try
+            {
+                folder = string.IsNullOrEmpty(this.Filename) ? null : Path.GetDirectoryName(Path.GetFullPath(this.Filename));
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is NotSupportedException || ex is PathTooLongException)
+            {
+                // Not a path: the folder stays unknown and the message below is shown
+            }
+
             if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder) || string.IsNullOrEmpty(Path.GetFileName(this.Filename)))
             {
                 ApplicationObjects.DataDictionary.MessageBox("*.M.INVALID_FILENAME(1)", new object[] { ApplicationObjects.DataDictionary.GetText("*.L.REPORT") }, MessageBoxButtons.OK);
